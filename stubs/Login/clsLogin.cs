@@ -86,6 +86,19 @@ namespace SelsaRo.U8.Framework.Login.UI
             return userData;
         }
 
+        /// <summary>The user data of the sign-in that handed out this token, or null for an unknown token.</summary>
+        public UserData GetLoginInfo(string token)
+        {
+            UserData ud;
+            lock (signedIn) return signedIn.TryGetValue(token ?? "", out ud) ? ud : null;
+        }
+
+        /// <summary>The address of a server of this type beside the application server: setting ServerEx.&lt;type&gt;, else "".</summary>
+        public string GetServerExInfo(string appServer, ServerType type)
+        {
+            return LoginSettings.Get("ServerEx." + type);
+        }
+
         /// <summary>Signs in to a sub-system: a context carrying the sign-in's token; null (with ErrDescript) when not signed in.</summary>
         public ProductContext SubLogin(string subId)
         {
@@ -113,5 +126,16 @@ namespace SelsaRo.U8.Framework.Login.UI
             userData = null;
         }
 
+    }
+
+    /// <summary>The kinds of server the sign-in knows beside the application server.</summary>
+    public enum ServerType
+    {
+        ServerType_MobileWeb,
+    }
+
+    /// <summary>The sign-in's COM class (the callers only create it).</summary>
+    public class clsLoginClass
+    {
     }
 }
