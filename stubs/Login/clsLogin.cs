@@ -126,6 +126,20 @@ namespace SelsaRo.U8.Framework.Login.UI
             userData = null;
         }
 
+        /// <summary>The token of the sign-in, or "" before a sign-in.</summary>
+        public string userToken { get { return userData == null ? "" : userData.uuid; } }
+
+        /// <summary>The file server ("host:port", setting FileServer) for a signed-in token; "" (with ErrDescript) for an unknown one. The flag is not used here.</summary>
+        public string GetFileServerInfo(string token, bool flag)
+        {
+            if (GetLoginInfo(token) == null)
+            {
+                m_errDescript = "Not signed in.";
+                return "";
+            }
+            return LoginSettings.Get("FileServer");
+        }
+
     }
 
     /// <summary>The kinds of server the sign-in knows beside the application server.</summary>
