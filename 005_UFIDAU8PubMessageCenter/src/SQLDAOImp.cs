@@ -1,10 +1,7 @@
 using UFIDA.U8.Pub.MessageCenter;
 using System;
 using System.Collections;
-using NHibernate;
-using NHibernate.Cfg;
 using log4net;
-using NHibernate.Tool.hbm2ddl;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
@@ -771,7 +768,7 @@ namespace UFIDA.U8.Pub.MessageCenter
         /// Reads the default value of the install key and appends the MessageCenter folder. For
         /// example, "C:\\U8" becomes "C:\\U8\\MessageCenter\\".
         /// </summary>
-        private static string GetInstallPath()
+        internal static string GetInstallPath()
         {
             try
             {

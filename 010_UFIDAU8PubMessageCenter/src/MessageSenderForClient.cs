@@ -21,7 +21,6 @@ namespace UFIDA.U8.Pub.MessageCenter
     using System.Xml.Serialization;
     using System.Xml.Xsl;
     using TestConsole.TestCase;
-    using U8Login;
     using UFIDA.U8.Framework.Lib.Context;
     using SelsaRo.U8.Framework.Login.UI;
     using SelsaRo.U8.Framework.LoginContext;
@@ -1062,7 +1061,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                     if (tempFileAttach.Length < 2)
                         continue;
 
-                    String uploadFile = Path.Combine(HibernateDAOImp.GetInstallPath(), "attach");
+                    String uploadFile = Path.Combine(SQLDAOImp.GetInstallPath(), "attach");
 
 
                   
@@ -1345,7 +1344,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                     if (tempFileAttach.Length < 2)
                         continue;
 
-                    String uploadFile = Path.Combine(HibernateDAOImp.GetInstallPath(), "attach");
+                    String uploadFile = Path.Combine(SQLDAOImp.GetInstallPath(), "attach");
 
 
 
