@@ -37,7 +37,7 @@ namespace FileManageAccessRepairTool
 
         /// <summary>
         /// Copies SubFileTable rows missing from the new database, keeping each row's old id. A row
-        /// counts as present when database, Account, Year and isRefed all match.
+        /// counts as present when id, database, Account, Year and isRefed all match.
         /// </summary>
         private void SyncSubFileTable(string stroldaccessPath, string strnewAccessPath)
         {
@@ -71,7 +71,7 @@ namespace FileManageAccessRepairTool
 
                      // Year and isRefed are ints and go into the SQL text. The two strings use
                      // positional ? markers, which OleDb fills by parameter order, not by name.
-                     string strSql2 = "select id from SubFileTable where [database]=? and [Account]=? and [Year]=" + Year.ToString() + " and [isRefed]=" + isRefed.ToString();
+                     string strSql2 = "select id from SubFileTable where [database]=? and [Account]=? and [Year]=" + Year.ToString() + " and [isRefed]=" + isRefed.ToString() + " and [id]=" + id.ToString();
                      System.Data.OleDb.OleDbConnection conn2 = null;
                      System.Data.OleDb.OleDbCommand myCmd2 = null;
                      // Opens a new connection to the target file for each source row and closes it
@@ -109,8 +109,8 @@ namespace FileManageAccessRepairTool
         }
 
         /// <summary>
-        /// Copies MainFileInfoTable rows whose FileName is absent from the new database. The id is
-        /// not supplied on insert. Any failure here ends the method.
+        /// Copies MainFileInfoTable rows whose FileName is absent from the new database, keeping each
+        /// row's old id as its sub rows do. Any failure here ends the method.
         /// </summary>
         private void SyncMainFileInfoTable(string stroldaccessPath, string strnewAccessPath)
         {
@@ -150,7 +150,7 @@ namespace FileManageAccessRepairTool
                      else do_id = (int)result2;
                      if (do_id == 0)
                      {
-                         string strinsert = "insert into MainFileInfoTable ([FileName],OwnerName,[FileSize],FileStatus) values (?,?," + FileSize + "," + FileStatus + ")";
+                         string strinsert = "insert into MainFileInfoTable ([id],[FileName],OwnerName,[FileSize],FileStatus) values (" + result["id"] + ",?,?," + FileSize + "," + FileStatus + ")";
                          myCmd2.CommandText = strinsert;
                          // @FileName is still bound first, so @OwnerName is added second to fill
                          // the second ? marker.

@@ -14,6 +14,8 @@ namespace FileManageAccessRepairToolToSqllite
 {
     public class FileManageAccessSync
     {
+        // Source id -> the id its file has in the target (kept, new, or matched by FileName).
+        private readonly System.Collections.Generic.Dictionary<int, int> newIds = new System.Collections.Generic.Dictionary<int, int>();
         /// <summary>
         /// Copies each MainFileInfoTable row from the Access file into the SQLite file. A row is
         /// skipped when its FileName is already present, so rows already in the target are never
@@ -150,7 +152,9 @@ namespace FileManageAccessRepairToolToSqllite
                             cmdU8.Parameters.AddWithValue("@FileName", FileName);
                             cmdU8.Parameters.AddWithValue("@OwnerName", OwnerName);
                             int ret = cmdU8.ExecuteNonQuery();
+                            recordId = (int)connection.LastInsertRowId;
                         }
+                        newIds[id] = recordId;
                     }
                     catch (Exception ex)
                     {
@@ -338,7 +342,7 @@ namespace FileManageAccessRepairToolToSqllite
         /// <summary>
         /// Copies SubFileTable rows from the Access file. A row counts as present only when
         /// database, Account, Year, isRefed and id all match, so any difference in those fields
-        /// leads to an insert using the source id.
+        /// leads to an insert, under the id the file got in the target when SyncMainFileInfoTable ran first.
         /// </summary>
         public void SyncSubFileTable(string stroldaccessPath, string strnewAccessPath)
         {
@@ -392,6 +396,7 @@ namespace FileManageAccessRepairToolToSqllite
                     {
                         isRefed = 0;
                     }
+                    if (newIds.ContainsKey(id)) id = newIds[id];
                     string connectionString = "Data Source=" + strnewAccessPath + " ;Version=3;";
                     SQLiteConnection connection = new SQLiteConnection(connectionString);
                     connection.Open();

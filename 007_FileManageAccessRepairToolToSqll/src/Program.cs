@@ -1,0 +1,10 @@
+namespace FileManageAccessRepairToolToSqllite
+{
+    static class Program
+    {
+        static void Main()
+        {
+            new FileManageAccessSync().SyncAllTableInfos();
+        }
+    }
+}
