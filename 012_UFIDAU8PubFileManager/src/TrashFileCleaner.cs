@@ -37,5 +37,13 @@ namespace UFIDA.U8.Pub.FileManager
 					                <mail description=''/><sms description=''/></alert>", sAccount, sYear.ToString());
             return result;
         }
+
+        /// <summary>
+        /// 清理一个帐套年度的无用文件（任务服务器调用），交给 FileCleaner.CleanOnTaskSvr
+        /// </summary>
+        public string CleanOnTaskSvr(string xml)
+        {
+            return new FileCleaner(FileManagerBGServices.log).CleanOnTaskSvr(xml);
+        }
 	}
 }

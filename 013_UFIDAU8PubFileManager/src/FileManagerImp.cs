@@ -14,7 +14,7 @@ using System.Threading;
 
 namespace UFIDA.U8.Pub.FileManager
 {
-    public class FileManagerImp : IFileManagerService
+    public class FileManagerImp : MarshalByRefObject, IFileManagerService
     {
         private static readonly ILog log = LogManager.GetLogger(typeof(FileManagerImp));
         private string connStr;
