@@ -17,19 +17,19 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
 		/// <summary>
 		/// 审计日志
 		/// </summary>
-		AuditLogBook = 3,
+		AuditLog = 3,
 		/// <summary>
 		/// 审计成功日志
 		/// </summary>
-		AuditLogSuccess = 4,
+		SendmailSuccessLog = 4,
 		/// <summary>
 		/// 审计失败日志
 		/// </summary>
-		AuditLogFailed = 5,
+		SendmailFailedLog = 5,
 		/// <summary>
 		/// 用户不存在
 		/// </summary>
-		usernotfound = 6	
+		SendmailUserNoFoundLog = 6	
 	}
 	#endregion
 
@@ -42,11 +42,11 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
 		/// <summary>
 		/// 纯文本文件
 		/// </summary>
-		Text = 1,
+		Append = 1,
 		/// <summary>
 		/// Excel文件
 		/// </summary>
-		Excel = 2
+		XmlFile = 2
 	}
 	#endregion
 

@@ -4,7 +4,8 @@ using System.Data.SqlClient;
 using System.Collections;
 using SelsaRo.U8.Framework.Login.UI;
 using UFIDA.U8.Workflow.Common;
-using UFIDA.U8.WorkFlow.ProcessResourceManager;
+using UFIDA.U8.Workflow.Admin.DataModel;
+using peldavik.U8.SendMail.ProcessResourceManager;
 
 
 namespace UFIDA.U8.WorkFlow.Admin.Engine

@@ -118,7 +118,7 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
 				else
 				{
 					ErrorMessage.Result =false;
-					ErrorMessage.Message = UFIDA.U8.WorkFlow.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.AdminBO.enginelogbookmanager.00010");
+					ErrorMessage.Message = peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.AdminBO.enginelogbookmanager.00010");
 				}
 				oSqlConnection.Close();
 			}
@@ -188,7 +188,7 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
 				if (i<1)
 				{
 					mResultInfo.Result = false;
-					mResultInfo.Message = UFIDA.U8.WorkFlow.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.AdminBO.enginelogbookmanager.00011");
+					mResultInfo.Message = peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.AdminBO.enginelogbookmanager.00011");
 					oSqlConnection.Close();
 					return mResultInfo;
 				}

@@ -6,6 +6,7 @@ using SelsaRo.U8.Framework.Login.UI;
 using UFIDA.U8.WorkFlow.Admin.ProcessDefine;
 
 using UFIDA.U8.WorkFlow.Admin.ProcessInstance;
+using ProcessResourceManager = peldavik.U8.SendMail.ProcessResourceManager;
 
 
 namespace UFIDA.U8.WorkFlow.Admin.Engine

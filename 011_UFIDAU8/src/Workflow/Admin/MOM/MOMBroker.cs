@@ -7,7 +7,7 @@ using SelsaRo.AIF.MOM.MOMProtocol;
 using System.Data.SqlClient;
 using System.Data;
 using UFIDA.U8.Workflow.Common;
-using UFIDA.U8.WorkFlow.ProcessResourceManager;
+using ProcessResourceManager = peldavik.U8.SendMail.ProcessResourceManager;
 
 namespace UFIDA.U8.WorkFlow.Admin.MOM
 {

@@ -4,7 +4,7 @@ using System.Data.SqlClient;
 using System.Collections;
 using UFIDA.U8.WorkFlow.Admin.Engine;
 using System.Data;
-using UFIDA.U8.WorkFlow.ProcessResourceManager;
+using ProcessResourceManager = peldavik.U8.SendMail.ProcessResourceManager;
 
 #region "实例管理"
 namespace UFIDA.U8.WorkFlow.Admin.ProcessInstance

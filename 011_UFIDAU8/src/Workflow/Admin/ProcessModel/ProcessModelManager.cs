@@ -7,7 +7,7 @@ namespace UFIDA.U8.WorkFlow.Admin.ProcessModel
     using System.Data.SqlClient;
     using System.Threading;
     using System.Windows.Forms;
-    using UFIDA.U8.WorkFlow.ProcessResourceManager;
+    using peldavik.U8.SendMail.ProcessResourceManager;
 
     public class ProcessModelManager
     {

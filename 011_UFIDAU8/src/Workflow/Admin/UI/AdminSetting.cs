@@ -754,7 +754,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 {
                     UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager engineAdmin = null;
                     UFIDA.U8.WorkFlow.Admin.ResultInfo msg = new UFIDA.U8.WorkFlow.Admin.ResultInfo();
-                    engineAdmin = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(SelsaRo.U8.Framework.LoginContext.LoginInfo.getU8Login());
+                    engineAdmin = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(LoginInfo.getU8Login());
                     msg = engineAdmin.WriteOffEngine(engineServerName);
                     if (msg.Result)
                     {
@@ -786,7 +786,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager engineAdmin = null;
                 UFIDA.U8.WorkFlow.Admin.ResultInfo msg = new UFIDA.U8.WorkFlow.Admin.ResultInfo();
                 UFIDA.U8.WorkFlow.Admin.Engine.EngineBroker broker = null;
-                engineAdmin = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(SelsaRo.U8.Framework.LoginContext.LoginInfo.getU8Login());
+                engineAdmin = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(LoginInfo.getU8Login());
                 string Retstr = "";
                 broker = engineAdmin.GetEngineBroker(engineServerName, ref msg);
                 if (broker.EngineStart(ref Retstr))
@@ -823,7 +823,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager engineAdmin = null;
                 UFIDA.U8.WorkFlow.Admin.ResultInfo msg = new UFIDA.U8.WorkFlow.Admin.ResultInfo();
                 UFIDA.U8.WorkFlow.Admin.Engine.EngineBroker broker = null;
-                engineAdmin = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(SelsaRo.U8.Framework.LoginContext.LoginInfo.getU8Login());
+                engineAdmin = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(LoginInfo.getU8Login());
                 broker = engineAdmin.GetEngineBroker(engineServerName, ref msg);
                 string Retstr = "";
                 if (broker.EngineStop(ref Retstr))
@@ -970,7 +970,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 if (node.ImageIndex == 5)
                 {
                     #region  日志管理系统
-                    SelsaRo.U8.Framework.SecurityCommon.UserContext userContext = SelsaRo.U8.Framework.LoginContext.LoginInfo.getU8Login();
+                    SelsaRo.U8.Framework.SecurityCommon.UserContext userContext = LoginInfo.getU8Login();
                     // A new EngineLog is built for the local machine, but only the AuditLogList
                     // below is put in the workplace.
                     String LocalServer = System.Environment.MachineName;

@@ -22,7 +22,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 	using Microsoft.Win32;
 	using System.Security.Cryptography.X509Certificates;
 	using System.Net.Security;
-	using peldavik.U8.SendMail;
+	using ProcessResourceManager = peldavik.U8.SendMail.ProcessResourceManager;
 
 	/// <summary>
 	/// <para type="description">

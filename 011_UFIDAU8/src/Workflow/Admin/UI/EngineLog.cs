@@ -159,14 +159,14 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				// The same n is passed both as text and as the matching LogType_e value.
 				if(SuLogtype==0)
 				{
-					AuditLogList aud =new AuditLogList(EngineServerName,LogType,(int)LogType_e.DBOperation,"");
+					AuditLogList aud =new AuditLogList(EngineServerName,LogType,(int)EngineLogType.Living,"");
 					aud.Dock = DockStyle.Fill;
 					aud.Show();
 					Agency.GetWorkPlace().Refresh(aud);
 				}
 				if(SuLogtype==1)
 				{
-					AuditLogList aud = new AuditLogList(EngineServerName,LogType,(int)LogType_e.WorkItemException,"");
+					AuditLogList aud = new AuditLogList(EngineServerName,LogType,(int)EngineLogType.History,"");
 					aud.Dock = DockStyle.Fill;
 					aud.Show();
 					Agency.GetWorkPlace().Refresh(aud);
@@ -175,14 +175,14 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				{
 					// Only the latest-items view calls ToolBarVisible before opening its list.
 					Agency.ToolBarVisible(25);
-					AuditLogList aud = new AuditLogList(EngineServerName,LogType,(int)LogType_e.LastItems,"");
+					AuditLogList aud = new AuditLogList(EngineServerName,LogType,(int)EngineLogType.audtList,"");
 					aud.Dock = DockStyle.Fill;
 					aud.Show();
 					Agency.GetWorkPlace().Refresh(aud);
 				}
 				if(SuLogtype==3)
 				{
-					AuditLogList aud = new AuditLogList(EngineServerName,LogType,(int)LogType_e.SendMailUserNotFound,"");
+					AuditLogList aud = new AuditLogList(EngineServerName,LogType,(int)EngineLogType.usernofound,"");
 					aud.Dock = DockStyle.Fill;
 					aud.Show();
 					Agency.GetWorkPlace().Refresh(aud);

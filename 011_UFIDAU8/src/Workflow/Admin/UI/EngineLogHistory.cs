@@ -150,7 +150,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			}
 			string LogType = "";
 			LogType =listView1.SelectedItems[0].Tag.ToString();
-			EngineLogList log = new EngineLogList(EngineServerName,LogType,(int)LogType_e.History,"");
+			EngineLogList log = new EngineLogList(EngineServerName,LogType,(int)EngineLogType.History,"");
 			log.Dock = DockStyle.Fill;
 			log.Show();
 			Agency.GetWorkPlace().Refresh(log);

@@ -43,7 +43,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		private System.Windows.Forms.DataGrid dataGrid1;    
 		private System.ComponentModel.IContainer components;
 
-		private LayoutFactory.runableDelegate LayoutDel=null;
+		private LayoutFactory.RunableDelegate LayoutDel=null;
 
 		private Process currentProc = null;
 		private UFIDA.U8.Workflow.Common.EngineProxy engineProxy = null;

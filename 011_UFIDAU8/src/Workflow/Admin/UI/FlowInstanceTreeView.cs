@@ -445,7 +445,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                         }
                         // Delete keeps whatever visibility the last right-click left it with,
                         // since this branch does not set it.
-                        if (currentNode.Tag.ToString().EndsWith("." + (int)FlowInstanceStatus.Hang))
+                        if (currentNode.Tag.ToString().EndsWith("." + (int)FlowInstanceStatus.Pause))
                         {
                             menuItemRun.Visible = true;
                             menuItemPause.Visible = false;
