@@ -1,0 +1,89 @@
+using System;
+using System.Configuration;
+using System.Data.SQLite;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Win32;
+using SelsaRo.U8.Framework.Login.UI;
+using UFIDA.U8.Pub.FileManager;
+using Xunit;
+
+namespace FileManager.Tests
+{
+    // The file manager service as its Main starts it, over an install folder of its own: the file server's
+    // tables (006's script) and Accessories folder, the sign-in settings, and the service's channel.
+    public sealed class FileServer : IDisposable
+    {
+        public const string Db = "U8SERVER@001";
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "filemanager-" + Guid.NewGuid().ToString("N"));
+        public readonly string Accessories, Mdb, ServerInfo;
+        public readonly FileManagerClient Client = new FileManagerClient();
+        readonly FileManagerBGServices service = new FileManagerBGServices();
+
+        public FileServer()
+        {
+            // Mono's file registry, private to this test process, holds the install path.
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
+            using (var key = Registry.LocalMachine.CreateSubKey(FileManagerImp.U8RegPath32))
+                key.SetValue("", Root);
+            string dir = Path.Combine(Root, "FileManager", "UFFileManagerServices");
+            Accessories = Path.Combine(dir, "Accessories");
+            Directory.CreateDirectory(Accessories);
+            Mdb = Path.Combine(dir, "UfFileManager.mdb");
+            Sql(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UfFileManager.sql")));
+
+            ServerInfo = "127.0.0.1:" + (ConfigurationManager.AppSettings["Port"] ?? "8790");
+            string settings = Path.Combine(Root, "Login.settings.xml");
+            File.WriteAllText(settings, "<settings><add key='Password.asuser' value='&lt;asuser-password&gt;'/>"
+                + "<add key='FileServer' value='" + ServerInfo + "'/></settings>");
+            Environment.SetEnvironmentVariable("U8LOGIN_SETTINGS", settings);
+            LoginSettings.Reload();
+
+            typeof(FileManagerBGServices).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(service, new object[] { new string[0] });
+            Client.SetServerInfoStr(ServerInfo);
+        }
+
+        public IFileManagerService Fm => Client.Server;
+
+        public void Dispose()
+        {
+            typeof(FileManagerBGServices).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, null);
+            try { Directory.Delete(Root, true); } catch (IOException) { }
+        }
+
+        /// <summary>Adds a file as a caller does: the server names it, the caller writes it there and frees it.</summary>
+        public string Add(string account, int year, string text)
+        {
+            string name = Fm.AddFile("tester", text.Length, Db, account, year);
+            File.WriteAllText(Path.Combine(Accessories, name), text);
+            Fm.SetFileStatus(name, FileStatus.Normal);
+            return name;
+        }
+
+        public bool OnDisk(string name) => File.Exists(Path.Combine(Accessories, name));
+
+        public long Sql(string sql, params object[] values)
+        {
+            using (var c = new SQLiteConnection("Data Source=" + Mdb))
+            using (var cmd = new SQLiteCommand(sql, c))
+            {
+                c.Open();
+                foreach (object v in values)
+                    cmd.Parameters.AddWithValue(null, v);
+                return Convert.ToInt64(cmd.ExecuteScalar() ?? 0L);
+            }
+        }
+
+        /// <summary>The server cleans on a thread of its own and removes the list file last: waits for that.</summary>
+        public void WaitForCleaning()
+        {
+            for (int i = 0; i < 200 && Directory.GetFiles(Accessories, "*.lst").Length > 0; i++)
+                Thread.Sleep(100);
+        }
+    }
+
+    [CollectionDefinition("file server")]
+    public class FileServerCollection : ICollectionFixture<FileServer> { }
+}
