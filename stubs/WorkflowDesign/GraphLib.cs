@@ -20,13 +20,13 @@ using UFIDA.U8.Workflow.Designtime.Process.DataModel;
 
 namespace UFIDA.U8.Workflow.GraphLib
 {
-    public enum CanvasBackgroundType { Solid = 0, Gradient = 1, Image = 2 }
+    public enum CanvasBackgroundType { Solid = 0, Gradient = 1, Image = 2, FlatColor = 3 }
 
-    public enum ConnectionEnd { None = 0, Indepentent = 6 }
+    public enum ConnectionEnd { None = 0, RightFilledArrow = 2, Indepentent = 6 }
 
-    public enum GraphLayoutAlgorithms { TopDown, RankLeftRight }
+    public enum GraphLayoutAlgorithms { TopDown, RankLeftRight, SpringEmbedder }
 
-    public enum ConnectionWeight { Thin = 1, Medium = 2, Bold = 3 }
+    public enum ConnectionWeight { Thin = 1, Medium = 2, Bold = 3, Thick = 4 }
 
     /// <summary>The state of an activity as the diagram shows it (values as the engine numbers them).</summary>
     public enum ActivityStatus { Initial = 0, Running = 1, Completed = 2, Suspended = 3, Terminated = 4, Error = 5 }
