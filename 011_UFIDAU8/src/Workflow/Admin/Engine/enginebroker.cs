@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Data;
 using System.Data.SqlClient;
 using SelsaRo.U8.Framework.Login.UI;
-using UFIDA.U8.WorkFlow.Admin.ProcessDefine;
 
 using UFIDA.U8.WorkFlow.Admin.ProcessInstance;
 using ProcessResourceManager = peldavik.U8.SendMail.ProcessResourceManager;

@@ -33,13 +33,13 @@ namespace UFIDA.U8.WorkFlow.Admin.MOM
             string errMsg = "";
             // A failed login gives an empty name here, so callers cannot tell a login failure
             // apart from having no default platform.
-            WorkflowDBServerProxy proxy = (WorkflowDBServerProxy)WorkflowDBServerProxy.Login(mWorkflowDBCS, out errMsg);
+            WorkflowDBServerProxy proxy = (WorkflowDBServerProxy)WorkflowDBServerProxy.Login(mWorkflowDBCS, ref errMsg);
             if (proxy == null)
             {
                 return "";
             }
 
-            return proxy.GetDefaultMOMServerName(out errMsg);
+            return proxy.GetDefaultMOMServerName(ref errMsg);
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace UFIDA.U8.WorkFlow.Admin.MOM
         public bool SetDefaultMOMServerName(string MOMServerName)
         {
             string errMsg = "";
-            WorkflowDBServerProxy proxy = (WorkflowDBServerProxy)WorkflowDBServerProxy.Login(mWorkflowDBCS, out errMsg);
+            WorkflowDBServerProxy proxy = (WorkflowDBServerProxy)WorkflowDBServerProxy.Login(mWorkflowDBCS, ref errMsg);
             if (proxy == null)
             {
                 return false;

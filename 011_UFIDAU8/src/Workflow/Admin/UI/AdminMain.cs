@@ -21,6 +21,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         private MenuStrip mainMenu;
         private readonly Dictionary<string, ToolStrip> toolBars = new Dictionary<string, ToolStrip>();
         private readonly Dictionary<string, ToolStripItem> tools = new Dictionary<string, ToolStripItem>();
+        private readonly List<ToolStripItemCollection> barItems = new List<ToolStripItemCollection>();
 
         // The node kinds that ToolBarVisible receives, with the setting tools each enables.
         private static readonly Dictionary<int, string[]> barTools = new Dictionary<int, string[]>
@@ -133,8 +134,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
         private ToolStripItem Tool(ToolStripItemCollection items, string key, string text, EventHandler click)
         {
-            ToolStripItem item = items.Owner is ToolStrip && !(items.Owner is ToolStripDropDown) && !(items.Owner is MenuStrip)
-                ? (ToolStripItem)new ToolStripButton(text) : new ToolStripMenuItem(text);
+            ToolStripItem item = barItems.Contains(items) ? (ToolStripItem)new ToolStripButton(text) : new ToolStripMenuItem(text);
             item.Name = key;
             item.Click += delegate (object s, EventArgs e)
             {
@@ -151,6 +151,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             ToolStrip bar = new ToolStrip();
             bar.Name = key;
             toolBars[key] = bar;
+            barItems.Add(bar.Items);
             return bar;
         }
 

@@ -5,17 +5,10 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 using UFIDA.U8.Workflow.Admin.UI.Contraller;
-using FrameworkTest.Properties;
 using System.Resources;
 
-using UFIDA.U8.Workflow.Comp;
 using UFIDA.U8.Workflow.Skins;
 using log4net;
-using SelsaRo.U8.Framework.Application;
-using SelsaRo.U8.Framework.BaseUI.Docking;
-using SelsaRo.U8.Framework.AppFrame.UIModule;
-using SelsaRo.U8.WF.SysSetting.UI;
-using SelsaRo.U8.Framework.CTMQueue.COMM;
 using SelsaRo.U8.Framework.Login;
 
 namespace UFIDA.U8.Workflow.Admin.UI

@@ -8,9 +8,7 @@ using System.Windows.Forms;
 using UFIDA.U8.Workflow.Admin.UI.Contraller;
 using System.Collections;
 using System.Diagnostics;
-using UFIDA.U8.Workflow.Comp;
 using log4net;
-using UFIDA.U8.Audit.Common.Utility;
 
 namespace UFIDA.U8.Workflow.Admin.UI
 {

@@ -1,5 +1,4 @@
 using System;
-using UFIDA.U8.Workflow.Admin.UI.iWfModel;
 using System.Windows.Forms;
 using System.Collections;
 using UFIDA.U8.Workflow.Admin.UI;

@@ -6,7 +6,7 @@ using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinDataSource;
 using Infragistics.Win;
 using UFIDA.U8.Workflow.Admin;
-using UFIDA.U8.Workflow.Admin.ProcessModel;
+using UFIDA.U8.WorkFlow.Admin.ProcessModel;
 using System.Data;
 using System.Data.OleDb;
 using System.Collections.Generic;
@@ -20,12 +20,12 @@ using UFIDA.U8.Workflow.GraphLib;
 using UFIDA.U8.Workflow.GraphLib.UI;
 using UFIDA.U8.Workflow.Designtime.Process.Node;
 using UFIDA.U8.Workflow.Common;
+using UFIDA.U8.Audit.BusinessInfo;
 using SelsaRo.U8.Framework.LoginContext;
 using System.Text;
 using UFIDA.U8.Workflow.GraphLib.LayoutFactory;
 using UFIDA.U8.Workflow.Admin.UI.Contraller;
 using UFIDA.U8.WorkFlow.Admin;
-using UFIDA.U8.Workflow.Admin.BaseInfoContraller;
 
 namespace UFIDA.U8.Workflow.Admin.UI
 {

@@ -10,12 +10,9 @@ using UFIDA.U8.Workflow.Admin.UI.Contraller;
 using UFIDA.U8.Workflow.Admin.UI;
 using UFIDA.U8.WorkFlow.Admin;
 using System.Reflection;
-using UFIDA.U8.WorkFlow.Engine.Common;
-using UFIDA.U8.WorkFlow.ConstDefine;
 using UFIDA.U8.WorkFlow.Admin.ProcessInstance;
 using UFIDA.U8.Workflow.Common;
 using peldavik.U8.SendMail;
-using UFIDA.U8.WorkFlow.Admin.DataSetHelper;
 
 
 namespace UFIDA.U8.Workflow.Admin.UI

@@ -5,9 +5,8 @@ using System.Drawing;
 using System.Data;
 using System.Windows.Forms;
 
-using UFIDA.U8.WorkFlow.SolutionManager;
 using UFIDA.U8.WorkFlow.Admin.Engine;
-using UFIDA.U8.WorkFlow.Admin.UI.Contraller;
+using UFIDA.U8.Workflow.Admin.UI.Contraller;
 using System.Diagnostics;
 using UFIDA.U8.WorkFlow.Admin;
 using peldavik.U8.SendMail.ProcessResourceManager;
@@ -685,10 +684,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 instanceID = strArrInfo[5];
                 userID = System.Convert.ToInt32(strArrInfo[6]);
                 // The detail view needs only the account, year, date and instance ID from the tag.
-                UFIDA.U8.WorkFlow.Admin.UI.FlowInstanceInfo fnstcinfo = new UFIDA.U8.WorkFlow.Admin.UI.FlowInstanceInfo(accountID, year, date, instanceID);
+                UFIDA.U8.Workflow.Admin.UI.FlowInstanceInfo fnstcinfo = new UFIDA.U8.Workflow.Admin.UI.FlowInstanceInfo(accountID, year, date, instanceID);
                 fnstcinfo.Dock = DockStyle.Fill;
                 fnstcinfo.Show();
-                UFIDA.U8.WorkFlow.Admin.Agency.GetWorkPlace().Refresh(fnstcinfo);
+                UFIDA.U8.Workflow.Admin.UI.Agency.GetWorkPlace().Refresh(fnstcinfo);
             }
             currentNode.Expand();
 
@@ -740,10 +739,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 instancID = strArrInfo[2];
                 userID = System.Convert.ToInt32(strArrInfo[3]);
 
-                UFIDA.U8.WorkFlow.Admin.UI.FlowInstanceList finstanclist = new UFIDA.U8.WorkFlow.Admin.UI.FlowInstanceList(accountID, year, instancID);
+                UFIDA.U8.Workflow.Admin.UI.FlowInstanceList finstanclist = new UFIDA.U8.Workflow.Admin.UI.FlowInstanceList(accountID, year, instancID);
                 finstanclist.Dock = DockStyle.Fill;
                 finstanclist.Show();
-                UFIDA.U8.WorkFlow.Admin.Agency.GetWorkPlace().Refresh(finstanclist);
+                UFIDA.U8.Workflow.Admin.UI.Agency.GetWorkPlace().Refresh(finstanclist);
             }
             if (node.ImageIndex == (int)FlowTreeViewImages.OPEN || node.ImageIndex == (int)FlowTreeViewImages.FLOW_OPEN)
             {
@@ -758,10 +757,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 accountID = strArrInfo[0];
                 year = strArrInfo[1];
                 date = strArrInfo[2];
-                UFIDA.U8.WorkFlow.Admin.UI.FlowModelList fmodellist = new UFIDA.U8.WorkFlow.Admin.UI.FlowModelList(accountID, year, node, (int)FlowTreeViewLevel.PERIODINSTANCE);
+                UFIDA.U8.Workflow.Admin.UI.FlowModelList fmodellist = new UFIDA.U8.Workflow.Admin.UI.FlowModelList(accountID, year, node, (int)FlowTreeViewLevel.PERIODINSTANCE);
                 fmodellist.Dock = DockStyle.Fill;
                 fmodellist.Show();
-                UFIDA.U8.WorkFlow.Admin.Agency.GetWorkPlace().Refresh(fmodellist);
+                UFIDA.U8.Workflow.Admin.UI.Agency.GetWorkPlace().Refresh(fmodellist);
             }
             if (node.ImageIndex == (int)FlowTreeViewImages.FlowModelClass)
             {
@@ -772,10 +771,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 string[] strArrInfo = node.Tag.ToString().Split('.');
                 accountID = strArrInfo[0];
                 year = strArrInfo[1];
-                UFIDA.U8.WorkFlow.Admin.UI.FlowModelList fmodellist = new UFIDA.U8.WorkFlow.Admin.UI.FlowModelList(accountID, year, node, (int)FlowTreeViewLevel.PERIODINSTANCE);
+                UFIDA.U8.Workflow.Admin.UI.FlowModelList fmodellist = new UFIDA.U8.Workflow.Admin.UI.FlowModelList(accountID, year, node, (int)FlowTreeViewLevel.PERIODINSTANCE);
                 fmodellist.Dock = DockStyle.Fill;
                 fmodellist.Show();
-                UFIDA.U8.WorkFlow.Admin.Agency.GetWorkPlace().Refresh(fmodellist);
+                UFIDA.U8.Workflow.Admin.UI.Agency.GetWorkPlace().Refresh(fmodellist);
             }
             if (node.ImageIndex == (int)FlowTreeViewImages.COMPANY)
             {
@@ -784,10 +783,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 string[] strArrInfo = node.Tag.ToString().Split('.');
                 accountID = strArrInfo[0];
                 year = strArrInfo[1];
-                UFIDA.U8.WorkFlow.Admin.UI.AccountList accountlist = new UFIDA.U8.WorkFlow.Admin.UI.AccountList(accountID, year, (int)FlowTreeViewLevel.PERIODINSTANCE);
+                UFIDA.U8.Workflow.Admin.UI.AccountList accountlist = new UFIDA.U8.Workflow.Admin.UI.AccountList(accountID, year, (int)FlowTreeViewLevel.PERIODINSTANCE);
                 accountlist.Dock = DockStyle.Fill;
                 accountlist.Show();
-                UFIDA.U8.WorkFlow.Admin.Agency.GetWorkPlace().Refresh(accountlist);
+                UFIDA.U8.Workflow.Admin.UI.Agency.GetWorkPlace().Refresh(accountlist);
             }
             if (node.ImageIndex == (int)FlowTreeViewImages.FISCALYEAR)
             {
@@ -796,10 +795,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 string[] strArrInfo = node.Tag.ToString().Split('.');
                 // Year nodes carry the year as the first tag field.
                 year = strArrInfo[0];
-                UFIDA.U8.WorkFlow.Admin.UI.AccountYearList accountyearlist = new UFIDA.U8.WorkFlow.Admin.UI.AccountYearList(year, (int)FlowTreeViewLevel.PERIODINSTANCE);
+                UFIDA.U8.Workflow.Admin.UI.AccountYearList accountyearlist = new UFIDA.U8.Workflow.Admin.UI.AccountYearList(year, (int)FlowTreeViewLevel.PERIODINSTANCE);
                 accountyearlist.Dock = DockStyle.Fill;
                 accountyearlist.Show();
-                UFIDA.U8.WorkFlow.Admin.Agency.GetWorkPlace().Refresh(accountyearlist);
+                UFIDA.U8.Workflow.Admin.UI.Agency.GetWorkPlace().Refresh(accountyearlist);
             }
             if (node.ImageIndex == (int)FlowTreeViewImages.FLOW_INSTANCE)
             {
@@ -818,10 +817,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 date = strArrInfo[4];
                 instanceID = strArrInfo[5];
                 userID = System.Convert.ToInt32(strArrInfo[6]);
-                UFIDA.U8.WorkFlow.Admin.UI.FlowInstanceInfo fnstcinfo = new UFIDA.U8.WorkFlow.Admin.UI.FlowInstanceInfo(accountID, year, date, instanceID);
+                UFIDA.U8.Workflow.Admin.UI.FlowInstanceInfo fnstcinfo = new UFIDA.U8.Workflow.Admin.UI.FlowInstanceInfo(accountID, year, date, instanceID);
                 fnstcinfo.Dock = DockStyle.Fill;
                 fnstcinfo.Show();
-                UFIDA.U8.WorkFlow.Admin.Agency.GetWorkPlace().Refresh(fnstcinfo);
+                UFIDA.U8.Workflow.Admin.UI.Agency.GetWorkPlace().Refresh(fnstcinfo);
             }
         }
 

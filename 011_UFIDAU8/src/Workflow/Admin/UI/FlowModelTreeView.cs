@@ -10,9 +10,7 @@ using UFIDA.U8.Workflow.Designtime.Process.DataModel.U8;
 using UFIDA.U8.Workflow.Admin.UI.Contraller;
 using UFIDA.U8.Workflow.Designtime.Process.DataModel.Other;
 using UFIDA.U8.Workflow.Admin;
-using UFIDA.U8.Workflow_WF_Admin;
-using BusinessEntityView;
-using UFIDA.U8.EA.UpgradeToWorkFlow;
+using UFIDA.U8.Audit.BusinessInfo;
 
 namespace UFIDA.U8.Workflow.Admin.UI
 {
@@ -1056,7 +1054,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
 			if(node.ImageIndex==14)//流程实例
 			{
-				FlowInstance flowInstance= new FlowInstance();
+				FlowInstanceList flowInstance= new FlowInstanceList();
 				flowInstance.Dock= DockStyle.Fill;
 				flowInstance.Show();
 				Agency.GetWorkPlace().Refresh(flowInstance);

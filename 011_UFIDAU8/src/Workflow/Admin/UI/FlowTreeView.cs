@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using UFIDA.U8.Workflow.Admin.Common;
-using BusinessEntity;
 
 namespace UFIDA.U8.Workflow.Admin.UI
 {

@@ -427,7 +427,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				this.businessEntityTreeViewControl1.Init();	
 				// The result of Check ends up in msg. Only its Message is shown, and only on the
 				// failure path; whether buttons are enabled is decided by CheckStatus below.
-				MOMBroker broker = momManager.GetMOMServerBroker(this.txtMomName.Text, ref msg);
+				MOMBroker broker = momManager.GetMOMServerBroker(this.txtMomName.Text, out msg);
 				msg = broker.Check();
 				#endregion
 				

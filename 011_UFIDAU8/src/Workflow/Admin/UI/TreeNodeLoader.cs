@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Diagnostics;
 
 using UFIDA.U8.Workflow.GraphLib;
-using UFIDA.U8.Workflow.Comp;
 
 namespace UFIDA.U8.Workflow.Admin.UI
 {
@@ -28,7 +27,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 // GetEngineStatus returns true when the engine runs: image 2 then, image 4
                 // otherwise. Any exception is only traced and leaves the icon unchanged.
                 String msg = "";
-                if (broker.GetEngineStatus(out msg))
+                if (broker.GetEngineStatus(ref msg))
                 {
                     engNode.ImageIndex = 2;
                     engNode.SelectedImageIndex = 2; ;
