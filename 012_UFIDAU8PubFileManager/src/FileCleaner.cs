@@ -287,10 +287,11 @@ FileManagerBGServices.log.Debug("UFIDA.U8.Pub.FileManager.TrashFileCleaner UserT
                         StreamWriter arcFile = new StreamWriter(File.Open(arcFullName, FileMode.Create, FileAccess.Write, FileShare.ReadWrite));
                         for (int i = 0; i < sDates.Length; i++)
                         {
-                            arcFile.WriteLine(sDates[i] + ".txt");
+                            arcFile.Write(sDates[i] + "\r\n");
                         }
-                        // The list file holds one "<date>.txt" line per date read from AccFile,
-                        // built in the directory of AccFile rather than the temp directory.
+                        // The list file holds each name read from AccFile unchanged on a CRLF line
+                        // (the server's cleaner splits on CRLF), built in the directory of AccFile
+                        // rather than the temp directory.
                         arcFile.Close();
                         UFileClient.ClearRedundanceFiles(serverInfo, sAccount, (int)sYear, arcFullName);
                     }
@@ -473,8 +474,8 @@ FileManagerBGServices.log.Debug("UFIDA.U8.Pub.FileManager.TrashFileCleaner UserT
                             if (fi.Length > 0)	//有效业务日期
                             {
                                 m_Log.Debug("begin ClearRedundanceFiles: account=" + account + @",year=" + year + @",datasource=" + serverInfo + @",AccFile=" + AccFile);
-                                // Unlike the on-demand path, AccFile is passed straight through
-                                // with no conversion to a list of "<date>.txt" entries.
+                                // AccFile is passed straight through; the on-demand path copies its
+                                // names into a list file first.
                                 UFileClient.ClearRedundanceFiles(serverInfo, account, (int)year, AccFile);
 
                             }
