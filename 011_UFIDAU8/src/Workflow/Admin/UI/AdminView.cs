@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using UFIDA.U8.Workflow.Admin.UI.Contraller;
 using System.Resources;
 
-using UFIDA.U8.Workflow.Skins;
 using log4net;
 using SelsaRo.U8.Framework.Login;
 

@@ -13,8 +13,6 @@ using System.Collections.Generic;
 using System.IO;
 using ProcessResourceManager = peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager;
 using UFIDA.U8.Workflow.Designtime.ExcuterExtend;
-using UFIDA.U8.Workflow.Designtime.Process.DataModel.Other;
-using UFIDA.U8.Workflow.Designtime.Process.DataModel.ProcessModelDefine;
 using UFIDA.U8.Workflow.Admin.Contraller;
 using UFIDA.U8.Workflow.GraphLib;
 using UFIDA.U8.Workflow.GraphLib.UI;

@@ -6,9 +6,7 @@ using UFIDA.U8.WorkFlow.Admin.Engine;
 using UFIDA.U8.WorkFlow.Admin.ProcessModel;
 using UFIDA.U8.Workflow.Admin.UI;
 using System.Collections.Generic;
-using UFIDA.U8.Workflow.Designtime.Process.DataModel.U8;
 using UFIDA.U8.Workflow.Admin.UI.Contraller;
-using UFIDA.U8.Workflow.Designtime.Process.DataModel.Other;
 using UFIDA.U8.Workflow.Admin;
 using UFIDA.U8.Audit.BusinessInfo;
 

@@ -12,7 +12,6 @@ using UFIDA.U8.Workflow.Admin.UI.Contraller;
 using SelsaRo.AIF.MOM.ServiceDirectoryReferences;
 using SelsaRo.AIF.MOM.MOMIntegrationPortal;
 using SelsaRo.AIF.MOM.Common;
-using MOMIntegrationPortalProxy;
 using SelsaRo.AIF.MOM.BusinessEntityTreeView;
 using System.IO;
 using UFIDA.U8.Workflow.Admin.DataModel;
