@@ -656,7 +656,7 @@ namespace UFIDA.U8.Pub.MessageCenter
 						new SQLiteParameter("@name", msgStyle.Name),
 						new SQLiteParameter("@style", msgStyle.Style),
 						new SQLiteParameter("@typeid", msgStyle.TypeId),
-						new SQLiteParameter("@SenderType", msgStyle.SenderType)
+						new SQLiteParameter("@sendertype", msgStyle.SenderType)
 					};
                     string insertstr = insertStr.ToString();
                     SQLiteCommand insertcommand = new SQLiteCommand(insertstr, connection);
@@ -713,7 +713,7 @@ namespace UFIDA.U8.Pub.MessageCenter
 						new SQLiteParameter("@name", msgStyle.Name),
 						new SQLiteParameter("@style", msgStyle.Style),
 						new SQLiteParameter("@typeid", msgStyle.TypeId),
-						new SQLiteParameter("@SenderType", msgStyle.SenderType)
+						new SQLiteParameter("@sendertype", msgStyle.SenderType)
 					};
                     string insertstr1 = insertStr1.ToString();
                     SQLiteCommand insertcommand1 = new SQLiteCommand(insertstr1, connection);
