@@ -1,8 +1,10 @@
 using System;
 using System.Configuration;
+using System.Data.SqlClient;
 using System.Data.SQLite;
 using System.IO;
 using System.Reflection;
+using System.Security;
 using System.Threading;
 using Microsoft.Win32;
 using SelsaRo.U8.Framework.Login.UI;
@@ -40,12 +42,40 @@ namespace FileManager.Tests
             Environment.SetEnvironmentVariable("U8LOGIN_SETTINGS", settings);
             LoginSettings.Reload();
 
+            // The data sources of the timed cleaning (config.dat, kept plain here) in the system folder
+            // that the kernel32 stand-in names: the SQL Server stand-in that .ci/test starts.
+            Environment.SetEnvironmentVariable("SystemRoot", Root);
+            Directory.CreateDirectory(Path.Combine(Root, "system32"));
+            File.WriteAllText(Path.Combine(Root, "system32", "config.dat"), "<selsaro><data><Connstring code='U8SERVER'>"
+                + SecurityElement.Escape(SqlServer + "initial catalog=master") + "</Connstring></data></selsaro>");
+
             typeof(FileManagerBGServices).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(service, new object[] { new string[0] });
             Client.SetServerInfoStr(ServerInfo);
         }
 
         public IFileManagerService Fm => Client.Server;
+
+        /// <summary>The SQL Server stand-in, as a connection string ending in ";" (the task server's form).</summary>
+        public static string SqlServer => "Data Source=" + Environment.GetEnvironmentVariable("SQLSERVER_STANDIN")
+            + ";User ID=" + Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_USER")
+            + ";Password=" + Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD") + ";";
+
+        /// <summary>Makes these the files that account 001's 2024 documents reference.</summary>
+        public void Reference(params string[] names)
+        {
+            using (var c = new SqlConnection(SqlServer + "initial catalog=UFDATA_001_2024"))
+            {
+                c.Open();
+                new SqlCommand("delete from AccessoryRef", c).ExecuteNonQuery();
+                foreach (string name in names)
+                {
+                    var cmd = new SqlCommand("insert into AccessoryRef (cFileName) values (@name)", c);
+                    cmd.Parameters.AddWithValue("@name", name);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+        }
 
         public void Dispose()
         {
