@@ -4,7 +4,7 @@
 CREATE TABLE ua_account (
     cAcc_Id nvarchar(3) NOT NULL PRIMARY KEY,
     cAcc_Name nvarchar(60) NULL,
-    iYear int NULL,
+    iYear smallint NULL,
     cIsCompanyVer nvarchar(1) NULL,
     iSysID nvarchar(30) NULL
 )
