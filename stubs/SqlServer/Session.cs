@@ -478,7 +478,7 @@ namespace SqlServerStandIn
                 var rest = new List<Tok>(t); rest.RemoveRange(into, 2);
                 var c = new List<Tok> { new Tok(K.Word, "CREATE") };
                 if (name.Text.StartsWith("#")) c.Add(new Tok(K.Word, "TEMP"));
-                c.Add(new Tok(K.Word, "TABLE")); c.Add(new Tok(K.Ident, name.Text)); c.Add(new Tok(K.Word, "AS"));
+                c.Add(new Tok(K.Word, "TABLE")); c.Add(name.Text.StartsWith("#") ? new Tok(K.Raw, "\"" + name.Text + "\"") : new Tok(K.Ident, name.Text)); c.Add(new Tok(K.Word, "AS"));
                 c.AddRange(rest);
                 Run(Translator.Expressions(c, this), "select into"); textColumns = null;
                 return;

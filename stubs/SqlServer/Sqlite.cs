@@ -36,7 +36,7 @@ namespace SqlServerStandIn
         [DllImport(L, CharSet = CharSet.Unicode)] public static extern int sqlite3_bind_text16(IntPtr stmt, int i, string v, int n, IntPtr free);
         [DllImport(L)] public static extern int sqlite3_bind_blob(IntPtr stmt, int i, byte[] v, int n, IntPtr free);
         [DllImport(L)] public static extern int sqlite3_bind_null(IntPtr stmt, int i);
-        [DllImport(L)] public static extern int sqlite3_changes(IntPtr db);
+        [DllImport(L)] public static extern int sqlite3_total_changes(IntPtr db);
         [DllImport(L)] public static extern long sqlite3_last_insert_rowid(IntPtr db);
         [DllImport(L)] public static extern IntPtr sqlite3_errmsg16(IntPtr db);
         [DllImport(L)] public static extern int sqlite3_stmt_readonly(IntPtr stmt);
@@ -135,7 +135,7 @@ namespace SqlServerStandIn
                     r.DeclTypes[i] = d == IntPtr.Zero ? null : Marshal.PtrToStringUni(d);
                 }
             }
-            int rc;
+            int rc, before = Native.sqlite3_total_changes(Db);
             while ((rc = Native.sqlite3_step(stmt)) == Native.ROW)
             {
                 var row = new object[n];
@@ -143,7 +143,7 @@ namespace SqlServerStandIn
                 r.Rows.Add(row);
             }
             if (rc != Native.DONE) throw Translate(Error());
-            if (Native.sqlite3_stmt_readonly(stmt) == 0) r.Changes = Native.sqlite3_changes(Db);
+            if (Native.sqlite3_stmt_readonly(stmt) == 0) r.Changes = Native.sqlite3_total_changes(Db) - before;
             return r;
         }
 

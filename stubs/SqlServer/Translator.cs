@@ -105,6 +105,7 @@ namespace SqlServerStandIn
                 {
                     case K.Str: sb.Append('\'').Append(t.Text.Replace("'", "''")).Append('\''); break;
                     case K.Ident: sb.Append('"').Append(t.Text.Replace("\"", "\"\"")).Append('"'); break;
+                    case K.Word when t.Text.StartsWith("#"): sb.Append("temp.\"").Append(t.Text).Append('"'); break;
                     default: sb.Append(t.Text); break;
                 }
             }
@@ -200,7 +201,7 @@ namespace SqlServerStandIn
                 Tok prev = t[i - 1];
                 string w = x.Text.ToLowerInvariant();
                 if (kind == "grant") continue;
-                if (prev.IsWord("on") || prev.IsWord("for")) continue; // ON DELETE CASCADE, FOR UPDATE
+                if ((kind == "create" || kind == "alter") && (prev.IsWord("on") || prev.IsWord("for"))) continue; // ON DELETE CASCADE
                 if (w == "with" && kind != "if") continue;
                 if (w == "select" && (prev.IsWord("union") || prev.IsWord("all") || prev.IsWord("except") || prev.IsWord("intersect") || prev.IsWord("as")
                     || (kind == "insert" && !seenQuery))) { seenQuery = true; continue; }
