@@ -1030,7 +1030,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                 ValidateMsgHeader(header, schemaStream);
 
            schemaStream.Close();
-            if (header.Length < 10 * 1024 * 1024)
+            if (content.Length < 10 * 1024 * 1024)
                ValidateMsg(content, listmsgType.Schema);
 
             
@@ -1312,7 +1312,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                 ValidateMsgHeader(header, schemaStream);
 
             schemaStream.Close();
-            if (header.Length < 10 * 1024 * 1024)
+            if (context.Length < 10 * 1024 * 1024)
                 ValidateMsg(context, listmsgType.Schema);
 
 

@@ -153,6 +153,9 @@ namespace MessageCenter.Tests
             Assert.Throws<ApplicationException>(() => sender.PostMessage(6, Header("<Receiver/><Subject>" + id + "</Subject><Where>x</Where>"), Body("x")));
             Assert.Throws<ApplicationException>(() => sender.PostMessage(6, Header("<Subject>" + id + "</Subject>"), Body("x")));
             Assert.Throws<ApplicationException>(() => sender.PostMessage(6, Header("<Receiver/><Subject>" + id + "</Subject>"), "<Message " + Ns + "><Text>x</Text></Message>"));
+            // A header past 10 MB (large attachments) skips its own check, not the body's.
+            string big = "<Attached>big.bin[" + Convert.ToBase64String(new byte[8 << 20]) + "]</Attached>";
+            Assert.Throws<ApplicationException>(() => sender.PostMessage(6, Header("<Receiver/><Subject>" + id + "</Subject>" + big), "<Message " + Ns + "><Text>x</Text></Message>"));
             Assert.Empty(Saved(id));
             Assert.Equal("True", sender.PostMessage(6, Header("<Receiver/><Subject>" + id + "</Subject>"), Body("good")));
             Assert.Single(Saved(id));
