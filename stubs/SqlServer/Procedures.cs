@@ -47,7 +47,7 @@ namespace SqlServerStandIn
 
         void RunNested(string text, Dictionary<string, object> args)
         {
-            bool old = inProc; inProc = true;
+            bool old = inProc, oldNocount = nocount; inProc = true;
             try
             {
                 string oldSql = sql; var oldVars = vars; var oldTypes = varTypes;
@@ -61,7 +61,7 @@ namespace SqlServerStandIn
                     sql = oldSql; vars = oldVars; varTypes = oldTypes;
                 }
             }
-            finally { inProc = old; }
+            finally { inProc = old; nocount = oldNocount; }
         }
 
         /// <summary>Calls a procedure with positional or named arguments; result receives the parameters' final values.</summary>
@@ -116,6 +116,31 @@ namespace SqlServerStandIn
             return callArgs.TryGetValue("@@return", out object r) ? Convert.ToInt32(r) : 0;
         }
 
+        Dictionary<string, Tuple<List<string>, List<Tok>>> udfs;
+
+        /// <summary>The scalar functions of the current database that are one RETURN expression: parameter names and expression.</summary>
+        public Tuple<List<string>, List<Tok>> Udf(string name)
+        {
+            if (udfs == null)
+            {
+                udfs = new Dictionary<string, Tuple<List<string>, List<Tok>>>(StringComparer.OrdinalIgnoreCase);
+                List<Result> res;
+                try { res = conn.Execute("SELECT name, params, body FROM main.__procs WHERE kind = 'F'", null); }
+                catch (SqlError) { return null; }
+                foreach (var row in res[0].Rows)
+                {
+                    var body = Translator.Tokenize((string)row[2]);
+                    while (body.Count > 0 && body.Last().Kind == K.Semi) body.RemoveAt(body.Count - 1);
+                    if (body.Count > 2 && body[0].IsWord("begin") && body.Last().IsWord("end")) body = body.GetRange(1, body.Count - 2);
+                    while (body.Count > 0 && body.Last().Kind == K.Semi) body.RemoveAt(body.Count - 1);
+                    if (body.Count < 2 || !body[0].IsWord("return") || body.Skip(1).Any(b => b.IsWord("return"))) continue;
+                    var names = Translator.Tokenize((string)row[1]).Where(b => b.Kind == K.Var).Select(b => b.Text).ToList();
+                    udfs[(string)row[0]] = Tuple.Create(names, body.Skip(1).ToList());
+                }
+            }
+            return udfs.TryGetValue(name, out var f) ? f : null;
+        }
+
         void EnsureProcTable()
         {
             conn.Execute("CREATE TABLE IF NOT EXISTS main.__procs (name TEXT PRIMARY KEY COLLATE NOCASE, kind TEXT, params TEXT, body TEXT)", null);
@@ -144,6 +169,7 @@ namespace SqlServerStandIn
             EnsureProcTable();
             var v = new Dictionary<string, object> { { "@n", name }, { "@k", kind }, { "@p", Translator.Render(decl) }, { "@b", body } };
             conn.Execute("INSERT OR REPLACE INTO main.__procs (name, kind, params, body) VALUES (@n, @k, @p, @b)", n => v[n]);
+            udfs = null;
         }
 
         /// <summary>ALTER LOGIN name WITH PASSWORD = 'new' [OLD_PASSWORD = 'old'].</summary>

@@ -24,7 +24,7 @@ namespace SqlServerStandIn
         bool nocount, inProc;
         long tranId;
         TdsWriter w;
-        string sql;
+        string sql, initialDb;
         Dictionary<string, object> vars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         Dictionary<string, string> varTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         HashSet<string> textColumns;
@@ -85,6 +85,7 @@ namespace SqlServerStandIn
             if (conn != null && conn.InTransaction) try { conn.Execute("ROLLBACK", null); } catch (SqlError) { }
             TranCount = 0; nocount = false;
             w.EnvChangeBytes(18, new byte[0], new byte[0]);
+            if (initialDb != null && Database != initialDb) { string old = Database; Open(initialDb); w.EnvChange(1, initialDb, old); }
         }
 
         void PreLogin()
@@ -128,7 +129,7 @@ namespace SqlServerStandIn
                 w.Done(TdsWriter.DONE, ERROR, 0, 0);
                 return false;
             }
-            Open(target);
+            Open(target); initialDb = target;
             w.EnvChange(1, target, "master");
             w.EnvChangeBytes(7, TdsWriter.Collation, new byte[0]);
             w.EnvChange(2, "us_english", "");
@@ -143,7 +144,7 @@ namespace SqlServerStandIn
         {
             conn?.Dispose();
             conn = Server.Connect(db);
-            Database = db; textColumns = null;
+            Database = db; textColumns = null; udfs = null;
         }
 
         // ---- Requests ----
@@ -160,7 +161,7 @@ namespace SqlServerStandIn
         /// <summary>Runs a batch, writing its results; an error ends the batch with an ERROR token. Returns the RETURN value.</summary>
         int RunBatch(string text, Dictionary<string, object> args)
         {
-            string oldSql = sql; var oldVars = vars; var oldTypes = varTypes;
+            string oldSql = sql; var oldVars = vars; var oldTypes = varTypes; bool oldNocount = nocount;
             sql = text;
             vars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             varTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -179,7 +180,7 @@ namespace SqlServerStandIn
             }
             finally
             {
-                if (args != null) foreach (var k in args.Keys.ToList()) args[k] = vars.ContainsKey(k) ? vars[k] : args[k];
+                if (args != null) { foreach (var k in args.Keys.ToList()) args[k] = vars.ContainsKey(k) ? vars[k] : args[k]; nocount = oldNocount; }
                 sql = oldSql; vars = oldVars; varTypes = oldTypes;
             }
         }
@@ -399,7 +400,7 @@ namespace SqlServerStandIn
                 case "drop":
                     if (second != null && (second.IsWord("proc") || second.IsWord("procedure") || second.IsWord("function")))
                     {
-                        EnsureProcTable();
+                        EnsureProcTable(); udfs = null;
                         foreach (var name in t.Skip(2).Where(x => x.IsName && !x.Is("dbo") && !x.IsWord("if") && !x.IsWord("exists")))
                             conn.Execute("DELETE FROM main.__procs WHERE name = @n", n => name.Text);
                         return;

@@ -336,6 +336,23 @@ namespace SqlServerStandIn
                                 if (repl[0].IsWord("cast") && repl.Count == close - i + 1) break;
                                 t.RemoveRange(i, close - i + 1); t.InsertRange(i, repl); i--; break;
                             }
+                        default:
+                            {
+                                // A scalar function of a schema script whose body is one RETURN: its expression, inlined.
+                                var udf = s?.Udf(x.Text);
+                                if (udf == null) break;
+                                var commas = SplitCommas(t, i + 2, close); var args = new List<List<Tok>>(); int from = i + 2;
+                                foreach (int c in commas.Concat(new[] { close })) { if (c > from) args.Add(t.GetRange(from, c - from)); from = c + 1; }
+                                var repl = new List<Tok> { new Tok(K.LParen, "("), new Tok(K.Word, "SELECT") };
+                                foreach (var b in udf.Item2)
+                                {
+                                    int k = b.Kind == K.Var ? udf.Item1.FindIndex(n => n.Equals(b.Text, StringComparison.OrdinalIgnoreCase)) : -1;
+                                    if (k >= 0 && k < args.Count) { repl.Add(new Tok(K.LParen, "(")); repl.AddRange(args[k]); repl.Add(new Tok(K.RParen, ")")); }
+                                    else repl.Add(b);
+                                }
+                                repl.Add(new Tok(K.RParen, ")"));
+                                t.RemoveRange(i, close - i + 1); t.InsertRange(i, repl); i--; break;
+                            }
                     }
                     continue;
                 }
