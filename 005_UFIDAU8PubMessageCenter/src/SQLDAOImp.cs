@@ -123,10 +123,9 @@ namespace UFIDA.U8.Pub.MessageCenter
                 }
                 catch (Exception e)
                 {
-                    // Closing and disposing here is repeated by the finally block and by using.
-                    // Each is safe to call twice on SQLiteConnection.
+                    // Closing here is repeated by the finally block, and using disposes the
+                    // connection last: Close on a disposed connection would throw.
                     connection.Close();
-                    connection.Dispose();
                     SQLiteConnection.ClearAllPools();
                     log.Error(e.Message);
                     // Only the message is kept. The original exception type and stack trace are
@@ -221,7 +220,6 @@ namespace UFIDA.U8.Pub.MessageCenter
                 catch (Exception e)
                 {
                     connection.Close();
-                    connection.Dispose();
                     SQLiteConnection.ClearAllPools();
                     log.Error(e.Message);
                     throw new ApplicationException(e.Message);
@@ -263,7 +261,6 @@ namespace UFIDA.U8.Pub.MessageCenter
                 catch (Exception e)
                 {
                     connection.Close();
-                    connection.Dispose();
                     SQLiteConnection.ClearAllPools();
                     log.Error(e.Message);
                     throw new ApplicationException(e.Message);
@@ -342,7 +339,6 @@ namespace UFIDA.U8.Pub.MessageCenter
                 catch (Exception e)
                 {
                     connection.Close();
-                    connection.Dispose();
                     SQLiteConnection.ClearAllPools();
                     log.Error(e.Message);
                     throw new ApplicationException(e.Message);
@@ -408,7 +404,6 @@ namespace UFIDA.U8.Pub.MessageCenter
                 catch (Exception e)
                 {
                     connection.Close();
-                    connection.Dispose();
                     SQLiteConnection.ClearAllPools();
                     log.Error(e.Message);
                     throw new ApplicationException(e.Message);
@@ -489,7 +484,6 @@ namespace UFIDA.U8.Pub.MessageCenter
                 catch (Exception e)
                 {
                     connection.Close();
-                    connection.Dispose();
                     SQLiteConnection.ClearAllPools();
                     log.Error(e.Message);
                     throw new ApplicationException(e.Message);
@@ -550,7 +544,6 @@ namespace UFIDA.U8.Pub.MessageCenter
                 catch (Exception e)
                 {
                     connection.Close();
-                    connection.Dispose();
                     SQLiteConnection.ClearAllPools();
                     log.Error(e.Message);
                     throw new ApplicationException(e.Message);
@@ -613,7 +606,6 @@ namespace UFIDA.U8.Pub.MessageCenter
                 catch (Exception e)
                 {
                     connection.Close();
-                    connection.Dispose();
                     SQLiteConnection.ClearAllPools();
                     log.Error(e.Message);
                     throw new ApplicationException(e.Message);
@@ -671,7 +663,6 @@ namespace UFIDA.U8.Pub.MessageCenter
                 catch (Exception e)
                 {
                     connection.Close();
-                    connection.Dispose();
                     SQLiteConnection.ClearAllPools();
                     log.Error(e.Message);
                     throw new ApplicationException(e.Message);
@@ -727,7 +718,6 @@ namespace UFIDA.U8.Pub.MessageCenter
                 catch (Exception e)
                 {
                     connection.Close();
-                    connection.Dispose();
                     SQLiteConnection.ClearAllPools();
                     log.Error(e.Message);
                     throw new ApplicationException(e.Message);
