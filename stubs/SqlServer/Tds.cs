@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Numerics;
 using System.Text;
 
@@ -192,12 +193,17 @@ namespace SqlServerStandIn
                     case byte[] _: anyBlob = true; break;
                 }
             }
+            // Dates are kept as text in the stand-in's own form (yyyy-MM-dd HH:mm:ss.fff): MAX(date) and the like stay datetime.
+            if (anyText && !anyInt && !anyReal && !anyBlob && rows.All(r => !(r[col] is string) || StoredDate.IsMatch((string)r[col])))
+                return new ColType { Type = 0x6F, Len = 8 };
             if (anyText) return new ColType { Type = 0xE7, Len = 8000, Plp = longValue };
             if (anyBlob) return new ColType { Type = 0xA5, Len = 8000, Plp = longValue };
             if (anyReal) return new ColType { Type = 0x6D, Len = 8 };
             if (anyInt) return new ColType { Type = 0x26, Len = big ? 8 : 4 };
             return new ColType { Type = 0x26, Len = 4 };
         }
+
+        static readonly System.Text.RegularExpressions.Regex StoredDate = new System.Text.RegularExpressions.Regex(@"^\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}\.\d{3}$");
 
         public void WriteInfo(TdsWriter w)
         {
