@@ -45,6 +45,8 @@ namespace MessageCenter.Tests
             client.PostMessage(5, Header("<EISServer>" + Install.Http + "</EISServer><account>001</account>"),
                 "<Message " + Ns + "><Receiver>" + id + "</Receiver><Content>x</Content></Message>");
             Assert.Single(Install.Received("HTTP_SINK_DIR", "\"accountID\":\"001\",\"cToUser\":\"" + id + "\""));
+            // No internet server in the header or the sign-in: the caller is told to configure one.
+            Assert.Equal("请配置互联网服务器！", Assert.Throws<Exception>(() => client.PostMessage(5, Header("<account>001</account>"), Body("x"))).Message);
 
             string settings = Path.Combine(install.Root, "login.xml");
             File.WriteAllText(settings, "<settings><add key='Password.demo' value='pw'/><add key='ServerEx.ServerType_MobileWeb' value='"
