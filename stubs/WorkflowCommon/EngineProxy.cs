@@ -201,20 +201,17 @@ namespace UFIDA.U8.Workflow.Common
             }
         }
 
-        /// <summary>The instance bytes, uncompressed when the WFNativeLib stand-in compressed them
-        /// ("WFZ1", the original length, then a zlib stream).</summary>
+        /// <summary>The instance bytes, inflated when they are a zlib stream (as the WFNativeLib stand-in compresses).</summary>
         static byte[] Unpack(byte[] data)
         {
-            if (data.Length < 10 || Encoding.ASCII.GetString(data, 0, 4) != "WFZ1")
+            if (data.Length < 6 || (data[0] & 0x0F) != 8 || ((data[0] << 8) | data[1]) % 31 != 0)
                 return data;
-            int length = BitConverter.ToInt32(data, 4);
-            var result = new byte[length];
-            using (var z = new DeflateStream(new MemoryStream(data, 10, data.Length - 10), CompressionMode.Decompress))
+            using (var z = new DeflateStream(new MemoryStream(data, 2, data.Length - 2), CompressionMode.Decompress))
+            using (var result = new MemoryStream())
             {
-                int read = 0, n;
-                while (read < length && (n = z.Read(result, read, length - read)) > 0) read += n;
+                z.CopyTo(result);
+                return result.ToArray();
             }
-            return result;
         }
 
         static void ReadInstance(Process p, byte[] xml)
