@@ -90,8 +90,6 @@ namespace Infragistics.Win.UltraWinDataSource
 
         public int Count { get { return items.Count; } }
 
-        public UltraDataBand this[int index] { get { return items[index]; } }
-
         public UltraDataBand this[string key]
         {
             get
@@ -101,8 +99,6 @@ namespace Infragistics.Win.UltraWinDataSource
                 return b;
             }
         }
-
-        public bool Exists(string key) { return Find(key) != null; }
 
         /// <summary>Adds a child band of the given key under the owning band.</summary>
         public UltraDataBand Add(string key)
@@ -187,16 +183,11 @@ namespace Infragistics.Win.UltraWinDataSource
 
         public bool Exists(string key) { return Find(key) != null; }
 
-        public int IndexOf(string key)
+        internal int IndexOf(string key)
         {
             for (int i = 0; i < items.Count; i++)
                 if (string.Equals(items[i].Key, key, StringComparison.OrdinalIgnoreCase)) return i;
             return -1;
-        }
-
-        public UltraDataColumn Add(string key)
-        {
-            return Add(key, typeof(string));
         }
 
         public UltraDataColumn Add(string key, Type dataType)
@@ -258,8 +249,6 @@ namespace Infragistics.Win.UltraWinDataSource
 
         public object Tag { get; set; }
 
-        public int Index { get { return ParentCollection.IndexOf(this); } }
-
         /// <summary>The value of the column with the key (any case) in this row's band.</summary>
         public object this[string columnKey]
         {
@@ -277,19 +266,13 @@ namespace Infragistics.Win.UltraWinDataSource
             }
         }
 
-        public object this[int columnIndex]
-        {
-            get { return this[Band.Columns[columnIndex].Key]; }
-            set { this[Band.Columns[columnIndex].Key] = value; }
-        }
-
         /// <summary>The rows of this row in the named child band of its band.</summary>
         public UltraDataRowsCollection GetChildRows(string childBandKey)
         {
             return GetChildRows(Band.ChildBands[childBandKey]);
         }
 
-        public UltraDataRowsCollection GetChildRows(UltraDataBand childBand)
+        private UltraDataRowsCollection GetChildRows(UltraDataBand childBand)
         {
             if (childRows == null) childRows = new Dictionary<UltraDataBand, UltraDataRowsCollection>();
             UltraDataRowsCollection rows;
@@ -330,8 +313,6 @@ namespace Infragistics.Win.UltraWinDataSource
 
         public UltraDataRow this[int index] { get { return items[index]; } }
 
-        public int IndexOf(UltraDataRow row) { return items.IndexOf(row); }
-
         /// <summary>Grows the collection with empty rows or cuts rows off its end.</summary>
         public void SetCount(int count)
         {
@@ -343,14 +324,6 @@ namespace Infragistics.Win.UltraWinDataSource
             }
             while (items.Count < count) items.Add(new UltraDataRow(this));
             Band.Notify(true);
-        }
-
-        public UltraDataRow Add()
-        {
-            UltraDataRow r = new UltraDataRow(this);
-            items.Add(r);
-            Band.Notify(true);
-            return r;
         }
 
         public void Clear()

@@ -469,6 +469,7 @@ namespace Infragistics.Win.UltraWinGrid
                 {
                     base.Rows.Clear();
                     Columns.Clear();
+                    checkEditable.Clear();
                     layout.UIElement.ForgetHeaders();
                     foreach (UltraGridColumn c in wanted)
                     {
@@ -493,7 +494,8 @@ namespace Infragistics.Win.UltraWinGrid
                     dc.MinimumWidth = Math.Max(2, c.MinWidth);
                     dc.Width = Math.Max(dc.MinimumWidth, c.Width);
                     dc.Visible = !c.Hidden;
-                    dc.ReadOnly = !editable || c.CellActivation != Activation.AllowEdit;
+                    dc.ReadOnly = !editable || c.CellActivation != Activation.AllowEdit || dc is DataGridViewCheckBoxColumn;
+                    checkEditable[dc] = editable && c.CellActivation == Activation.AllowEdit;
                 }
                 List<DataGridViewColumn> order = new List<DataGridViewColumn>();
                 foreach (DataGridViewColumn dc in Columns) order.Add(dc);
@@ -548,6 +550,7 @@ namespace Infragistics.Win.UltraWinGrid
                     shown[i].DisplayIndex = i;
                     FillRow(i);
                 }
+                CurrentCell = null;
                 if (current != null && current.DisplayIndex >= 0)
                 {
                     foreach (DataGridViewColumn dc in Columns)
@@ -600,15 +603,18 @@ namespace Infragistics.Win.UltraWinGrid
             if (depth > 0)
             {
                 gr.DefaultCellStyle.BackColor = Color.FromArgb(238, 243, 250);
+                gr.DefaultCellStyle.NullValue = null;
                 gr.DefaultCellStyle.Padding = new Padding(12 * depth, 0, 0, 0);
             }
             gr.ReadOnly = depth > 0 || r.Activation == Activation.NoEdit || r.Activation == Activation.Disabled;
         }
 
+        private static readonly Image Blank = new Bitmap(1, 1);
+
         private static object DisplayValue(object v, DataGridViewColumn dc)
         {
             if (v is DBNull) v = null;
-            if (dc is DataGridViewImageColumn) return v as Image;
+            if (dc is DataGridViewImageColumn) return v as Image ?? Blank;
             if (dc is DataGridViewCheckBoxColumn)
             {
                 if (v is bool) return v;
@@ -680,30 +686,63 @@ namespace Infragistics.Win.UltraWinGrid
         {
             base.OnSelectionChanged(e);
             if (layout == null || filling > 0) return;
-            for (int i = 0; i < shown.Count && i < base.Rows.Count; i++) shown[i].SelectedFlag = base.Rows[i].Selected;
-            if (selecting > 0) return;
+            bool changed = false;
+            for (int i = 0; i < shown.Count && i < base.Rows.Count; i++)
+            {
+                changed |= shown[i].SelectedFlag != base.Rows[i].Selected;
+                shown[i].SelectedFlag = base.Rows[i].Selected;
+            }
+            if (selecting > 0 || !changed) return;
+            // The DataGridView changes its selection in steps; the event is raised once, after them.
+            if (!IsHandleCreated) { RaiseAfterSelectChange(); return; }
+            if (selectEventQueued) return;
+            selectEventQueued = true;
+            BeginInvoke(new MethodInvoker(RaiseAfterSelectChange));
+        }
+
+        private bool selectEventQueued;
+
+        private void RaiseAfterSelectChange()
+        {
+            selectEventQueued = false;
             AfterSelectChangeEventHandler h = AfterSelectChange;
             if (h != null) h(this, new AfterSelectChangeEventArgs(typeof(UltraGridRow)));
         }
 
-        protected override void OnCurrentCellDirtyStateChanged(EventArgs e)
-        {
-            base.OnCurrentCellDirtyStateChanged(e);
-            if (IsCurrentCellDirty && CurrentCell is DataGridViewCheckBoxCell) CommitEdit(DataGridViewDataErrorContexts.Commit);
-        }
 
         /// <summary>A value the user changed goes to the bound object, then AfterCellUpdate is raised.</summary>
         protected override void OnCellValueChanged(DataGridViewCellEventArgs e)
         {
             base.OnCellValueChanged(e);
             if (layout == null || filling > 0 || e.RowIndex < 0 || e.ColumnIndex < 0) return;
-            UltraGridRow r = ShownRow(e.RowIndex);
+            UserEdit(e.RowIndex, Columns[e.ColumnIndex], base.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
+        }
+
+        private void UserEdit(int displayIndex, DataGridViewColumn dc, object value)
+        {
+            UltraGridRow r = ShownRow(displayIndex);
             if (r == null || bands.Count == 0 || r.Band != bands[0]) return;
-            UltraGridCell cell = CellAt(r, Columns[e.ColumnIndex]);
-            if (cell == null) return;
-            cell.Value = base.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
+            UltraGridCell cell = CellAt(r, dc);
+            if (cell == null || Equals(value, DisplayValue(cell.Value, dc))) return;
+            cell.Value = value;
             CellEventHandler h = AfterCellUpdate;
             if (h != null) h(this, new CellEventArgs(cell));
+        }
+
+        /// <summary>Check box columns are toggled here (the DataGridView does not edit them).</summary>
+        private readonly Dictionary<DataGridViewColumn, bool> checkEditable = new Dictionary<DataGridViewColumn, bool>();
+
+        private void ToggleCheckBox(Point p)
+        {
+            HitTestInfo hit = HitTest(p.X, p.Y);
+            if (hit.Type != DataGridViewHitTestType.Cell || hit.ColumnIndex < 0) return;
+            DataGridViewColumn dc = Columns[hit.ColumnIndex];
+            bool ok;
+            DataGridViewRow gr = base.Rows[hit.RowIndex];
+            if (!(dc is DataGridViewCheckBoxColumn) || !checkEditable.TryGetValue(dc, out ok) || !ok || gr.ReadOnly) return;
+            object v = gr.Cells[dc.Index].Value;
+            UserEdit(hit.RowIndex, dc, !(v is bool && (bool)v));
+            RefreshNow();
         }
 
         private UIElement TrackElement(Point p)
@@ -729,6 +768,7 @@ namespace Infragistics.Win.UltraWinGrid
             }
             else if (layout != null) TrackElement(e.Location);
             base.OnMouseDown(e);
+            if (layout != null && e.Button == MouseButtons.Left) ToggleCheckBox(e.Location);
         }
 
         protected override void OnMouseDoubleClick(MouseEventArgs e)

@@ -216,7 +216,6 @@ namespace Infragistics.Win.UltraWinGrid
     public class BandHeader
     {
         public bool Enabled { get; set; } = true;
-        public string Caption { get; set; }
     }
 
     public class CardSettings
@@ -304,8 +303,6 @@ namespace Infragistics.Win.UltraWinGrid
         public ColumnHeader Header { get; private set; }
 
         public SortIndicator SortIndicator { get; set; }
-
-        public int Index { get { return Band == null ? -1 : Band.Columns.IndexOf(this); } }
 
         public int Width { get { return width; } set { width = value; Changed(); } }
 

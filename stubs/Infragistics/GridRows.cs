@@ -154,7 +154,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         public UltraGridCell this[string key] { get { return this[row.Band.Columns[key]]; } }
 
-        public UltraGridCell this[UltraGridColumn column]
+        internal UltraGridCell this[UltraGridColumn column]
         {
             get
             {
@@ -206,7 +206,7 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>The value before the row's edits not yet committed by Update.</summary>
         public object OriginalValue { get { return hasOriginal ? original : Value; } }
 
-        public string Text
+        internal string Text
         {
             get
             {

@@ -65,8 +65,6 @@ namespace Infragistics.Win.UltraWinTabControl
             set { if (value && TabControl != null) TabControl.SelectedTab = this; }
         }
 
-        public int Index { get { return TabControl == null ? -1 : TabControl.Tabs.IndexOf(this); } }
-
         internal UltraTabControl TabControl { get; set; }
     }
 
@@ -80,17 +78,6 @@ namespace Infragistics.Win.UltraWinTabControl
         public int Count { get { return items.Count; } }
 
         public UltraTab this[int index] { get { return items[index]; } }
-
-        public UltraTab this[string key]
-        {
-            get
-            {
-                foreach (UltraTab t in items) if (string.Equals(t.Key, key, StringComparison.OrdinalIgnoreCase)) return t;
-                throw new ArgumentException("No tab with key " + key);
-            }
-        }
-
-        public int IndexOf(UltraTab tab) { return items.IndexOf(tab); }
 
         public void AddRange(UltraTab[] tabs)
         {
@@ -127,7 +114,7 @@ namespace Infragistics.Win.UltraWinTabControl
         public UltraTabSharedControlsPage SharedControlsPage { get; set; }
 
         /// <summary>The tab whose page is shown; changing it raises SelectedTabChanged.</summary>
-        public UltraTab SelectedTab
+        internal UltraTab SelectedTab
         {
             get { return selectedTab; }
             set

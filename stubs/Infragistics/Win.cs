@@ -20,7 +20,6 @@ namespace Infragistics.Win
     public class Appearance
     {
         public Color BackColor { get; set; } = Color.Empty;
-        public Color ForeColor { get; set; } = Color.Empty;
     }
 
     /// <summary>Lets a caller change the child elements an element creates.</summary>
@@ -50,12 +49,12 @@ namespace Infragistics.Win
             items.Add(element);
         }
 
-        public void Remove(UIElement element)
+        internal void Remove(UIElement element)
         {
             if (items.Remove(element) && element.Parent == owner) element.Parent = null;
         }
 
-        public void Clear()
+        internal void Clear()
         {
             foreach (UIElement e in items) if (e.Parent == owner) e.Parent = null;
             items.Clear();
