@@ -135,11 +135,19 @@ namespace SqlServerStandIn
         public Sqlite Connect(string db)
         {
             var c = new Sqlite(Path.Combine(DataDir, db + ".db"));
+            c.Execute("CREATE TABLE IF NOT EXISTS main.__procs (name TEXT PRIMARY KEY COLLATE NOCASE, kind TEXT, params TEXT, body TEXT)", null);
             foreach (var other in Databases())
                 if (!other.Equals(db, StringComparison.OrdinalIgnoreCase))
                     c.Execute("ATTACH DATABASE '" + Path.Combine(DataDir, other + ".db").Replace("'", "''") + "' AS \"" + other + "\"", null);
-            c.Execute("CREATE TEMP VIEW sysobjects AS SELECT rowid AS id, name, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE 'K' END AS xtype, " +
-                "CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE 'K' END AS type FROM main.sqlite_master", null);
+            // The catalog views the programs' and scripts' existence checks read, over SQLite's own catalog.
+            c.Execute("CREATE TEMP VIEW sysobjects AS SELECT rowid AS id, rowid AS object_id, name, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE 'K' END AS xtype, " +
+                "CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE 'K' END AS type FROM main.sqlite_master WHERE name NOT LIKE 'sqlite%' AND name <> '__procs' " +
+                "UNION ALL SELECT -rowid, -rowid, name, kind, kind FROM main.__procs;" +
+                "CREATE TEMP VIEW systables AS SELECT id, object_id, name, type FROM sysobjects WHERE type = 'U';" +
+                "CREATE TEMP VIEW syscolumns AS SELECT m.rowid AS id, m.rowid AS object_id, p.name AS name, p.type AS type, m.name AS table_name FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view');" +
+                "CREATE TEMP VIEW information_schema_tables AS SELECT '" + db + "' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, name AS TABLE_NAME, CASE type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM main.sqlite_master WHERE type IN ('table', 'view') AND name NOT LIKE 'sqlite%' AND name <> '__procs';" +
+                "CREATE TEMP VIEW information_schema_columns AS SELECT '" + db + "' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name AS TABLE_NAME, p.name AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION, lower(trim(substr(p.type, 1, instr(p.type || '(', '(') - 1))) AS DATA_TYPE FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view');" +
+                "CREATE TEMP VIEW sysdatabases AS " + string.Join(" UNION ALL ", Databases().Select(d => "SELECT '" + d + "' AS name, " + DbId(d) + " AS dbid, " + DbId(d) + " AS database_id")), null);
             return c;
         }
 

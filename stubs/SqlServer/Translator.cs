@@ -269,6 +269,16 @@ namespace SqlServerStandIn
                 { t.RemoveRange(i, Close(t, i + 1) - i + 1); i--; continue; }
                 if (x.Kind == K.LParen && next != null && Hints.Contains(next.Text) && next.Kind == K.Word && i > 0 && t[i - 1].IsName && i + 2 < t.Count && t[i + 2].Kind == K.RParen)
                 { t.RemoveRange(i, 3); i--; continue; }
+                // Catalog views: sys.objects, INFORMATION_SCHEMA.TABLES, master..sysdatabases.
+                if (x.IsName && next != null && next.Kind == K.Dot && i + 2 < t.Count && t[i + 2].IsName && (i == 0 || t[i - 1].Kind != K.Dot))
+                {
+                    string view = x.Is("sys") ? (t[i + 2].Is("objects") || t[i + 2].Is("procedures") || t[i + 2].Is("views") ? "sysobjects" : t[i + 2].Is("tables") ? "systables"
+                            : t[i + 2].Is("columns") ? "syscolumns" : t[i + 2].Is("databases") ? "sysdatabases" : null)
+                        : x.Is("information_schema") ? "information_schema_" + t[i + 2].Text.ToLowerInvariant() : null;
+                    if (view != null) { t.RemoveRange(i, 3); t.Insert(i, new Tok(K.Word, view)); continue; }
+                }
+                if (x.IsName && next != null && next.Kind == K.Dot && i + 3 < t.Count && t[i + 2].Kind == K.Dot && t[i + 3].Is("sysdatabases"))
+                { t.RemoveRange(i, 3); continue; }
                 // Names: db..x, db.dbo.x, dbo.x.
                 if (x.IsName && next != null && next.Kind == K.Dot && (i == 0 || t[i - 1].Kind != K.Dot))
                 {
@@ -290,7 +300,11 @@ namespace SqlServerStandIn
                         case "datalength": t[i] = new Tok(K.Word, "length"); break;
                         case "scope_identity": case "ident_current":
                             t.RemoveRange(i, close - i + 1); t.Insert(i, new Tok(K.Raw, "last_insert_rowid()")); break;
-                        case "db_id": t.RemoveRange(i, close - i + 1); t.Insert(i, new Tok(K.Num, s.DbId(s.Database).ToString())); break;
+                        case "db_id":
+                            {
+                                string name = i + 2 < close && t[i + 2].Kind == K.Str ? s.Server.FindDb(t[i + 2].Text) : i + 2 == close ? s.Database : null;
+                                t.RemoveRange(i, close - i + 1); t.Insert(i, name == null ? new Tok(K.Word, "NULL") : new Tok(K.Num, s.DbId(name).ToString())); break;
+                            }
                         case "db_name": t.RemoveRange(i, close - i + 1); t.Insert(i, new Tok(K.Str, s.Database)); break;
                         case "user_name": case "suser_sname": case "suser_name":
                             t.RemoveRange(i, close - i + 1); t.Insert(i, new Tok(K.Str, s.Login)); break;
@@ -427,7 +441,8 @@ namespace SqlServerStandIn
                 string db = s.Server.FindDb(parts[0]);
                 if (db != null && !db.Equals(s.Database, StringComparison.OrdinalIgnoreCase)) schema = "\"" + db + "\"";
             }
-            return "(SELECT rowid FROM " + schema + ".sqlite_master WHERE type IN ('table','view') AND name = '" + parts.Last().Replace("'", "''") + "' COLLATE NOCASE)";
+            string n = "'" + parts.Last().Replace("'", "''") + "' COLLATE NOCASE";
+            return "(SELECT rowid FROM " + schema + ".sqlite_master WHERE type IN ('table','view') AND name = " + n + " UNION ALL SELECT -rowid FROM " + schema + ".__procs WHERE name = " + n + ")";
         }
 
         static Tok SysVar(string v, Session s)
