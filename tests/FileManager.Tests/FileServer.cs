@@ -1,9 +1,11 @@
 using System;
-using System.Configuration;
 using System.Data.SqlClient;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
 using System.Security;
 using System.Threading;
 using Microsoft.Win32;
@@ -35,7 +37,13 @@ namespace FileManager.Tests
             Mdb = Path.Combine(dir, "UfFileManager.mdb");
             Sql(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UfFileManager.sql")));
 
-            ServerInfo = "127.0.0.1:" + (ConfigurationManager.AppSettings["Port"] ?? "8790");
+            typeof(FileManagerBGServices).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(service, new object[] { new string[0] });
+            // The port the service's channel took (the settings give 0: any free one).
+            var channel = (TcpChannel)ChannelServices.RegisteredChannels.First(c => c is TcpChannel);
+            ServerInfo = "127.0.0.1:" + new Uri(channel.GetUrlsForUri(FileManagerClient.ServiceUri)[0]).Port;
+            Client.SetServerInfoStr(ServerInfo);
+
             string settings = Path.Combine(Root, "Login.settings.xml");
             File.WriteAllText(settings, "<settings><add key='Password.asuser' value='&lt;asuser-password&gt;'/>"
                 + "<add key='FileServer' value='" + ServerInfo + "'/></settings>");
@@ -48,10 +56,6 @@ namespace FileManager.Tests
             Directory.CreateDirectory(Path.Combine(Root, "system32"));
             File.WriteAllText(Path.Combine(Root, "system32", "config.dat"), "<selsaro><data><Connstring code='U8SERVER'>"
                 + SecurityElement.Escape(SqlServer + "initial catalog=master") + "</Connstring></data></selsaro>");
-
-            typeof(FileManagerBGServices).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(service, new object[] { new string[0] });
-            Client.SetServerInfoStr(ServerInfo);
         }
 
         public IFileManagerService Fm => Client.Server;
