@@ -33,7 +33,12 @@ namespace SqlServerStandIn
             // Started for tests: ends when the shell that started it ends.
             string parent = Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PARENT");
             if (!string.IsNullOrEmpty(parent))
-                new Thread(() => { while (Directory.Exists("/proc/" + parent)) Thread.Sleep(2000); Environment.Exit(0); }) { IsBackground = true }.Start();
+                new Thread(() =>
+                {
+                    while (Directory.Exists("/proc/" + parent)) Thread.Sleep(2000);
+                    try { Directory.Delete(s.DataDir, true); } catch (IOException) { }
+                    Environment.Exit(0);
+                }) { IsBackground = true }.Start();
             var listener = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
             listener.Start();
             Console.WriteLine("SQL Server stand-in listening on 127.0.0.1:" + args[0] + ", data in " + s.DataDir);

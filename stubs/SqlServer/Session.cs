@@ -234,10 +234,10 @@ namespace SqlServerStandIn
                     case 5: Begin(); break;
                     case 7: Commit(); break;
                     case 8:
-                        string name = r.BVarchar();
-                        if (name != "" && conn.InTransaction && (r.U8() & 1) == 0 && TranCount > 0 && name != "tran") { try { conn.Execute("ROLLBACK TO \"" + name + "\"", null); break; } catch (SqlError) { } }
+                        string name = r.Uni(r.U8() / 2); // a savepoint of SqlTransaction.Save, or empty for the whole transaction
+                        if (name != "" && conn.InTransaction) try { conn.Execute("ROLLBACK TO \"" + name + "\"", null); break; } catch (SqlError) { }
                         Rollback(); break;
-                    case 9: string sp = r.BVarchar(); conn.Execute("SAVEPOINT \"" + sp + "\"", null); break;
+                    case 9: string sp = r.Uni(r.U8() / 2); conn.Execute("SAVEPOINT \"" + sp + "\"", null); break; // SqlClient sends the name's length in bytes
                     default: throw new SqlError(50000, "Unsupported transaction request " + req);
                 }
                 w.Done(TdsWriter.DONE, 0, 0, 0);
@@ -374,8 +374,9 @@ namespace SqlServerStandIn
                 case "begin": Begin(); return;
                 case "commit": Commit(); return;
                 case "rollback":
-                    if (t.Count > 2 && (second.IsWord("tran") || second.IsWord("transaction")) && t[2].IsName && conn.InTransaction && IsSavepoint(t[2].Text))
-                    { conn.Execute("ROLLBACK TO \"" + t[2].Text + "\"", null); return; }
+                    // ROLLBACK TRAN name: back to that savepoint when there is one, else the whole transaction.
+                    if (t.Count > 2 && (second.IsWord("tran") || second.IsWord("transaction")) && t[2].IsName && conn.InTransaction)
+                        try { conn.Execute("ROLLBACK TO \"" + t[2].Text + "\"", null); return; } catch (SqlError) { }
                     Rollback(); return;
                 case "save": if (t.Count > 2) conn.Execute("SAVEPOINT \"" + t[2].Text + "\"", null); return;
                 case "print":
@@ -416,8 +417,6 @@ namespace SqlServerStandIn
                 default: Run(Translator.Expressions(t, this), verb); return;
             }
         }
-
-        bool IsSavepoint(string name) => !name.Equals("tran", StringComparison.OrdinalIgnoreCase);
 
         object Scalar(List<Tok> expr)
         {
