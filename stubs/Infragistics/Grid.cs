@@ -421,7 +421,7 @@ namespace Infragistics.Win.UltraWinGrid
             refreshQueued = false;
             if (initializing || IsDisposed) return;
             EnsureModel();
-            if (displayDirty) { ApplyColumns(true); FillRows(); }
+            if (displayDirty) { ApplyColumns(); FillRows(); }
             else if (valuesDirty) FillValues();
         }
 
@@ -435,7 +435,7 @@ namespace Infragistics.Win.UltraWinGrid
         internal void SyncColumns()
         {
             if (layout == null || initializing || !IsHandleCreated || displayDirty) return;
-            if (ApplyColumns(false)) FillRows();
+            if (ApplyColumns()) FillRows();
         }
 
         internal void ApplySelectType()
@@ -453,13 +453,13 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         /// <summary>Makes the DataGridView's columns those of band 0; true when the set changed.</summary>
-        private bool ApplyColumns(bool force)
+        private bool ApplyColumns()
         {
             List<UltraGridColumn> wanted = new List<UltraGridColumn>();
             if (bands.Count > 0)
                 foreach (UltraGridColumn c in bands[0].Columns) if (c.Bound || dataSource == null) wanted.Add(c);
 
-            bool changed = force || Columns.Count != wanted.Count;
+            bool changed = Columns.Count != wanted.Count;
             for (int i = 0; !changed && i < wanted.Count; i++)
                 changed = Columns[i].Tag != wanted[i] || Columns[i].GetType() != ColumnKind(wanted[i]);
             filling++;
@@ -492,7 +492,9 @@ namespace Infragistics.Win.UltraWinGrid
                         : c.SortIndicator == SortIndicator.Descending ? SortOrder.Descending : SortOrder.None;
                     dc.AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
                     dc.MinimumWidth = Math.Max(2, c.MinWidth);
-                    dc.Width = Math.Max(dc.MinimumWidth, c.Width);
+                    // A width the user dragged stays until the column's own Width is set again.
+                    if (changed || c.AppliedWidth != c.Width) dc.Width = Math.Max(dc.MinimumWidth, c.Width);
+                    c.AppliedWidth = c.Width;
                     dc.Visible = !c.Hidden;
                     dc.ReadOnly = !editable || c.CellActivation != Activation.AllowEdit || dc is DataGridViewCheckBoxColumn;
                     checkEditable[dc] = editable && c.CellActivation == Activation.AllowEdit;

@@ -321,6 +321,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal System.ComponentModel.PropertyDescriptor Property { get; set; }
 
+        internal int AppliedWidth { get; set; }
+
         /// <summary>True when the bound data has this column.</summary>
         internal bool Bound { get; set; }
 
