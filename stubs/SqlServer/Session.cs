@@ -327,7 +327,9 @@ namespace SqlServerStandIn
                 for (int i = 0; i < types.Length; i++)
                 {
                     types[i] = ColType.From(r.DeclTypes[i], r.Rows, i);
-                    w.I32(0); w.U16(0x0009); types[i].WriteInfo(w); w.BVarchar(r.Names[i]);
+                    // An expression without an alias has no name, as in SQL Server (SQLite names it by its text).
+                    string name = r.Names[i].Contains("(") ? "" : r.Names[i];
+                    w.I32(0); w.U16(0x0009); types[i].WriteInfo(w); w.BVarchar(name.Length > 128 ? name.Substring(0, 128) : name);
                 }
                 foreach (var row in r.Rows)
                 {

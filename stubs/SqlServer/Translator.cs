@@ -331,8 +331,12 @@ namespace SqlServerStandIn
                                 var repl = new List<Tok>();
                                 if (commas.Count > 1 && !IsDateType(type))
                                 {
+                                    // CONVERT(varchar(10), date, 120): the styled text, cut to the type's length.
+                                    bool cut = type.Count == 4 && type[1].Kind == K.LParen && type[2].Kind == K.Num;
+                                    if (cut) { repl.Add(new Tok(K.Word, "substr")); repl.Add(new Tok(K.LParen, "(")); }
                                     repl.Add(new Tok(K.Word, "convert_style")); repl.Add(new Tok(K.LParen, "(")); repl.AddRange(expr);
                                     repl.Add(new Tok(K.Comma, ",")); repl.AddRange(t.GetRange(commas[1] + 1, close - commas[1] - 1)); repl.Add(new Tok(K.RParen, ")"));
+                                    if (cut) repl.AddRange(new[] { new Tok(K.Comma, ","), new Tok(K.Num, "1"), new Tok(K.Comma, ","), type[2], new Tok(K.RParen, ")") });
                                 }
                                 else repl = Cast(expr, type);
                                 t.RemoveRange(i, close - i + 1); t.InsertRange(i, repl); i--; break;
