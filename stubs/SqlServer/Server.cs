@@ -75,9 +75,11 @@ namespace SqlServerStandIn
             foreach (var a in accounts) Create("UFDATA_" + a.GetAttribute("id") + "_" + a.GetAttribute("year")).Dispose();
             if (scriptsRoot != null)
             {
-                foreach (string f in Directory.GetFiles(scriptsRoot, "UFSystem.sql", SearchOption.AllDirectories).Where(IsSchemaScript).OrderBy(x => x, StringComparer.Ordinal))
+                // <part folder>/sql/UFSystem.sql and <part folder>/sql/UFDATA.sql, in the order of the part folders.
+                var parts = Directory.GetDirectories(scriptsRoot).OrderBy(x => x, StringComparer.Ordinal).ToList();
+                foreach (string f in parts.Select(d => Path.Combine(d, "sql", "UFSystem.sql")).Where(File.Exists))
                     RunScript("UFSystem", f);
-                foreach (string f in Directory.GetFiles(scriptsRoot, "UFDATA.sql", SearchOption.AllDirectories).Where(IsSchemaScript).OrderBy(x => x, StringComparer.Ordinal))
+                foreach (string f in parts.Select(d => Path.Combine(d, "sql", "UFDATA.sql")).Where(File.Exists))
                     foreach (var a in accounts) RunScript("UFDATA_" + a.GetAttribute("id") + "_" + a.GetAttribute("year"), f);
             }
             // The accounts of the settings, in the system tables the scripts created (a table a script left out is skipped).
@@ -95,8 +97,6 @@ namespace SqlServerStandIn
                     }
                 }
         }
-
-        static bool IsSchemaScript(string f) => Path.GetFileName(Path.GetDirectoryName(f)) == "sql" && !f.Contains("/bin/") && !f.Contains("/obj/") && !f.Contains("/.run/");
 
         static void Seed(Sqlite db, string sql, Dictionary<string, object> v)
         {
