@@ -380,8 +380,10 @@ namespace SqlServerStandIn
                     List<Tok> n; int len;
                     if (next.Kind == K.LParen) { int c = Close(t, i + 1); n = t.GetRange(i + 2, c - i - 2); len = c - i + 1; }
                     else { n = new List<Tok> { next }; len = 2; }
-                    if (i + len < t.Count && t[i + len].IsWord("percent")) len++;
+                    bool percent = i + len < t.Count && t[i + len].IsWord("percent");
+                    if (percent) len++;
                     t.RemoveRange(i, len);
+                    if (percent) { i--; continue; } // TOP 100 PERCENT (in views and subqueries with ORDER BY): all rows
                     int end = ScopeEnd(t, i);
                     t.Insert(end, new Tok(K.Raw, "LIMIT " + Render(n)));
                     i--; continue;
@@ -470,7 +472,7 @@ namespace SqlServerStandIn
         {
             Tok x = t[i];
             if (x.Kind == K.Str) return true;
-            if (x.Kind == K.Word && i + 1 < t.Count && t[i + 1].Kind == K.LParen) return StringFuncs.Contains(x.Text) || (x.IsWord("cast") && CastsToText(t, i + 1, Close(t, i + 1)));
+            if (x.Kind == K.Word && i + 1 < t.Count && t[i + 1].Kind == K.LParen) return StringFuncs.Contains(x.Text) || (x.IsWord("cast") && CastsToText(t, i + 1, Close(t, i + 1))) || ArgIsString(t, x, i + 1, Close(t, i + 1), s);
             if (x.IsName) { int j = i; while (j + 2 < t.Count && t[j + 1].Kind == K.Dot) j += 2; return s.IsTextColumn(t[j].Text); }
             if (x.Kind == K.Var) return s.IsTextVar(x.Text);
             return false;
@@ -483,11 +485,25 @@ namespace SqlServerStandIn
             if (x.Kind == K.RParen)
             {
                 int o = Open(t, i);
-                if (o > 0 && t[o - 1].Kind == K.Word) return StringFuncs.Contains(t[o - 1].Text) || (t[o - 1].IsWord("cast") && CastsToText(t, o, i));
+                if (o > 0 && t[o - 1].Kind == K.Word) return StringFuncs.Contains(t[o - 1].Text) || (t[o - 1].IsWord("cast") && CastsToText(t, o, i)) || ArgIsString(t, t[o - 1], o, i, s);
                 return false;
             }
             if (x.IsName) return s.IsTextColumn(x.Text);
             if (x.Kind == K.Var) return s.IsTextVar(x.Text);
+            return false;
+        }
+
+        /// <summary>ISNULL(a, b), COALESCE, MIN, MAX: a string when one argument is a string literal or a text column.</summary>
+        static bool ArgIsString(List<Tok> t, Tok f, int open, int close, Session s)
+        {
+            if (!(f.IsWord("ifnull") || f.IsWord("coalesce") || f.IsWord("min") || f.IsWord("max") || f.IsWord("nullif"))) return false;
+            int from = open + 1;
+            foreach (int c in SplitCommas(t, open + 1, close).Concat(new[] { close }))
+            {
+                int last = c - 1;
+                if (last >= from && (t[last].Kind == K.Str || (t[last].IsName && (last == from || t[last - 1].Kind == K.Dot) && s.IsTextColumn(t[last].Text)))) return true;
+                from = c + 1;
+            }
             return false;
         }
 
