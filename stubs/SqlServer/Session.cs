@@ -71,8 +71,8 @@ namespace SqlServerStandIn
                     {
                         sql = b;
                         try { Exec(n); }
-                        catch (SqlError e) { errors.Add(e.Message); }
                         catch (ReturnSignal) { }
+                        catch (Exception e) { errors.Add(e.Message); }
                     }
                 }
             }
@@ -172,9 +172,10 @@ namespace SqlServerStandIn
                 return 0;
             }
             catch (ReturnSignal rs) { return rs.Value; }
-            catch (SqlError e)
+            catch (Exception e) when (!(e is ReturnSignal))
             {
-                w.Error(e.Number, e.Message, e.Class, Server.ServerName);
+                var err = e as SqlError ?? Unexpected(e, text);
+                w.Error(err.Number, err.Message, err.Class, Server.ServerName);
                 w.Done(inProc ? TdsWriter.DONEINPROC : TdsWriter.DONE, ERROR | MORE, 0, 0);
                 return -6;
             }
@@ -205,7 +206,7 @@ namespace SqlServerStandIn
             {
                 var list = prms.Select(a => Tuple.Create(a.Name == "" ? null : a.Name, a.Value)).ToList();
                 try { ret = CallProc(proc, list, args); }
-                catch (SqlError e) { w.Error(e.Number, e.Message, e.Class, Server.ServerName); ret = -6; }
+                catch (Exception e) { var err = e as SqlError ?? Unexpected(e, proc); w.Error(err.Number, err.Message, err.Class, Server.ServerName); ret = -6; }
             }
             w.U8(0x79); w.I32(ret);
             int ordinal = 0;
@@ -221,6 +222,13 @@ namespace SqlServerStandIn
                 ordinal++;
             }
             w.Done(TdsWriter.DONEPROC, 0, 0, 0);
+        }
+
+        /// <summary>A fault of the stand-in itself (a form it does not translate): logged, and sent to the client as an error.</summary>
+        SqlError Unexpected(Exception e, string text)
+        {
+            Console.Error.WriteLine("[" + Spid + "] " + e + "\n  in: " + text);
+            return new SqlError(50000, "The SQL Server stand-in could not run this statement (" + e.GetType().Name + ": " + e.Message + ").");
         }
 
         void TransactionRequest(byte[] p)

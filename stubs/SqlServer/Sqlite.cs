@@ -189,7 +189,7 @@ namespace SqlServerStandIn
             if (msg.StartsWith("UNIQUE constraint failed")) return new SqlError(2627, "Violation of PRIMARY KEY or UNIQUE KEY constraint. " + msg, 14);
             if (msg.StartsWith("NOT NULL constraint failed")) return new SqlError(515, "Cannot insert the value NULL into column. " + msg);
             if (msg.Contains("already exists")) return new SqlError(2714, "There is already an object named in the database. " + msg);
-            if (msg.Contains("syntax error")) return new SqlError(102, "Incorrect syntax: " + msg, 15);
+            if (msg.Contains("syntax error") || msg.Contains("incomplete input")) return new SqlError(102, "Incorrect syntax: " + msg, 15);
             if (msg.StartsWith("no such function: ")) return new SqlError(195, "'" + msg.Substring(18) + "' is not a recognized built-in function name.", 15);
             return new SqlError(50000, msg);
         }

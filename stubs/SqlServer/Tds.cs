@@ -268,9 +268,7 @@ namespace SqlServerStandIn
                         WriteBytes(w, Encoding.Unicode.GetBytes(s)); return;
                 }
             }
-            catch (FormatException) { WriteNull(w); }
-            catch (InvalidCastException) { WriteNull(w); }
-            catch (OverflowException) { WriteNull(w); }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException) { WriteNull(w); }
         }
 
         void WriteBytes(TdsWriter w, byte[] b)
