@@ -143,7 +143,7 @@ namespace SqlServerStandIn
             c.Execute("CREATE TABLE IF NOT EXISTS main.__procs (name TEXT PRIMARY KEY COLLATE NOCASE, kind TEXT, params TEXT, body TEXT)", null);
             foreach (var other in Databases())
                 if (!other.Equals(db, StringComparison.OrdinalIgnoreCase))
-                    c.Execute("ATTACH DATABASE '" + Path.Combine(DataDir, other + ".db").Replace("'", "''") + "' AS \"" + other + "\"", null);
+                    c.Execute("ATTACH DATABASE @file AS \"" + other + "\"", n => Path.Combine(DataDir, other + ".db"));
             // The catalog views the programs' and scripts' existence checks read, over SQLite's own catalog.
             c.Execute("CREATE TEMP VIEW sysobjects AS SELECT rowid AS id, rowid AS object_id, name, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE 'K' END AS xtype, " +
                 "CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE 'K' END AS type FROM main.sqlite_master WHERE name NOT LIKE 'sqlite%' AND name <> '__procs' " +
