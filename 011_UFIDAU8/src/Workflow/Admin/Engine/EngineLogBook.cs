@@ -124,12 +124,26 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
             DataSet ds = new DataSet();
             using (DbConnection cn = Open())
             using (DbDataReader reader = Command(cn, sql).ExecuteReader())
-            {
-                DataTable table = new DataTable("Log");
-                table.Load(reader);
-                ds.Tables.Add(table);
-            }
+                ds.Tables.Add(Load(reader));
             return ds;
+        }
+
+        /// <summary>
+        /// The reader's rows as they come: the all-mail book unites three tables whose IDs overlap,
+        /// so no key is taken over from the source.
+        /// </summary>
+        private static DataTable Load(DbDataReader reader)
+        {
+            DataTable table = new DataTable("Log");
+            for (int i = 0; i < reader.FieldCount; i++)
+                table.Columns.Add(reader.GetName(i), reader.GetFieldType(i));
+            object[] values = new object[reader.FieldCount];
+            while (reader.Read())
+            {
+                reader.GetValues(values);
+                table.Rows.Add(values);
+            }
+            return table;
         }
 
         /// <summary>
@@ -297,10 +311,8 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
                     cn.Open();
                     SqlCommand cmd = new SqlCommand("select " + EngineColumns + " from WF_CurrentLog l where l.PIID = @PIID order by l.ID desc", cn);
                     cmd.Parameters.AddWithValue("@PIID", PIID ?? "");
-                    DataTable table = new DataTable("Log");
                     using (SqlDataReader reader = cmd.ExecuteReader())
-                        table.Load(reader);
-                    ds.Tables.Add(table);
+                        ds.Tables.Add(Load(reader));
                 }
                 msg.Result = true;
             }

@@ -23,7 +23,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
         private readonly Dictionary<string, ToolStripItem> tools = new Dictionary<string, ToolStripItem>();
         private readonly List<ToolStripItemCollection> barItems = new List<ToolStripItemCollection>();
 
-        // The node kinds that ToolBarVisible receives, with the setting tools each enables.
+        // The node kinds that ToolBarVisible receives, with the engine, MOM and log tools each enables (the mail
+        // tools act on whatever mail list is open).
         private static readonly Dictionary<int, string[]> barTools = new Dictionary<int, string[]>
         {
             { 0, new[] { ButtonKeyList.btnEngineReg } },
@@ -32,7 +33,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             { 5, new[] { ButtonKeyList.btnRegMom, ButtonKeyList.btnCheck } },
             { 6, new[] { ButtonKeyList.btnStart, ButtonKeyList.btnEngineRegCancle, ButtonKeyList.btnSeeView } },
             { 7, new[] { ButtonKeyList.btnEngineReg, ButtonKeyList.btnEngineRegCancle } },
-            { 25, new[] { ButtonKeyList.btnReTaskSend, ButtonKeyList.btnDelLog, ButtonKeyList.btnRefresh } },
+            { 25, new[] { ButtonKeyList.btnRefresh, ButtonKeyList.btnExport } },
         };
 
         public AdminMain()
