@@ -54,14 +54,15 @@ namespace WorkflowAdmin.Tests
                 // Root with the audit, success, recipient-not-found and failed mail logs; the audit list opens first.
                 Assert.Equal(new[] { "bishop|2", "bishop|4", "bishop|6", "bishop|5" }, Tags(tree));
                 AdminWorkPlace work = form.getAdminWorkPlace();
-                UserControl first = work.CurrentControl;
-                Assert.IsType<AuditLogList>(first);
+                System.Collections.ArrayList history = Agency.GetUserControlList();
+                Assert.IsType<AuditLogList>(history[0]);
 
                 tree.SelectedNode = tree.Nodes[0].Nodes[1];
                 Application.DoEvents();
                 UserControl second = work.CurrentControl;
-                Assert.NotSame(first, second);
                 Assert.IsType<AuditLogList>(second);
+                Assert.Same(second, history[history.Count - 1]);
+                UserControl first = (UserControl)history[history.Count - 2];
 
                 form.ultraDockManager1.PaneFromControl(form.adminLeft).Closed = false;
                 ToolStripItem back = FindTool(form, ButtonKeyList.btlGoBack), forward = FindTool(form, ButtonKeyList.btlGoForward);
