@@ -642,8 +642,46 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
         }
         #endregion
+        private TreeNode engineRoot;
+        /// <summary>
+        /// Builds, off the UI thread, the application server's node (3) with its engines (2 running,
+        /// 4 stopped), each with its living log (5, "engine|0") and its archived books (17,
+        /// "engine|book" under a group node 19), and the MOM server's node (22); the tree takes it
+        /// on the UI thread, in place of the one built before.
+        /// </summary>
         private void ThreadTask_Admin()
         {
+            try
+            {
+                momManger = new UFIDA.U8.WorkFlow.Admin.MOM.MOMServerManager(LoginInfo.getWFConString());
+                TreeNode root = new TreeNode(LoginInfo.getAppServer(), 3, 3);
+                root.Tag = LoginInfo.getAppServer();
+                foreach (string name in LoadEngList())
+                {
+                    TreeNode eng = new TreeNode(name, 4, 4);
+                    eng.Tag = name;
+                    new TreeNodeLoader(eng, engManager.GetEngineBroker(name, ref msg)).Show();
+                    TreeNode living = new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00150"), 5, 5);
+                    living.Tag = name + "|0";
+                    TreeNode books = new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00179"), 19, 19);
+                    books.Tag = name;
+                    foreach (EngineLogBook book in new EngineLogBookManager(LoginInfo.getWFConString(), name).GetHistoryLogBooksIDList(ref msg))
+                        books.Nodes.Add(new TreeNode(book.LogBookName, 17, 17) { Tag = name + "|" + book.LogBookID });
+                    eng.Nodes.AddRange(new TreeNode[] { living, books });
+                    root.Nodes.Add(eng);
+                }
+                root.Nodes.Add(new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.loginobjectsg.00001") + " " + momManger.GetDefaultMOMServerName(), 22, 22) { Tag = "" });
+                BeginInvoke(new LayoutFactory.RunableDelegate(delegate
+                {
+                    if (engineRoot != null) engineRoot.Remove();
+                    engineRoot = root;
+                    treeView1.Nodes.Add(root);
+                }));
+            }
+            catch (Exception exp)
+            {
+                FlowAdminException.LogException(exp);
+            }
         }
         private void AdminTreeViewRefresh()
         {
@@ -701,6 +739,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             RootTreeNode.Nodes.Add(CountTreeNode);
             RootTreeNode.Expand();
             this.treeView1.Nodes.Add(RootTreeNode);
+            if (engineRoot != null) this.treeView1.Nodes.Add(engineRoot);
 
         }
         /// <summary>
@@ -1066,6 +1105,13 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     logList.Show();
                     Agency.GetWorkPlace().Refresh(logList);
                     #endregion
+                }
+                if (node.ImageIndex == 19)
+                {
+                    // The archived books of an engine (its group node's tag).
+                    EngineLogHistory history = new EngineLogHistory(node.Tag.ToString());
+                    history.Dock = System.Windows.Forms.DockStyle.Fill;
+                    Agency.GetWorkPlace().Refresh(history);
                 }
                 if (node.ImageIndex == 22)
                 {
