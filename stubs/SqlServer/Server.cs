@@ -75,8 +75,10 @@ namespace SqlServerStandIn
             foreach (var a in accounts) Create("UFDATA_" + a.GetAttribute("id") + "_" + a.GetAttribute("year")).Dispose();
             if (scriptsRoot != null)
             {
-                // <part folder>/sql/UFSystem.sql and <part folder>/sql/UFDATA.sql, in the order of the part folders.
-                var parts = Directory.GetDirectories(scriptsRoot).OrderBy(x => x, StringComparer.Ordinal).ToList();
+                // <part folder>/sql/UFSystem.sql and <part folder>/sql/UFDATA.sql, in the order of the part folders, then
+                // those of the stand-ins (stubs/<name>/sql, e.g. the MOM catalog).
+                string stubs = Path.Combine(scriptsRoot, "stubs");
+                var parts = Directory.GetDirectories(scriptsRoot).Concat(Directory.Exists(stubs) ? Directory.GetDirectories(stubs) : new string[0]).OrderBy(x => x, StringComparer.Ordinal).ToList();
                 foreach (string f in parts.Select(d => Path.Combine(d, "sql", "UFSystem.sql")).Where(File.Exists))
                     RunScript("UFSystem", f);
                 foreach (string f in parts.Select(d => Path.Combine(d, "sql", "UFDATA.sql")).Where(File.Exists))
