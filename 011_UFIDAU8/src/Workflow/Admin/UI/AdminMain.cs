@@ -58,7 +58,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             ToolStripMenuItem action = Menu(mainMenu.Items, ButtonKeyList.mnuAction, "Action");
             Tool(action.DropDownItems, ButtonKeyList.mnuCheck, "Check", delegate { Setting().MoMCheck(); });
             Tool(action.DropDownItems, ButtonKeyList.mnuAuditActionSetting, "Audit actions", delegate { new AuditActionSetting().ShowDialog(this); });
-            Tool(action.DropDownItems, ButtonKeyList.mnuDataCompress, "Data compress", delegate { new DataCompress().ShowDialog(this); });
+            Tool(action.DropDownItems, ButtonKeyList.mnuDataCompress, "Data compress", delegate { new DataCompress(LoginInfo.getWFConString()).ShowDialog(this); });
             ToolStripMenuItem window = Menu(mainMenu.Items, ButtonKeyList.mnuWindow, "Window");
             treeViewStateButtonTool = (ToolStripMenuItem)Tool(window.DropDownItems, ButtonKeyList.mnuTreeView, "Tree view", delegate { Agency.GetAgency().ShowWindow(ViewType.TreeView); });
             treeViewStateButtonTool.CheckOnClick = true;
@@ -86,6 +86,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
             Tool(setting.Items, ButtonKeyList.btnExport, "Export", delegate { Setting().LogExport(); });
             Tool(setting.Items, ButtonKeyList.btnReTaskSend, "Resend", delegate { AuditList(l => l.ReSendMails(MailTable())); });
             Tool(setting.Items, ButtonKeyList.btnDelLog, "Delete", delegate { AuditList(l => DeleteMails(l)); });
+            Tool(setting.Items, ButtonKeyList.btnIntranet, "Audit test", delegate { new AuditTest().ShowDialog(this); });
+            Tool(setting.Items, ButtonKeyList.btnInternet, "Audit test (internet)", delegate { new AuditTest { isInternet = true }.ShowDialog(this); });
             Tool(setting.Items, ButtonKeyList.btnExit, "Exit", delegate { Close(); });
 
             ToolStrip flow = Bar(ButtonKeyList.tabFlowView);
