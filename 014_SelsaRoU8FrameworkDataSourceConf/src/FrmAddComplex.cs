@@ -620,7 +620,7 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
 			//不能大于9999
 			int iInput = 0;
 			// TryParse leaves 0 when the text does not parse, so non-numeric text passes this
-			// range check and the error set above is then cleared; the range is 0 to 9999.
+			// range check and keeps the error set above; the range is 0 to 9999.
 			int.TryParse(this.txtTimeOut.Text.Trim(),out iInput);
 			if (iInput>9999 || iInput<0)
 			{
@@ -628,8 +628,6 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
 				CustomMsgBox.ShowMsg(sMsg);
 				errorProvider.SetError(this.txtTimeOut, sMsg);
 			}
-			else 
-				errorProvider.SetError(this.txtTimeOut, "");
 		}
 
 		private void cmdCancel_Click(object sender, System.EventArgs e)
