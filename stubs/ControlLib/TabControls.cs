@@ -46,16 +46,17 @@ namespace ControlLib.Controls.TabControls
 
         string oldText = "";
 
-        /// <summary>Whether this page is the selected page of its tab control; setting it true selects it.</summary>
+        /// <summary>Whether this page is the selected page of its tab control; setting it true selects it
+        /// (a page is unselected by selecting another).</summary>
         public bool Selected
         {
             get { var tc = Parent as System.Windows.Forms.TabControl; return tc != null && tc.SelectedTab == this; }
             set
             {
                 var tc = Parent as System.Windows.Forms.TabControl;
-                if (tc == null || value == Selected) return;
-                if (value) tc.SelectedTab = this;
-                if (PropertyChanged != null) PropertyChanged(this, Property.Selected, !value);
+                if (tc == null || !value || Selected) return;
+                tc.SelectedTab = this;
+                if (PropertyChanged != null) PropertyChanged(this, Property.Selected, false);
             }
         }
 
