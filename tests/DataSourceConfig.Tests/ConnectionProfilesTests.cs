@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Collections.Specialized;
 using System.Threading;
 using System.Windows.Forms;
@@ -65,11 +66,16 @@ namespace DataSourceConfig.Tests
             Assert.Equal("A", ConfigFromXML.GetDefaultDataSource());
             Assert.True(List(f).Items[0].Checked);
 
-            int restarts = AppServerHost.AppServer.Restarts;
-            f.Close();
-            WaitFor(() => AppServerHost.AppServer.Restarts > restarts);
-            Assert.StartsWith("A|", AppServerHost.AppServer.DataSourceOf("TaskService"));
-            Assert.Contains("srvA", AppServerHost.AppServer.DataSourceOf("TaskService"));
+            var console = new System.IO.StringWriter();
+            TextWriter was = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(console));
+            try
+            {
+                f.Close();
+                WaitFor(() => console.ToString().Contains("app server: restarted"));
+            }
+            finally { Console.SetOut(was); }
+            Assert.Equal("app server: TaskService uses data source A\napp server: restarted\n", console.ToString().Replace("\r", ""));
         }
     }
 }

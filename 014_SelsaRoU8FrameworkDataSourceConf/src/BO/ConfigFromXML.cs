@@ -21,7 +21,7 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.BO
         }
 
         /// <summary>The path of CONFIG.XML under the install path the registry names.</summary>
-        public static string ConfigPath
+        private static string ConfigPath
         {
             get
             {
