@@ -42,11 +42,9 @@ namespace selsaro.VariousTech.securityAndCreditIdentity
     [Serializable]
     public class CustomError : Exception
     {
-        public CustomError(string message, string resKey) : base(message) { ResKey = resKey; }
+        public CustomError(string message, string resKey) : base(message) { }
 
-        public CustomError(string message, string resKey, object[] args) : this(message, resKey) { }
-
-        public string ResKey { get; private set; }
+        public CustomError(string message, string resKey, object[] args) : base(message) { }
     }
 
     public class U8SystemInfo

@@ -131,7 +131,7 @@ namespace LoginBO.Tests
                 data.UserId = id;
                 var paras = new CommonParameters();
                 var e = Assert.Throws<CustomError>(() => credit.BFDispatch("Authenticate", data, ref paras));
-                Assert.Equal("U8.AA.LoginBO.PasswordError", e.ResKey);
+                Assert.Equal("U8.AA.LoginBO.PasswordError", e.Message);
                 Assert.Null(paras.Para1);
             }
         }
@@ -155,13 +155,13 @@ namespace LoginBO.Tests
             if (Sql("UFDATA_001_2024", "SELECT count(*) FROM U8LangDefine WHERE LocaleID = 'en-US'").ToString() == "0")
                 Sql("UFDATA_001_2024", "INSERT INTO U8LangDefine (LocaleID, Name) VALUES ('en-US', 'English')");
             var e = Assert.Throws<CustomError>(() => ValidateAccount("en-US", 0));
-            Assert.Equal("U8.AA.LoginBO.NotAdmin", e.ResKey);
+            Assert.Equal("U8.AA.LoginBO.NotAdmin", e.Message);
             ValidateAccount("en-US", 1); // user type 1 may open it without being an administrator
 
             Sql("UFSystem", "INSERT INTO UA_HoldAuth (cAcc_Id, iYear, cUser_Id, cAuth_Id) VALUES ('001', 2024, @u, 'Admin')");
             ValidateAccount("EN-us", 0);
             e = Assert.Throws<CustomError>(() => ValidateAccount("xx-XX", 0));
-            Assert.Equal("U8.AA.LoginBO.NotExistLanguageID", e.ResKey);
+            Assert.StartsWith("U8.AA.LoginBO.NotExistLanguageID: 001, ", e.Message);
         }
     }
 }
