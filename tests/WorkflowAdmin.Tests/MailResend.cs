@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using UFIDA.U8.WorkFlow.Admin.Engine;
+using UFIDA.U8.Workflow.Admin.UI;
+using Xunit;
+
+namespace WorkflowAdmin.Tests
+{
+    // J19: the checked failed mail is sent again through the mail account of ufmail8's setup (the SMTP sink that
+    // .ci/test starts) and its row moves to the success table; the result box is shown.
+    [Collection("admin")]
+    public class MailResendTests
+    {
+        [Fact]
+        public void ResendsTheCheckedMailAndMovesItsRow()
+        {
+            string sinkPort = Environment.GetEnvironmentVariable("SMTP_SINK_PORT");
+            string sinkDir = Environment.GetEnvironmentVariable("SMTP_SINK_DIR");
+            Assert.False(string.IsNullOrEmpty(sinkPort), "the SMTP sink is not running (SMTP_SINK_PORT)");
+            using (var folder = new MailLogFolder())
+            {
+                string ini = Path.Combine(folder.Root, "ufmail8.ini");
+                File.WriteAllText(ini, "Setup=1\nSmtp=127.0.0.1\nSmtpPort=" + sinkPort + "\nUser=a@example.test\nPassword=\n"
+                    + "UserAddr=a@example.test\nCharset=utf-8\nSSL=0\nSenderName=admin\n");
+                Environment.SetEnvironmentVariable("UFMAIL8_SETTINGS", ini);
+                UFIDA.U8.Pub.MessageCenter.MailSender.SetEmailRegistry("SendMailByNetSendMailAdmin", "1");
+                folder.Add("SendMailFailedMessageTable", 2, "2024-06-01");
+                string[] before = Directory.GetFiles(sinkDir);
+
+                AuditLogList failed = new AuditLogList("", "5", 5, "");
+                failed.ultraGrid1.Rows[1].Cells["isSelected"].Value = true;
+                Timer close = new Timer { Interval = 200 };
+                string shown = null;
+                close.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms)
+                        if (f is sendinfobox) { shown = f.Controls.Count > 0 ? "shown" : ""; f.Close(); break; }
+                };
+                close.Start();
+                failed.ReSendMails("SendMailFailedMessageTable");
+                close.Stop();
+
+                Assert.Equal("shown", shown);
+                Assert.Equal(1, EngineLogBook.SqLiteExecuteGetID("select count(*) from SendMailFailedMessageTable", ""));
+                Assert.Equal(1, EngineLogBook.SqLiteExecuteGetID("select count(*) from SendMailSuccessMessageTable where sendmailAddress='u0@example.test'", ""));
+                string[] received = Array.FindAll(Directory.GetFiles(sinkDir), f => Array.IndexOf(before, f) < 0);
+                Assert.Single(received);
+                Assert.Contains("u0@example.test", File.ReadAllText(received[0]));
+            }
+        }
+    }
+}
