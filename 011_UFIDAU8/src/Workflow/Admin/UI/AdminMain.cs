@@ -86,6 +86,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
             Tool(setting.Items, ButtonKeyList.btnExport, "Export", delegate { Setting().LogExport(); });
             Tool(setting.Items, ButtonKeyList.btnReTaskSend, "Resend", delegate { AuditList(l => l.ReSendMails(MailTable())); });
             Tool(setting.Items, ButtonKeyList.btnDelLog, "Delete", delegate { AuditList(l => DeleteMails(l)); });
+            // AuditLogList's other mail-log commands have no key of their own in ButtonKeyList.
+            Tool(setting.Items, "btnReSetResend", "Edit and resend", delegate { AuditList(l => l.ReSetResendMailSelect(MailTable())); });
+            Tool(setting.Items, "btnDelAllLogs", "Delete all", delegate { AuditList(l => DeleteAllMails(l)); });
             Tool(setting.Items, ButtonKeyList.btnIntranet, "Audit test", delegate { new AuditTest().ShowDialog(this); });
             Tool(setting.Items, ButtonKeyList.btnInternet, "Audit test (internet)", delegate { new AuditTest { isInternet = true }.ShowDialog(this); });
             Tool(setting.Items, ButtonKeyList.btnExit, "Exit", delegate { Close(); });
@@ -190,9 +193,28 @@ namespace UFIDA.U8.Workflow.Admin.UI
             else list.DeleteLogs(table);
         }
 
+        // Delete all success or all failed mails (the list of the selected node).
+        private void DeleteAllMails(AuditLogList list)
+        {
+            string table = MailTable();
+            if (table == "SendMailSuccessMessageTable") list.DeleteAllSuccessLogs();
+            else if (table == "SendMailFailedMessageTable") list.DeleteAllFailedLogs();
+        }
+
         private void AdminMain_Load(object sender, EventArgs e)
         {
             adminLeft.ThreadTask_Admin();
+        }
+
+        /// <summary>
+        /// Mono's WinForms refreshes every control when its form is disabled (as ShowDialog does), and the panes
+        /// override Refresh to reload their data (AuditLogList even replaces itself in the work area, which
+        /// refreshes again): under Mono the change is not handed on to the panes.
+        /// </summary>
+        protected override void OnEnabledChanged(EventArgs e)
+        {
+            if (Type.GetType("Mono.Runtime") == null)
+                base.OnEnabledChanged(e);
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)
