@@ -366,7 +366,10 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
             return GetInstallU8Path() + "\\MessageCenter\\";
         }
 
-        private static string SqLitePath(string connectionString)
+        /// <summary>
+        /// A SQLite connection string whose file name this system's native SQLite library takes as it is.
+        /// </summary>
+        public static string SqLitePath(string connectionString)
         {
             if (Path.DirectorySeparatorChar == '\\') return connectionString;
             // The native SQLite library takes the file name as it is: the Windows separators

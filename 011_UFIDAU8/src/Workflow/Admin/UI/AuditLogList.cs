@@ -498,7 +498,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			try
 			{
 				string ids = "";
-				using (var cn = new System.Data.SQLite.SQLiteConnection(strLocalMessageCenterDatabse))
+				using (var cn = new System.Data.SQLite.SQLiteConnection(EngineLogBook.SqLitePath(strLocalMessageCenterDatabse)))
 				{
 					cn.Open();
 					cn.DefaultTimeout = 300;
@@ -1042,7 +1042,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			int smallbyalltime = GetSmallTimeFromAllTime();
 			string esendcountstring = GetRepeatSendMailCount();
 			int esendmailcount = (int.Parse(esendcountstring));
-			using (var cn = new System.Data.SQLite.SQLiteConnection(strLocalMessageCenterDatabse))
+			using (var cn = new System.Data.SQLite.SQLiteConnection(EngineLogBook.SqLitePath(strLocalMessageCenterDatabse)))
 			{
 				cn.Open();
 				cn.DefaultTimeout = 300;
@@ -2385,7 +2385,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 					continue;
 				}
 				string strLocalMessageCenterDatabse = "Data Source=" + UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBook.GetInstallPath() + "\\MsgCenterSendMail.dll" + " ;Version=3;";
-				using (var cn = new System.Data.SQLite.SQLiteConnection(strLocalMessageCenterDatabse))
+				using (var cn = new System.Data.SQLite.SQLiteConnection(EngineLogBook.SqLitePath(strLocalMessageCenterDatabse)))
 				{
 					cn.Open();
 					cn.DefaultTimeout = 300;
@@ -2429,17 +2429,17 @@ namespace UFIDA.U8.Workflow.Admin.UI
 								{
 									if (System.IO.File.Exists(deletefile))
 									{
-										if (!m_allSendMailDateTimeFiles.Contains(deletefile.ToLower()))
+										if (!m_allSendMailDateTimeFiles.Contains(deletefile))
 										{
-											m_allSendMailDateTimeFiles.Add(deletefile.ToLower());
+											m_allSendMailDateTimeFiles.Add(deletefile);
 										}
 									}
 								}
 								if (System.IO.Directory.Exists(deletedir))
 								{
-									if (!m_allSendMailDateTimeDirectorys.Contains(deletedir.ToLower()))
+									if (!m_allSendMailDateTimeDirectorys.Contains(deletedir))
 									{
-										m_allSendMailDateTimeDirectorys.Add(deletedir.ToLower());
+										m_allSendMailDateTimeDirectorys.Add(deletedir);
 									}
 								}
 							}
@@ -2447,9 +2447,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
 							{
 								if (System.IO.Directory.Exists(deletedir))
 								{
-									if (!m_allSendMailDateTimeDirectorys.Contains(deletedir.ToLower()))
+									if (!m_allSendMailDateTimeDirectorys.Contains(deletedir))
 									{
-										m_allSendMailDateTimeDirectorys.Add(deletedir.ToLower());
+										m_allSendMailDateTimeDirectorys.Add(deletedir);
 									}
 								}
 							}
@@ -2621,7 +2621,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			string strLocalMessageCenterDatabse = "Data Source=" + UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBook.GetInstallPath() + "\\MsgCenterSendMail.dll" + " ;Version=3;";
 			try
 			{
-				using (var cn = new System.Data.SQLite.SQLiteConnection(strLocalMessageCenterDatabse))
+				using (var cn = new System.Data.SQLite.SQLiteConnection(EngineLogBook.SqLitePath(strLocalMessageCenterDatabse)))
 				{
 					cn.Open();
 					cn.DefaultTimeout = 300;
