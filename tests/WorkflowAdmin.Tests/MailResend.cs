@@ -49,5 +49,39 @@ namespace WorkflowAdmin.Tests
                 Assert.Contains("u0@example.test", File.ReadAllText(received[0]));
             }
         }
+
+        // Resending from the all-mail list resolves each checked row's own table: a failed row after a success row
+        // still moves to the success table.
+        [Fact]
+        public void ResendFromAllMailsMovesEachFailedRow()
+        {
+            string sinkPort = Environment.GetEnvironmentVariable("SMTP_SINK_PORT");
+            Assert.False(string.IsNullOrEmpty(sinkPort), "the SMTP sink is not running (SMTP_SINK_PORT)");
+            using (var folder = new MailLogFolder())
+            {
+                string ini = Path.Combine(folder.Root, "ufmail8.ini");
+                File.WriteAllText(ini, "Setup=1\nSmtp=127.0.0.1\nSmtpPort=" + sinkPort + "\nUser=a@example.test\nUserAddr=a@example.test\nCharset=utf-8\nSSL=0\nSenderName=admin\n");
+                Environment.SetEnvironmentVariable("UFMAIL8_SETTINGS", ini);
+                UFIDA.U8.Pub.MessageCenter.MailSender.SetEmailRegistry("SendMailByNetSendMailAdmin", "1");
+                folder.Add("SendMailSuccessMessageTable", 1, "2024-06-03");
+                folder.Add("SendMailFailedMessageTable", 1, "2024-06-02");
+
+                AuditLogList all = new AuditLogList("", "2", 2, "");
+                all.ultraGrid1.Rows[0].Cells["isSelected"].Value = true;
+                all.ultraGrid1.Rows[1].Cells["isSelected"].Value = true;
+                Timer close = new Timer { Interval = 200 };
+                close.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms)
+                        if (f is sendinfobox) { f.Close(); break; }
+                };
+                close.Start();
+                all.ReSendMails("alltable");
+                close.Stop();
+
+                Assert.Equal(0, EngineLogBook.SqLiteExecuteGetID("select count(*) from SendMailFailedMessageTable", ""));
+                Assert.Equal(2, EngineLogBook.SqLiteExecuteGetID("select count(*) from SendMailSuccessMessageTable", ""));
+            }
+        }
     }
 }

@@ -1500,8 +1500,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			bool isselectrowflag = false;//是否选中记录
 			string esendcountstring = GetRepeatSendMailCount();
 			int esendcount = (int.Parse(esendcountstring));
+			string requestedtable = tablename;
 			foreach (UltraGridRow row in ultraGrid1.Rows)
 			{
+				tablename = requestedtable;
 				// Cleared on every row, so the account settings are read again for each checked
 				// row.
 				bIsSetup = false;
@@ -1539,9 +1541,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
 						taskstatus = 0;
 					}
 					else { taskstatus = 1; }
-					// "alltable" is resolved from the row's status icon: success rows go to the
-					// success table and everything else to the failed table. The resolved name is
-					// kept for the following rows.
+					// "alltable" is resolved from each row's status icon: success rows go to the
+					// success table and everything else to the failed table.
 					if (tablename == "alltable" && taskstatus == 0)
 					{
 						tablename = "SendMailSuccessMessageTable";
