@@ -92,6 +92,28 @@ namespace WorkflowAdmin.Tests
             throw new InvalidOperationException(key);
         }
 
+        // The designer's way in: its signed-in clsLogin opens the admin window.
+        [Fact]
+        public void DesignerCallerOpensTheAdminForItsSignIn()
+        {
+            SignIn.Settings("");
+            clsLogin login = new clsLogin();
+            Assert.True(login.login("AS"), login.ErrDescript);
+            Agency.Dispose();
+            bool opened = false;
+            Timer close = new Timer { Interval = 300 };
+            close.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f is AdminMain && f.Visible) { opened = true; f.Close(); return; }
+            };
+            close.Start();
+            new DesignerCaller().CallAdmin(login);
+            close.Stop();
+            Assert.True(opened);
+            Assert.Same(login, LoginInfo.getU8Login());
+        }
+
         [Fact]
         public void RefusedAdminRightEndsTheSignIn()
         {
