@@ -48,5 +48,26 @@ namespace WorkflowAdmin.Tests
                 Assert.True(Directory.Exists(dirs[1]));
             }
         }
+
+        // Purging attachments by a rule removes the folders the rule matches and keeps the others.
+        [Fact]
+        public void PurgeByRuleRemovesOnlyTheMatchingAttachmentFolders()
+        {
+            using (var folder = new MailLogFolder())
+            {
+                string attach = Path.Combine(folder.Root, "MessageCenter", "EmailAttachFile");
+                string old = Path.Combine(attach, "2020-01-02-10-00-00-000");
+                string recent = Path.Combine(attach, DateTime.Now.ToString("yyyy-MM-dd-HH-mm-ss") + "-000");
+                foreach (string d in new[] { old, recent })
+                {
+                    Directory.CreateDirectory(d);
+                    File.WriteAllText(Path.Combine(d, "a.txt"), "x");
+                }
+                new AuditLogList("", "4", 4, "").DeleteAllAttacheFilesLogsAllContain("TotalDays:>=:30");
+                for (int i = 0; i < 50 && File.Exists(Path.Combine(old, "a.txt")); i++) System.Threading.Thread.Sleep(100);
+                Assert.False(File.Exists(Path.Combine(old, "a.txt")));
+                Assert.True(File.Exists(Path.Combine(recent, "a.txt")));
+            }
+        }
     }
 }

@@ -2719,7 +2719,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 						string md = currentdir.TrimEnd().TrimStart().Replace("-", ":").Replace("-", " ");
 						if (DeleteRules(strDeleteRules, md))
 						{
-							this.DeleteTargetLogsAllContainFilesDirectorys(UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBook.GetInstallU8Path() + @"\MessageCenter\EmailAttachFile", 0);
+							this.DeleteTargetLogsAllContainFilesDirectorys(dir, 0);
 						}
 					}
 				}
