@@ -172,7 +172,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 // The old state is read before assigning so the change handler fires only on a
                 // real change.
                 CheckState beforeCheckState = this.CheckState;
-                bool newState = this.CheckState == CheckState.Checked;
+                bool newState = value == CheckState.Checked;
                 // The static flag is shared by every header checkbox in the process, so one
                 // checkbox's toggle affects whether another's assignment is applied.
                 if (ExtendedCheckBoxUIElement._bchecked != newState)
