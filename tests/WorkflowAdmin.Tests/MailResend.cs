@@ -83,5 +83,39 @@ namespace WorkflowAdmin.Tests
                 Assert.Equal(2, EngineLogBook.SqLiteExecuteGetID("select count(*) from SendMailSuccessMessageTable", ""));
             }
         }
+
+        // A send that fails the way a delete rule (MsgCenterSendMail.XML) names for the recipient's mail domain
+        // removes the mail instead of keeping it for another try.
+        [Fact]
+        public void FailureNamedByARuleForTheRecipientRemovesTheMail()
+        {
+            using (var folder = new MailLogFolder())
+            {
+                string ini = Path.Combine(folder.Root, "ufmail8.ini");
+                // Nothing listens on port 9 of this machine: the send fails.
+                File.WriteAllText(ini, "Setup=1\nSmtp=127.0.0.1\nSmtpPort=9\nUser=a@example.test\nUserAddr=a@example.test\nCharset=utf-8\nSSL=0\nSenderName=admin\n");
+                Environment.SetEnvironmentVariable("UFMAIL8_SETTINGS", ini);
+                File.WriteAllText(Path.Combine(folder.Root, "MessageCenter", "MsgCenterSendMail.XML"), "<MsgCenterSendMail><mailDealWith>"
+                    + "<ReveiveMailNotExist mailExition='@nouser.test' mailServer='' ReturnMessage='could not be sent'/></mailDealWith></MsgCenterSendMail>");
+                UFIDA.U8.Pub.MessageCenter.MailSender.SetEmailRegistry("SendMailByNetSendMailAdmin", "1");
+                folder.Add("SendMailFailedMessageTable", 1, "2024-06-04");
+                EngineLogBook.SqLiteExecuteNonQuery("update SendMailFailedMessageTable set sendmailAddress='u0@nouser.test'");
+
+                AuditLogList failed = new AuditLogList("", "5", 5, "");
+                failed.ultraGrid1.Rows[0].Cells["isSelected"].Value = true;
+                Timer close = new Timer { Interval = 200 };
+                close.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms)
+                        if (f.Modal) { f.Close(); break; }
+                };
+                close.Start();
+                failed.ReSendMails("SendMailFailedMessageTable");
+                close.Stop();
+
+                Assert.Equal(0, EngineLogBook.SqLiteExecuteGetID("select count(*) from SendMailFailedMessageTable", ""));
+                Assert.Equal(0, EngineLogBook.SqLiteExecuteGetID("select count(*) from SendMailSuccessMessageTable", ""));
+            }
+        }
     }
 }

@@ -1947,7 +1947,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				// Receiver-side failures are those matching the fixed server messages or a rule in
 				// the XML file. They are tagged MailAccountNoFoundOrNotExist so that callers
 				// delete the mail instead of keeping it for retry.
-				string failedreson = IsNeedDeleteFromSendMailFailedMessageTable(m_smtpServer, m_sendmailFrom, ex.Message.ToString());
+				string failedreson = IsNeedDeleteFromSendMailFailedMessageTable(m_smtpServer, m_sendmailAddress, ex.Message.ToString());
 				if (ex.Message.ToString().Contains("User not found:") || ex.Message.ToString().Contains("user locked") || ex.Message.ToString().Contains("邮箱不可用") || failedreson.StartsWith("TRUE:"))
 				{
 					OutputDebugStringByNet("Exception: 接收方邮箱账号找不到,不可用,或者不存在。");
