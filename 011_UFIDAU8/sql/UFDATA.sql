@@ -13,7 +13,7 @@ GO
 CREATE TABLE Table_EngineParam (
     cParamID nvarchar(100) NOT NULL,
     cParamName nvarchar(100) NULL,
-    cParamType int NULL,
+    cParamType tinyint NULL,
     cParamValue nvarchar(2000) NULL
 )
 GO
