@@ -266,7 +266,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     }
                 }
             }
-            catch (System.Runtime.InteropServices.COMException ex)
+            // No IIS provider answers: COMException on Windows; Mono's DirectoryServices takes only LDAP paths
+            // and throws UriFormatException for the IIS one.
+            catch (Exception ex) when (ex is System.Runtime.InteropServices.COMException || ex is UriFormatException)
             {
                 System.Diagnostics.Debug.WriteLine(ex.Message.ToString());
                 MessageBox.Show(ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.006"), ProcessResourceManager.GetString("U8.WF.Admin.adminmain.000882"));
