@@ -69,5 +69,27 @@ namespace WorkflowAdmin.Tests
                 Assert.True(File.Exists(Path.Combine(recent, "a.txt")));
             }
         }
+
+        // Deleting all failed mails empties the failed table (its attachment folders with it) and leaves the others.
+        [Fact]
+        public void DeleteAllFailedEmptiesOnlyTheFailedTable()
+        {
+            using (var folder = new MailLogFolder())
+            {
+                folder.Add("SendMailSuccessMessageTable", 2, "2024-07-02");
+                folder.Add("SendMailFailedMessageTable", 3, "2024-07-03");
+                Timer yes = new Timer { Interval = 200 };
+                yes.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms)
+                        if (f.Modal) { f.DialogResult = DialogResult.Yes; return; }
+                };
+                yes.Start();
+                new AuditLogList("", "5", 5, "").DeleteAllFailedLogs();
+                yes.Stop();
+                Assert.Equal(0, EngineLogBook.SqLiteExecuteGetID("select count(*) from SendMailFailedMessageTable", ""));
+                Assert.Equal(2, EngineLogBook.SqLiteExecuteGetID("select count(*) from SendMailSuccessMessageTable", ""));
+            }
+        }
     }
 }
