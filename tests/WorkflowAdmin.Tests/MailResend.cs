@@ -117,5 +117,54 @@ namespace WorkflowAdmin.Tests
                 Assert.Equal(0, EngineLogBook.SqLiteExecuteGetID("select count(*) from SendMailSuccessMessageTable", ""));
             }
         }
+
+        // Edit and resend one: the checked mail opens ResetResendMail, whose edited recipient gets the mail, and the
+        // row moves to the success table.
+        [Fact]
+        public void EditedMailGoesToTheEditedRecipient()
+        {
+            string sinkPort = Environment.GetEnvironmentVariable("SMTP_SINK_PORT");
+            string sinkDir = Environment.GetEnvironmentVariable("SMTP_SINK_DIR");
+            Assert.False(string.IsNullOrEmpty(sinkPort), "the SMTP sink is not running (SMTP_SINK_PORT)");
+            using (var folder = new MailLogFolder())
+            {
+                string ini = Path.Combine(folder.Root, "ufmail8.ini");
+                File.WriteAllText(ini, "Setup=1\nSmtp=127.0.0.1\nSmtpPort=" + sinkPort + "\nUser=a@example.test\nUserAddr=a@example.test\nCharset=utf-8\nSSL=0\nSenderName=admin\n");
+                Environment.SetEnvironmentVariable("UFMAIL8_SETTINGS", ini);
+                UFIDA.U8.Pub.MessageCenter.MailSender.SetEmailRegistry("SendMailByNetSendMailAdmin", "1");
+                folder.Add("SendMailFailedMessageTable", 1, "2024-06-05");
+                EngineLogBook.SqLiteExecuteNonQuery("update SendMailFailedMessageTable set smtpPort=" + sinkPort);
+                string[] before = Directory.GetFiles(sinkDir);
+
+                AuditLogList failed = new AuditLogList("", "5", 5, "");
+                failed.ultraGrid1.Rows[0].Cells["isSelected"].Value = true;
+                bool edited = false;
+                Timer answer = new Timer { Interval = 200 };
+                answer.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms)
+                        if (!(f is ResetResendMail) && f.Modal) { f.Close(); return; }
+                    foreach (Form f in Application.OpenForms)
+                        if (f is ResetResendMail)
+                        {
+                            if (edited) { f.Close(); return; }
+                            edited = true;
+                            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                            ((TextBox)typeof(ResetResendMail).GetField("textBoxReceiver", flags).GetValue(f)).Text = "edited@example.test";
+                            ((Button)typeof(ResetResendMail).GetField("buttonResendMail", flags).GetValue(f)).PerformClick();
+                            return;
+                        }
+                };
+                answer.Start();
+                failed.ReSetResendMailSelect("SendMailFailedMessageTable");
+                answer.Stop();
+
+                Assert.True(edited);
+                string[] received = Array.FindAll(Directory.GetFiles(sinkDir), f => Array.IndexOf(before, f) < 0);
+                Assert.Single(received);
+                Assert.Contains("edited@example.test", File.ReadAllText(received[0]));
+                Assert.Equal(0, EngineLogBook.SqLiteExecuteGetID("select count(*) from SendMailFailedMessageTable", ""));
+            }
+        }
     }
 }
