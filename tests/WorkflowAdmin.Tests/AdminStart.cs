@@ -26,6 +26,9 @@ namespace WorkflowAdmin.Tests
                 + "<add key='RefusedRights' value='" + refusedRights + "'/></settings>");
             Environment.SetEnvironmentVariable("U8LOGIN_SETTINGS", file);
             LoginSettings.Reload();
+            // Read once (the stand-in keeps what it read), so the file can go.
+            LoginSettings.Get("UserId");
+            File.Delete(file);
         }
     }
 
