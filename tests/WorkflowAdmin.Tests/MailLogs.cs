@@ -82,6 +82,16 @@ namespace WorkflowAdmin.Tests
                 Click(failed, "btnFrist");
                 Assert.Equal(50, failed.ultraGrid1.Rows.Count);
                 Assert.Equal("u56@example.test", failed.ultraGrid1.Rows[0].Cells["sendmailAddress"].Value);
+
+                // Page size 20, go to page 2; then the last page.
+                var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                ((TextBox)typeof(AuditLogList).GetField("txtPagesize", flags).GetValue(failed)).Text = "20";
+                ((TextBox)typeof(AuditLogList).GetField("txtTurnPage", flags).GetValue(failed)).Text = "2";
+                Click(failed, "btnGo");
+                Assert.Equal(20, failed.ultraGrid1.Rows.Count);
+                Assert.Equal("u36@example.test", failed.ultraGrid1.Rows[0].Cells["sendmailAddress"].Value);
+                Click(failed, "btnLast");
+                Assert.Equal(17, failed.ultraGrid1.Rows.Count);
             }
         }
     }
