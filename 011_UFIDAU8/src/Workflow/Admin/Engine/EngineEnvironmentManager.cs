@@ -174,7 +174,7 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
                 return OleDBConnectionString;
             int index1 = strlog.IndexOf(";", index+1);
             if (index1 < 0)
-                return OleDBConnectionString.Substring(1, index-1);
+                return OleDBConnectionString.Substring(0, index);
 
             // The segment's length includes its closing semicolon, so no empty ";" is left behind.
             // Replace removes every identical copy of the segment, not only the first one.
