@@ -4,7 +4,9 @@
  * UFMAIL_SETTINGS, else ufmailForClient.ini beside this library. Keys: Setup, Smtp, SmtpPort, Pop3, Pop3Port,
  * User, Password, UserAddr, Charset, SSL, SenderName. SendMail speaks plain SMTP to Smtp:SmtpPort (no TLS), with
  * AUTH LOGIN when User is set, and sends the body and the added files as a MIME message. Strings come in as UTF-8
- * (Mono's marshalling of LPTStr); the setup strings go out as UTF-16LE, as the caller decodes them. */
+ * (Mono's marshalling of LPTStr); the setup strings go out as UTF-16LE, as the caller decodes them.
+ * Built with -DUFMAIL8, the same source stands in for the server's ufmail8.dll, whose callers pass UTF-16 strings
+ * (LPWStr): its settings come from UFMAIL8_SETTINGS, else ufmail8.ini beside the library. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <netdb.h>
@@ -31,6 +33,16 @@ typedef struct {
     unsigned char sMailUser_big[256];
 } SETUPINFO;
 
+#ifdef UFMAIL8
+#define SETTINGS_ENV "UFMAIL8_SETTINGS"
+#define SETTINGS_FILE "ufmail8.ini"
+#define AddFile AddFileUtf8
+#define SendMail SendMailUtf8
+#else
+#define SETTINGS_ENV "UFMAIL_SETTINGS"
+#define SETTINGS_FILE "ufmailForClient.ini"
+#endif
+
 #define MAX_FILES 32
 static char *files[MAX_FILES];
 static int nfiles;
@@ -39,7 +51,7 @@ static int nfiles;
 static void setting(const char *key, char *out, size_t size)
 {
     char path[1024], line[1024];
-    const char *env = getenv("UFMAIL_SETTINGS");
+    const char *env = getenv(SETTINGS_ENV);
     out[0] = 0;
     if (env && *env) {
         snprintf(path, sizeof path, "%s", env);
@@ -48,7 +60,7 @@ static void setting(const char *key, char *out, size_t size)
         if (!dladdr((void *)setting, &info) || !info.dli_fname) return;
         snprintf(path, sizeof path, "%s", info.dli_fname);
         char *slash = strrchr(path, '/');
-        snprintf(slash ? slash + 1 : path, sizeof path - (slash ? slash + 1 - path : 0), "ufmailForClient.ini");
+        snprintf(slash ? slash + 1 : path, sizeof path - (slash ? slash + 1 - path : 0), SETTINGS_FILE);
     }
     FILE *f = fopen(path, "r");
     if (!f) return;
@@ -266,3 +278,44 @@ int SendMail(int sendType, const char *sAddress, const char *sContentType, const
     close(fd);
     return ok ? 1 : 0;
 }
+
+#ifdef UFMAIL8
+#undef AddFile
+#undef SendMail
+
+/* UTF-16 (BMP) to a new UTF-8 string; the caller frees it. */
+static char *utf8(const unsigned short *w)
+{
+    size_t n = 0;
+    while (w && w[n]) n++;
+    char *out = malloc(n * 3 + 1), *p = out;
+    for (size_t i = 0; i < n; i++) {
+        unsigned c = w[i];
+        if (c < 0x80) *p++ = c;
+        else if (c < 0x800) { *p++ = 0xC0 | c >> 6; *p++ = 0x80 | (c & 0x3F); }
+        else { *p++ = 0xE0 | c >> 12; *p++ = 0x80 | (c >> 6 & 0x3F); *p++ = 0x80 | (c & 0x3F); }
+    }
+    *p = 0;
+    return out;
+}
+
+int AddFile(const unsigned short *fileName)
+{
+    char *name = utf8(fileName);
+    int r = AddFileUtf8(name);
+    free(name);
+    return r;
+}
+
+/* serror: the caller's buffer of 200 UTF-16 characters; the message is ASCII. */
+int SendMail(int sendType, const unsigned short *sAddress, const unsigned short *sContentType,
+             const unsigned short *sContentValue, const unsigned short *sTopic, unsigned short *serror)
+{
+    char *a = utf8(sAddress), *t = utf8(sContentType), *v = utf8(sContentValue), *s = utf8(sTopic), err[256] = "";
+    int r = SendMailUtf8(sendType, a, t, v, s, err), i;
+    for (i = 0; serror && err[i] && i < 199; i++) serror[i] = (unsigned char)err[i];
+    if (serror) serror[i] = 0;
+    free(a); free(t); free(v); free(s);
+    return r;
+}
+#endif
