@@ -16,6 +16,12 @@ namespace CopyFiles.Tests
         readonly string root = Path.Combine(Path.GetTempPath(), "copyfiles-" + Guid.NewGuid().ToString("N"));
         readonly object savedPath;
 
+        // A registry of the test process's own, so that test projects running side by side do not share the key.
+        static CopyFilesTests()
+        {
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "copyfiles-registry-" + Guid.NewGuid().ToString("N")));
+        }
+
         public CopyFilesTests()
         {
             using (var key = Registry.LocalMachine.OpenSubKey(KeyPath))
