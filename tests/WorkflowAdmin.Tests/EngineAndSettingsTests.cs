@@ -20,9 +20,25 @@ namespace WorkflowAdmin.Tests
         public readonly AdminMain Form;
         public readonly AdminSetting Setting;
 
-        public AdminWindow()
+        public AdminWindow() : this(false) { }
+
+        /// <param name="providerLast">the account's connection string names its OLE DB provider at its end</param>
+        public AdminWindow(bool providerLast)
         {
             SignIn.Settings("");
+            if (providerLast)
+            {
+                string file = Path.Combine(Path.GetTempPath(), "wfadmin-login-" + Guid.NewGuid().ToString("N") + ".xml");
+                string cs = "Data Source=" + (Environment.GetEnvironmentVariable("SQLSERVER_STANDIN") ?? "127.0.0.1,14333") + ";User ID=sa;Password="
+                    + (Environment.GetEnvironmentVariable("SQLSERVER_STANDIN_PASSWORD") ?? "StandIn#2024") + ";Initial Catalog=";
+                File.WriteAllText(file, "<settings><add key='UserId' value='demo'/><add key='Password.demo' value=''/><add key='DataSource' value='U8SERVER@001'/>"
+                    + "<add key='Year' value='2024'/><add key='ConnString' value='" + cs + "UFDATA_{AccID}_{Year};PROVIDER=SQLOLEDB'/>"
+                    + "<add key='DACConnString' value='PROVIDER=SQLOLEDB;" + cs + "UFSystem'/></settings>");
+                Environment.SetEnvironmentVariable("U8LOGIN_SETTINGS", file);
+                SelsaRo.U8.Framework.Login.UI.LoginSettings.Reload();
+                SelsaRo.U8.Framework.Login.UI.LoginSettings.Get("UserId");
+                File.Delete(file);
+            }
             string err = "";
             bool retry = false;
             Assert.True(LoginObjectSG.GetLoginObjectSG().Login(ref err, ref retry), err);
@@ -156,12 +172,13 @@ namespace WorkflowAdmin.Tests
             }
         }
 
-        // A name registered again replaces a deregistered row of that name; one in use is refused.
+        // A name registered again replaces a deregistered row of that name; one in use is refused. (The account's
+        // connection string ends with its provider here, which the engine manager cuts off.)
         [Fact]
         public void RegisterReplacesTheRowOfTheSameName()
         {
             AdminWindow.Scalar("delete from wf_engine; insert into wf_engine values ('E0000000-0000-0000-0000-000000000002','ENGINE2','old','0')");
-            using (var w = new AdminWindow())
+            using (var w = new AdminWindow(true))
             {
                 var manager = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(LoginInfo.getU8Login());
                 var msg = new UFIDA.U8.WorkFlow.Admin.ResultInfo();
