@@ -351,8 +351,8 @@ namespace WorkflowAdmin.Tests
             }
         }
 
-        // J24: the tools open the mail approval test (its host checks run on their own thread and report a missing
-        // IIS in a message box: seen in the window, README), and About opens.
+        // J24: the tools open the mail approval test; its check runs on its own thread, reports the missing IIS in a
+        // message box that closes, and hides the dialog; About opens.
         [Fact]
         public void AuditTestAndAboutOpen()
         {
@@ -362,6 +362,20 @@ namespace WorkflowAdmin.Tests
                 AdminWindow.OnDialogs(f => { internet = ((AuditTest)f).isInternet; f.Close(); });
                 w.Tool(ButtonKeyList.btnInternet);
                 Assert.True(internet);
+
+                AuditTest audit = null;
+                AdminWindow.OnDialogs(f => { audit = (AuditTest)f; AdminWindow.Find<Button>(f, "button4").PerformClick(); });
+                string box = null;
+                var ok = new Timer { Interval = 100 };
+                ok.Tick += delegate
+                {
+                    Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.GetType().Name == "MessageBoxForm");
+                    if (f != null) { ok.Dispose(); f.BeginInvoke((Action)delegate { box = (string)AdminWindow.Field(f, "msgbox_text"); f.DialogResult = DialogResult.OK; }); }
+                };
+                ok.Start();
+                w.Tool(ButtonKeyList.btnIntranet);
+                Assert.Equal("UFIDA.U8.WorkFlow.AuditTest.006", box);
+                Assert.False(audit.Visible);
 
                 bool about = false;
                 AdminWindow.OnDialogs(f => { about = f.GetType().Name == "AboutHelp"; f.Close(); });

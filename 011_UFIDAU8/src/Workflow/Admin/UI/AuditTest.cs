@@ -173,6 +173,19 @@ namespace UFIDA.U8.Workflow.Admin.UI
         }
 
         /// <summary>
+        /// thread1 hides the form (FindForm().Visible = false). Mono's X11 driver unmaps a window and then, still
+        /// holding its display lock, waits on the calling thread for the unmap message, which only the form's own
+        /// thread receives, and that thread needs the lock: both threads hang. So the hide runs on the form's thread.
+        /// </summary>
+        protected override void SetVisibleCore(bool value)
+        {
+            if (this.InvokeRequired)
+                this.Invoke(new Action<bool>(this.SetVisibleCore), value);
+            else
+                base.SetVisibleCore(value);
+        }
+
+        /// <summary>
         /// Reads a string under HKEY_LOCAL_MACHINE. It returns null when the key or value is
         /// missing, when the value is not a string (the cast throws), or on any other error.
         /// </summary>
