@@ -38,6 +38,18 @@ namespace WorkflowAdmin.Tests
                     + "'body','topic " + i + "','utf-8','','admin','','" + day + " 10:00:" + (i % 60).ToString("00") + "." + i.ToString("000") + "',1)");
         }
 
+        /// <summary>
+        /// The mail account of ufmail8's setup (a settings file in this folder) on the SMTP server at 127.0.0.1:port, and the
+        /// admin's first-use flag set so that mails go through SendMailByNet.
+        /// </summary>
+        public void UseMailAccount(string smtpPort)
+        {
+            string ini = Path.Combine(Root, "ufmail8.ini");
+            File.WriteAllText(ini, "Setup=1\nSmtp=127.0.0.1\nSmtpPort=" + smtpPort + "\nUser=a@example.test\nUserAddr=a@example.test\nCharset=utf-8\nSSL=0\nSenderName=admin\n");
+            Environment.SetEnvironmentVariable("UFMAIL8_SETTINGS", ini);
+            UFIDA.U8.Pub.MessageCenter.MailSender.SetEmailRegistry("SendMailByNetSendMailAdmin", "1");
+        }
+
         public void Dispose()
         {
             using (var key = Registry.LocalMachine.CreateSubKey(KeyPath))

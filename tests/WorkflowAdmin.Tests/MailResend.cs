@@ -20,11 +20,7 @@ namespace WorkflowAdmin.Tests
             Assert.False(string.IsNullOrEmpty(sinkPort), "the SMTP sink is not running (SMTP_SINK_PORT)");
             using (var folder = new MailLogFolder())
             {
-                string ini = Path.Combine(folder.Root, "ufmail8.ini");
-                File.WriteAllText(ini, "Setup=1\nSmtp=127.0.0.1\nSmtpPort=" + sinkPort + "\nUser=a@example.test\nPassword=\n"
-                    + "UserAddr=a@example.test\nCharset=utf-8\nSSL=0\nSenderName=admin\n");
-                Environment.SetEnvironmentVariable("UFMAIL8_SETTINGS", ini);
-                UFIDA.U8.Pub.MessageCenter.MailSender.SetEmailRegistry("SendMailByNetSendMailAdmin", "1");
+                folder.UseMailAccount(sinkPort);
                 folder.Add("SendMailFailedMessageTable", 2, "2024-06-01");
                 string[] before = Directory.GetFiles(sinkDir);
 
@@ -59,10 +55,7 @@ namespace WorkflowAdmin.Tests
             Assert.False(string.IsNullOrEmpty(sinkPort), "the SMTP sink is not running (SMTP_SINK_PORT)");
             using (var folder = new MailLogFolder())
             {
-                string ini = Path.Combine(folder.Root, "ufmail8.ini");
-                File.WriteAllText(ini, "Setup=1\nSmtp=127.0.0.1\nSmtpPort=" + sinkPort + "\nUser=a@example.test\nUserAddr=a@example.test\nCharset=utf-8\nSSL=0\nSenderName=admin\n");
-                Environment.SetEnvironmentVariable("UFMAIL8_SETTINGS", ini);
-                UFIDA.U8.Pub.MessageCenter.MailSender.SetEmailRegistry("SendMailByNetSendMailAdmin", "1");
+                folder.UseMailAccount(sinkPort);
                 folder.Add("SendMailSuccessMessageTable", 1, "2024-06-03");
                 folder.Add("SendMailFailedMessageTable", 1, "2024-06-02");
 
@@ -91,13 +84,10 @@ namespace WorkflowAdmin.Tests
         {
             using (var folder = new MailLogFolder())
             {
-                string ini = Path.Combine(folder.Root, "ufmail8.ini");
                 // Nothing listens on port 9 of this machine: the send fails.
-                File.WriteAllText(ini, "Setup=1\nSmtp=127.0.0.1\nSmtpPort=9\nUser=a@example.test\nUserAddr=a@example.test\nCharset=utf-8\nSSL=0\nSenderName=admin\n");
-                Environment.SetEnvironmentVariable("UFMAIL8_SETTINGS", ini);
+                folder.UseMailAccount("9");
                 File.WriteAllText(Path.Combine(folder.Root, "MessageCenter", "MsgCenterSendMail.XML"), "<MsgCenterSendMail><mailDealWith>"
                     + "<ReveiveMailNotExist mailExition='@nouser.test' mailServer='' ReturnMessage='could not be sent'/></mailDealWith></MsgCenterSendMail>");
-                UFIDA.U8.Pub.MessageCenter.MailSender.SetEmailRegistry("SendMailByNetSendMailAdmin", "1");
                 folder.Add("SendMailFailedMessageTable", 1, "2024-06-04");
                 EngineLogBook.SqLiteExecuteNonQuery("update SendMailFailedMessageTable set sendmailAddress='u0@nouser.test'");
 
@@ -128,10 +118,7 @@ namespace WorkflowAdmin.Tests
             Assert.False(string.IsNullOrEmpty(sinkPort), "the SMTP sink is not running (SMTP_SINK_PORT)");
             using (var folder = new MailLogFolder())
             {
-                string ini = Path.Combine(folder.Root, "ufmail8.ini");
-                File.WriteAllText(ini, "Setup=1\nSmtp=127.0.0.1\nSmtpPort=" + sinkPort + "\nUser=a@example.test\nUserAddr=a@example.test\nCharset=utf-8\nSSL=0\nSenderName=admin\n");
-                Environment.SetEnvironmentVariable("UFMAIL8_SETTINGS", ini);
-                UFIDA.U8.Pub.MessageCenter.MailSender.SetEmailRegistry("SendMailByNetSendMailAdmin", "1");
+                folder.UseMailAccount(sinkPort);
                 folder.Add("SendMailFailedMessageTable", 1, "2024-06-05");
                 EngineLogBook.SqLiteExecuteNonQuery("update SendMailFailedMessageTable set smtpPort=" + sinkPort);
                 string[] before = Directory.GetFiles(sinkDir);
