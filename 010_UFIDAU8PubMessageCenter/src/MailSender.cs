@@ -26,30 +26,17 @@ namespace UFIDA.U8.Pub.MessageCenter
         }
 
         /// <summary>
-        /// Sends the message through the client's mail setup; true when it went out.
+        /// Sends the message through the client's mail setup (read by MessageSenderForClient.MailSender); true when it went out.
         /// </summary>
         public bool SendMessageForClient()
         {
             if (msg == null)
                 throw new ApplicationException("");
             MessageSenderForClient.MailSender();
-            MessageSenderForClient.SETUPINFO si = new MessageSenderForClient.SETUPINFO();
-            si.sPop3 = new byte[128];
-            si.sSmtp = new byte[128];
-            si.sMailUser = new byte[64];
-            si.sMailPassword = new byte[64];
-            si.sPostUser = new byte[64];
-            si.sPostPath = new byte[256];
-            si.sUserAddr = new byte[256];
-            si.sMailCharset = new byte[64];
-            si.sSenderName = new byte[80];
-            si.sMailUser_big = new byte[256];
-            MessageSenderForClient.GetSetupInfo(ref si);
-            string charset = Encoding.Unicode.GetString(si.sMailCharset).Trim('\0');
             string[] receivers = new string[msg.Receivers.Count];
             msg.Receivers.CopyTo(receivers, 0);
             return new MessageSenderForClient().SendForClient(string.Join(";", receivers), msg.Sender ?? "", msg.Content ?? "",
-                msg.Subject ?? "", msg.Attached, si.bSmtpSSL, charset, si.nSmtpPort);
+                msg.Subject ?? "", msg.Attached, MessageSenderForClient.iSmtpSSL, MessageSenderForClient.sMailCharset, MessageSenderForClient.ISmtpPort);
         }
 
         /// <summary>

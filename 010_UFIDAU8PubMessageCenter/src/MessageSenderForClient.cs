@@ -268,15 +268,15 @@ namespace UFIDA.U8.Pub.MessageCenter
         private static string sSmtp;
         private static string sMailUser;
         private static string sMailPassword;
-        private static string sMailCharset;
+        internal static string sMailCharset;
         private static string sUserAddr;
 
         private static string sUserName;
 
         private static bool bIsSetup;
 
-        private static bool iSmtpSSL;
-        private static int ISmtpPort;
+        internal static bool iSmtpSSL;
+        internal static int ISmtpPort;
         private static readonly IMessageDAO msgDao = new SQLDAOFactory().GetMessageDAO();
         private static readonly ILog log = LogManager.GetLogger(typeof(MessageSenderForClient));
 
