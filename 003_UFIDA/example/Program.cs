@@ -1,12 +1,15 @@
 // Example: the COM caller's part. It creates MessageClient and posts one message down each route:
 // client mail (type 1), the internet server's enterprise account (5), public account (4) and push (7),
-// the mobile-app plug-in (8) and the server queue (6, saved in MsgCenter.db).
+// the mobile-app plug-in (8) and the server queue (6, saved in MsgCenter.db); then it plays the server's part for
+// the queued type 6 message: the senders CreateSenderFormMsg builds for it, then SendMessage.
 // Usage: mono MessageClientExample.exe INTERNET_SERVER(host:port) MAIL_TO
 // The install path comes from the registry, the mail setup from ufmailForClient.ini, the plug-in's address
-// from MA_PUSH_URL; MsgCenter.db is made from sql/MsgCenter.sql when the install has none.
+// from MA_PUSH_URL, the IM server's from UTUServer in <install>\AppServer\SelsaRo.U8.Framework.Login.BO.config;
+// MsgCenter.db is made from sql/MsgCenter.sql when the install has none.
 using System;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UFIDA.U8.Pub.MessageCenter;
 
@@ -55,6 +58,13 @@ class Program
         Post(client, 8, "mobile-app plug-in", "<MessageHeader " + Ns + "><Subject>Order 42</Subject></MessageHeader>", content);
         Post(client, 6, "server queue", "<MessageHeader " + Ns + "><Receiver><Assigned><IM>demo</IM></Assigned></Receiver>"
             + "<Sender>demo</Sender><SenderType>IM</SenderType><Subject>Order 42</Subject></MessageHeader>", content);
+
+        MsgEntity queued = new SQLDAOFactory().GetMessageDAO().GetAllMessages().Cast<MsgEntity>().Last(m => m.TypeId == 6);
+        foreach (IMessageSender sender in new MessageSenderForClient().CreateSenderFormMsg(queued))
+        {
+            sender.SendMessage();
+            Console.WriteLine("type 6 (server's part): message {0} sent by {1}", queued.Id, sender.GetType().Name);
+        }
         return 0;
     }
 

@@ -31,10 +31,11 @@ CREATE TABLE IF NOT EXISTS msgStyleTable (
     parentid INTEGER NOT NULL DEFAULT 0
 );
 -- The client's message types in their plainest form: 1 mail, 6 IM. Both carry
--- <Message xmlns="UFIDA.U8.Pub.MessageCenter"><Content>text</Content></Message>, rendered as its text.
+-- <Message xmlns="UFIDA.U8.Pub.MessageCenter"><Content>text</Content></Message>: mail renders it as its text,
+-- IM hands the message itself on (IMSender reads it as XML).
 INSERT OR IGNORE INTO msgTypeTable (id, name, schema, sendertype, parentid) VALUES
 (1, 'Mail', '<xs:schema xmlns:xs="http://www.w3.org/2001/XMLSchema" targetNamespace="UFIDA.U8.Pub.MessageCenter" elementFormDefault="qualified"><xs:element name="Message"><xs:complexType><xs:sequence><xs:element name="Content" type="xs:string"/></xs:sequence></xs:complexType></xs:element></xs:schema>', 2, 0),
 (6, 'IM', '<xs:schema xmlns:xs="http://www.w3.org/2001/XMLSchema" targetNamespace="UFIDA.U8.Pub.MessageCenter" elementFormDefault="qualified"><xs:element name="Message"><xs:complexType><xs:sequence><xs:element name="Content" type="xs:string"/></xs:sequence></xs:complexType></xs:element></xs:schema>', 8, 0);
 INSERT OR IGNORE INTO msgStyleTable (id, name, style, typeid, sendertype) VALUES
 (1, 'Mail', '<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform" xmlns:m="UFIDA.U8.Pub.MessageCenter"><xsl:template match="/"><Text><xsl:value-of select="m:Message/m:Content"/></Text></xsl:template></xsl:stylesheet>', 1, 2),
-(2, 'IM', '<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform" xmlns:m="UFIDA.U8.Pub.MessageCenter"><xsl:template match="/"><Text><xsl:value-of select="m:Message/m:Content"/></Text></xsl:template></xsl:stylesheet>', 6, 8);
+(2, 'IM', '<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform" xmlns:m="UFIDA.U8.Pub.MessageCenter"><xsl:template match="/"><Text><xsl:copy-of select="m:Message"/></Text></xsl:template></xsl:stylesheet>', 6, 8);

@@ -13,7 +13,7 @@ namespace UFIDA.U8.Pub.MessageCenter
         public void PostMessage(int typeId, string header, string content)
         {
             string result = service.PostMessage(typeId, header, content);
-            if (result == "Header OR message is NULL")
+            if (result == "Header OR message is NULL" || result == "Netnotconnect_Client")
                 throw new ApplicationException(result);
         }
     }

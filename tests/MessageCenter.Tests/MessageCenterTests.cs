@@ -47,6 +47,8 @@ namespace MessageCenter.Tests
             Assert.Single(Install.Received("HTTP_SINK_DIR", "\"accountID\":\"001\",\"cToUser\":\"" + id + "\""));
             // No internet server in the header or the sign-in: the caller is told to configure one.
             Assert.Equal("请配置互联网服务器！", Assert.Throws<Exception>(() => client.PostMessage(5, Header("<account>001</account>"), Body("x"))).Message);
+            // The internet server down: the standard sender it falls back to reports it too.
+            Assert.Equal("Netnotconnect_Client", Assert.Throws<Exception>(() => client.PostMessage(5, Header("<EISServer>127.0.0.1:1</EISServer>"), Body("x"))).Message);
 
             string settings = Path.Combine(install.Root, "login.xml");
             File.WriteAllText(settings, "<settings><add key='Password.demo' value='pw'/><add key='ServerEx.ServerType_MobileWeb' value='"
@@ -100,7 +102,8 @@ namespace MessageCenter.Tests
             Assert.Equal("POST /U8Auditwebsite/mapush.ashx\n<id>" + id + "</id>", Assert.Single(Install.Received("HTTP_SINK_DIR", "<id>" + id)));
         }
 
-        // J12: IMSender hands the notice to the IM server of the app server's settings, audit notices as type 602.
+        // J12: the server's part for an IM message: CreateSenderFormMsg gives it an IMSender through the shipped IM style,
+        // which hands the notice to the IM server of the app server's settings, audit notices as type 602.
         [Fact]
         public void IMSenderSendsToTheConfiguredIMServer()
         {
@@ -108,10 +111,9 @@ namespace MessageCenter.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(config));
             File.WriteAllText(config, "<configuration><u8appserversettings xmlns='http://www.selsaro.com.cn/U8/Configuration'>"
                 + "<add key='UTUServer' value='" + Install.Http + "'/></u8appserversettings></configuration>");
-            var msg = new IMMessage { Sender = "demo", Subject = "S]]>" + id, Content = "<Message " + Ns + "><Type>Audit</Type><Content>" + id + "</Content></Message>" };
-            msg.Receivers.Add("a<b");
-            IMessageSender sender = new IMSender();
-            sender.Message = msg;
+            var msg = new MsgEntity(6, "S]]>" + id, "<Message " + Ns + "><Type>Audit</Type><Content>" + id + "</Content></Message>", 0, "demo",
+                new ReceiverType { Assigned = new AssignedType { IM = new[] { "a<b" } } }.ToString(), 8, "001", "2026", "", "");
+            IMessageSender sender = Assert.IsType<IMSender>(Assert.Single(new MessageSenderForClient().CreateSenderFormMsg(msg)));
             sender.SendMessage();
             string got = Assert.Single(Install.Received("HTTP_SINK_DIR", "<Content>" + id));
             Assert.StartsWith("POST /utu/message?UserID=asuser&MessageType=602", got);
