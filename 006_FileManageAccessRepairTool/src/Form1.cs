@@ -5,15 +5,19 @@ namespace FileManageAccessRepairTool
 
     public partial class Form1 : Form
     {
+        // Old id -> the id a main row got in the new database because its old id was taken there.
+        private readonly System.Collections.Generic.Dictionary<int, int> newIds = new System.Collections.Generic.Dictionary<int, int>();
+
         public Form1()
         {
             InitializeComponent();
         }
 
         /// <summary>
-        /// Runs the sub-file copy first, then the main-file copy, from the old database into the
-        /// new one. Each phase catches its own exceptions, so a failure in the first still lets the
-        /// second run, and the success message is shown either way.
+        /// Runs the main-file copy first, then the sub-file copy, from the old database into the
+        /// new one, so that sub rows follow a file that got a new id. Each phase catches its own
+        /// exceptions, so a failure in the first still lets the second run, and the success message
+        /// is shown either way.
         /// </summary>
         private void button1_Click(object sender, EventArgs e)
         {
@@ -24,19 +28,20 @@ namespace FileManageAccessRepairTool
 
             try
             {
-                SyncSubFileTable(stroldaccessPath, strnewAccessPath);
+                SyncMainFileInfoTable(stroldaccessPath, strnewAccessPath);
             }
             catch (Exception) { }
             try
             {
-                SyncMainFileInfoTable(stroldaccessPath, strnewAccessPath);
+                SyncSubFileTable(stroldaccessPath, strnewAccessPath);
             }
             catch (Exception) { }
             MessageBox.Show("成功！");
         }
 
         /// <summary>
-        /// Copies SubFileTable rows missing from the new database, keeping each row's old id. A row
+        /// Copies SubFileTable rows missing from the new database, keeping each row's old id unless
+        /// its file got a new id in SyncMainFileInfoTable. A row
         /// counts as present when id, database, Account, Year and isRefed all match.
         /// </summary>
         private void SyncSubFileTable(string stroldaccessPath, string strnewAccessPath)
@@ -60,6 +65,7 @@ namespace FileManageAccessRepairTool
                    if (result["id"].ToString().TrimStart().TrimEnd() != null && result["id"].ToString().TrimStart().TrimEnd() != "")
                        id = Convert.ToInt32(result["id"].ToString().TrimStart().TrimEnd());
                    else id = 0;
+                   if (newIds.ContainsKey(id)) id = newIds[id];
                    int Year = 0;
                    if (result["Year"].ToString().TrimStart().TrimEnd() != null && result["Year"].ToString().TrimStart().TrimEnd() != "")
                        Year = Convert.ToInt32(result["Year"].ToString().TrimStart().TrimEnd());
@@ -110,10 +116,12 @@ namespace FileManageAccessRepairTool
 
         /// <summary>
         /// Copies MainFileInfoTable rows whose FileName is absent from the new database, keeping each
-        /// row's old id as its sub rows do. Any failure here ends the method.
+        /// row's old id where it is free there; a row whose old id another file has there is inserted
+        /// without an id and gets a new one. Any failure here ends the method.
         /// </summary>
         private void SyncMainFileInfoTable(string stroldaccessPath, string strnewAccessPath)
         {
+            newIds.Clear();
             System.Data.OleDb.OleDbConnection conn = null;
             conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + stroldaccessPath);
             string strSql = "select * from MainFileInfoTable";
@@ -150,12 +158,18 @@ namespace FileManageAccessRepairTool
                      else do_id = (int)result2;
                      if (do_id == 0)
                      {
-                         string strinsert = "insert into MainFileInfoTable ([id],[FileName],OwnerName,[FileSize],FileStatus) values (" + result["id"] + ",?,?," + FileSize + "," + FileStatus + ")";
+                         myCmd2.CommandText = "select id from MainFileInfoTable where [id]=" + result["id"];
+                         bool taken = myCmd2.ExecuteScalar() != null;
+                         string strinsert = taken ? "insert into MainFileInfoTable ([FileName],OwnerName,[FileSize],FileStatus) values (?,?," + FileSize + "," + FileStatus + ")"
+                             : "insert into MainFileInfoTable ([id],[FileName],OwnerName,[FileSize],FileStatus) values (" + result["id"] + ",?,?," + FileSize + "," + FileStatus + ")";
                          myCmd2.CommandText = strinsert;
                          // @FileName is still bound first, so @OwnerName is added second to fill
                          // the second ? marker.
                          myCmd2.Parameters.AddWithValue("@OwnerName", strOwnerName);
                          myCmd2.ExecuteNonQuery();
+                         // The new id, looked up by FileName, for the sub rows of the old id.
+                         myCmd2.CommandText = strSql2;
+                         if (taken) newIds[(int)result["id"]] = (int)myCmd2.ExecuteScalar();
                      }
                      conn2.Close();
 

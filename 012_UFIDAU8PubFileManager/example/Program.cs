@@ -33,7 +33,7 @@ static class Program
         {
             string package = fm.PackageFiles(db, acc, year, a.Length > 7 ? a[7] : null);
             Console.WriteLine("packaged " + acc + "/" + year + " into " + package + ", " + fm.GetFileSize(package) + " bytes");
-            Console.WriteLine("unpackaged into " + a[5] + "/" + a[6] + ": " + fm.UnpackageFiles(db, package, a[5], int.Parse(a[6]), a.Length > 7 ? a[7] : null));
+            Console.WriteLine("unpackaged into " + a[5] + "/" + a[6] + ": " + fm.UnpackageFiles(db.Split('@')[0] + "@" + a[5], package, a[5], int.Parse(a[6]), a.Length > 7 ? a[7] : null));
             return 0;
         }
         // Add: the server names the file (locked while it is written), the client puts it there and frees it.

@@ -22,6 +22,7 @@ namespace UFIDA.U8.Pub.FileManager
 
 		private FileManagerImp fileManager;
 		private TcpChannel channel;
+		private ClientSponsor sponsor;
 		private Timer cleanTimer;
 
 		public FileManagerBGServices()
@@ -68,7 +69,8 @@ namespace UFIDA.U8.Pub.FileManager
 			ChannelServices.RegisterChannel(channel, false);
 			RemotingServices.Marshal(fileManager, FileManagerClient.ServiceUri, typeof(IFileManagerService));
 			// 服务对象常驻：租约到期时续租
-			new ClientSponsor().Register(fileManager);
+			sponsor = new ClientSponsor();
+			sponsor.Register(fileManager);
 
 			TimeSpan interval = TimeSpan.Parse(Setting("CleaningInterval", "1.00:00:00"));
 			cleanTimer = new Timer(new TimerCallback(new FileCleaner(log).DoCleaning), null, interval, interval);
@@ -79,6 +81,9 @@ namespace UFIDA.U8.Pub.FileManager
 		{
 			if (cleanTimer != null)
 				cleanTimer.Dispose();
+			// 先注销续租：断开后租约已无，ClientSponsor 的终结器再 Close 会抛异常
+			if (sponsor != null)
+				sponsor.Close();
 			if (fileManager != null)
 				RemotingServices.Disconnect(fileManager);
 			if (channel != null)

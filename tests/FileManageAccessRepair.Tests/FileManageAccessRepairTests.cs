@@ -93,17 +93,18 @@ namespace FileManageAccessRepair.Tests
         }
 
         [Fact]
-        public void J2_ImportCopiesOldRowsWithTheirIds()
+        public void J2_ImportCopiesOldRowsWithTheirIdsWhereFree()
         {
-            string old = Db("old.mdb", "insert into MainFileInfoTable values (1,'a.txt','admin',5,0),(3,'b.txt','admin',6,1),(4,'c.txt','admin',7,0);"
-                + "insert into SubFileTable values (1,'(default)@001','001',2020,1),(3,'(default)@001','001',2020,1),(4,'(default)@001','001',2020,1);");
-            string neu = Db("new.mdb", "insert into MainFileInfoTable values (1,'a.txt','admin',5,0);");
+            string old = Db("old.mdb", "insert into MainFileInfoTable values (1,'a.txt','admin',5,0),(3,'b.txt','admin',6,1),(4,'c.txt','admin',7,0),(6,'d.txt','admin',8,0);"
+                + "insert into SubFileTable values (1,'(default)@001','001',2020,1),(3,'(default)@001','001',2020,1),(4,'(default)@001','001',2021,1),(6,'(default)@001','001',2022,1);");
+            string neu = Db("new.mdb", "insert into MainFileInfoTable values (1,'a.txt','admin',5,0),(4,'clash.doc','admin',9,0);");
 
             var dialogs = Click("button1_Click", ("oldAccessText", old), ("newAccessText", neu));
 
+            // c.txt's id 4 is clash.doc's in the new file: c.txt gets a new id and its sub row follows it.
             Assert.Single(dialogs);
-            Assert.Equal(new[] { "1:a.txt", "3:b.txt", "4:c.txt" }, Rows(neu, Main));
-            Assert.Equal(new[] { "1:(default)@001:001:2020:1", "3:(default)@001:001:2020:1", "4:(default)@001:001:2020:1" }, Rows(neu, Sub));
+            Assert.Equal(new[] { "1:a.txt", "3:b.txt", "4:clash.doc", "5:c.txt", "6:d.txt" }, Rows(neu, Main));
+            Assert.Equal(new[] { "1:(default)@001:001:2020:1", "3:(default)@001:001:2020:1", "5:(default)@001:001:2021:1", "6:(default)@001:001:2022:1" }, Rows(neu, Sub));
         }
 
         [Fact]
