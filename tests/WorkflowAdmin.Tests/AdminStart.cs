@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using SelsaRo.U8.Framework.Login.UI;
 using UFIDA.U8.Workflow.Admin.UI;
@@ -56,6 +57,11 @@ namespace WorkflowAdmin.Tests
                 TreeView tree = form.GetAdminSetting().treeView1;
                 // Root with the audit, success, recipient-not-found and failed mail logs; the audit list opens first.
                 Assert.Equal(new[] { "bishop|2", "bishop|4", "bishop|6", "bishop|5" }, Tags(tree));
+                // Every tool of the setting bar lies on the bar at the start size, none over another.
+                ToolStrip bar = form.Controls.OfType<ToolStrip>().Single(b => b.Name == ButtonKeyList.tabSetting);
+                ToolStripItem[] items = bar.Items.Cast<ToolStripItem>().ToArray();
+                Assert.All(items, i => Assert.True(i.Placement == ToolStripItemPlacement.Main && bar.ClientRectangle.Contains(i.Bounds), i.Name));
+                Assert.All(items, i => Assert.DoesNotContain(items, o => o != i && o.Bounds.IntersectsWith(i.Bounds)));
                 AdminWorkPlace work = form.getAdminWorkPlace();
                 System.Collections.ArrayList history = Agency.GetUserControlList();
                 Assert.IsType<AuditLogList>(history[0]);
@@ -125,7 +131,7 @@ namespace WorkflowAdmin.Tests
             bool retry = true;
             Assert.False(LoginObjectSG.GetLoginObjectSG().Login(ref err, ref retry));
             Assert.False(retry);
-            Assert.Equal("U8.WF.Admin.ApplyFunctionAuth.SecurityError", err);
+            Assert.Equal(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.ApplyFunctionAuth.SecurityError"), err);
             // The refused right shut the sign-in down.
             Assert.Null(LoginObjectSG.GetLoginObjectSG().u8LoginObject.GetLoginInfo());
         }

@@ -65,9 +65,15 @@ namespace WorkflowAdmin.Tests
 
         public void Tool(string key)
         {
+            Item(key).PerformClick();
+            Application.DoEvents();
+        }
+
+        public ToolStripItem Item(string key)
+        {
             foreach (ToolStrip bar in Form.Controls.OfType<ToolStrip>())
                 foreach (ToolStripItem item in bar.Items)
-                    if (item.Name == key) { item.PerformClick(); Application.DoEvents(); return; }
+                    if (item.Name == key) return item;
             throw new InvalidOperationException(key);
         }
 
@@ -158,6 +164,8 @@ namespace WorkflowAdmin.Tests
                 w.Select(w.Engines());
                 w.Select(engine);
                 w.Tool(ButtonKeyList.btnStop);
+                Assert.Equal(4, engine.ImageIndex);
+                Assert.False(w.Item(ButtonKeyList.btnArchive).Enabled);
                 Assert.Equal("Stopped", AdminWindow.Scalar("select cParamValue from Table_EngineParam where cParamID=@p0", "EngineStatus_" + engine.Tag));
 
                 string properties = null;
@@ -257,7 +265,7 @@ namespace WorkflowAdmin.Tests
             using (var w = new AdminWindow())
             {
                 w.Select(w.Engine().Nodes[0]);
-                Menu(w.Setting, "menuItemEngLog");
+                w.Tool(ButtonKeyList.btnArchive);
                 Assert.Equal(0, Assert.IsType<EngineLogList>(w.Work).ultraGrid1.Rows.Count);
                 Assert.Equal(0, Convert.ToInt32(AdminWindow.Scalar("select count(*) from WF_CurrentLog")));
                 string book = Convert.ToString(AdminWindow.Scalar("select HisLogsID from wf_hisLogIndex"));
@@ -270,6 +278,7 @@ namespace WorkflowAdmin.Tests
                 TreeNode bookNode = w.Engine().Nodes[1].Nodes[0];
                 w.Select(bookNode);
                 Assert.Equal(7, Assert.IsType<EngineLogList>(w.Work).ultraGrid1.Rows.Count);
+                Assert.False(w.Item(ButtonKeyList.btnArchive).Enabled);
 
                 AdminWindow.OnDialogs(AdminWindow.Answer(DialogResult.Yes));
                 w.Tool(ButtonKeyList.btnDel);
@@ -351,17 +360,22 @@ namespace WorkflowAdmin.Tests
             }
         }
 
-        // J24: the tools open the mail approval test; its check runs on its own thread, reports the missing IIS in a
-        // message box that closes, and hides the dialog; About opens.
+        // J24: the tools open the mail approval test; its check (internet: through the app server's shipped settings)
+        // runs on its own thread, reports the missing IIS in a message box that closes, and hides the dialog, leaving
+        // the admin usable; About opens.
         [Fact]
         public void AuditTestAndAboutOpen()
         {
+            using (var folder = new MailLogFolder())
             using (var w = new AdminWindow())
             {
-                bool internet = false;
+                Directory.CreateDirectory(Path.Combine(folder.Root, "AppServer"));
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelsaRo.U8.Framework.Login.BO.config"),
+                    Path.Combine(folder.Root, "AppServer", "SelsaRo.U8.Framework.Login.BO.config"));
+                bool internet = true;
                 AdminWindow.OnDialogs(f => { internet = ((AuditTest)f).isInternet; f.Close(); });
-                w.Tool(ButtonKeyList.btnInternet);
-                Assert.True(internet);
+                w.Tool(ButtonKeyList.btnIntranet);
+                Assert.False(internet);
 
                 AuditTest audit = null;
                 AdminWindow.OnDialogs(f => { audit = (AuditTest)f; AdminWindow.Find<Button>(f, "button4").PerformClick(); });
@@ -373,9 +387,11 @@ namespace WorkflowAdmin.Tests
                     if (f != null) { ok.Dispose(); f.BeginInvoke((Action)delegate { box = (string)AdminWindow.Field(f, "msgbox_text"); f.DialogResult = DialogResult.OK; }); }
                 };
                 ok.Start();
-                w.Tool(ButtonKeyList.btnIntranet);
-                Assert.Equal("UFIDA.U8.WorkFlow.AuditTest.006", box);
+                w.Tool(ButtonKeyList.btnInternet);
+                Assert.Equal(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.006"), box);
+                Assert.True(audit.isInternet);
                 Assert.False(audit.Visible);
+                Assert.True(w.Form.Enabled);
 
                 bool about = false;
                 AdminWindow.OnDialogs(f => { about = f.GetType().Name == "AboutHelp"; f.Close(); });

@@ -28,8 +28,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
         private static readonly Dictionary<int, string[]> barTools = new Dictionary<int, string[]>
         {
             { 0, new[] { ButtonKeyList.btnEngineReg } },
-            { 1, new[] { ButtonKeyList.btnStop, ButtonKeyList.btnEngineRegCancle, ButtonKeyList.btnSeeView, ButtonKeyList.btnArchive, ButtonKeyList.btnDel, ButtonKeyList.btnExport, ButtonKeyList.btnRefresh } },
-            { 4, new[] { ButtonKeyList.btnArchive, ButtonKeyList.btnDel, ButtonKeyList.btnExport, ButtonKeyList.btnRefresh } },
+            { 1, new[] { ButtonKeyList.btnStop, ButtonKeyList.btnEngineRegCancle, ButtonKeyList.btnSeeView, ButtonKeyList.btnDel, ButtonKeyList.btnExport, ButtonKeyList.btnRefresh } },
+            { 4, new[] { ButtonKeyList.btnDel, ButtonKeyList.btnExport, ButtonKeyList.btnRefresh } },
             { 5, new[] { ButtonKeyList.btnRegMom, ButtonKeyList.btnCheck } },
             { 6, new[] { ButtonKeyList.btnStart, ButtonKeyList.btnEngineRegCancle, ButtonKeyList.btnSeeView } },
             { 7, new[] { ButtonKeyList.btnEngineReg, ButtonKeyList.btnEngineRegCancle } },
@@ -81,7 +81,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             Tool(setting.Items, ButtonKeyList.btnSeeView, "Properties", delegate { Setting().EngineInfo(); });
             Tool(setting.Items, ButtonKeyList.btnRegMom, "MOM", delegate { Setting().MomReg(); });
             Tool(setting.Items, ButtonKeyList.btnCheck, "Check", delegate { Setting().MoMCheck(); });
-            Tool(setting.Items, ButtonKeyList.btnArchive, "Archive", delegate { Setting().LogArchive(); });
+            Tool(setting.Items, ButtonKeyList.btnArchive, "Archive", delegate { Setting().LogArchive(); Setting().Refresh(); });
             Tool(setting.Items, ButtonKeyList.btnDel, "Clear", delegate { Setting().LogClear(); });
             Tool(setting.Items, ButtonKeyList.btnExport, "Export", delegate { Setting().LogExport(); });
             Tool(setting.Items, ButtonKeyList.btnReTaskSend, "Resend", delegate { AuditList(l => l.ReSendMails(MailTable())); });
@@ -116,6 +116,12 @@ namespace UFIDA.U8.Workflow.Admin.UI
             adminLeft.Width = 260;
             adminView = new AdminView();
             adminLeft.Refresh(adminView);
+            // Archive acts on the live log only (tag "server|0"), where the tree's right-click menu offers it.
+            tools[ButtonKeyList.btnArchive].Enabled = false;
+            GetAdminSetting().treeView1.AfterSelect += delegate (object s, TreeViewEventArgs e)
+            {
+                tools[ButtonKeyList.btnArchive].Enabled = e.Node.Tag != null && e.Node.Tag.ToString().EndsWith("|0");
+            };
 
             this.Controls.Add(adminWorkPlace);
             ultraDockManager1 = new UltraDockManager();
@@ -156,6 +162,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         {
             ToolStrip bar = new ToolStrip();
             bar.Name = key;
+            bar.LayoutStyle = ToolStripLayoutStyle.Flow;
             toolBars[key] = bar;
             barItems.Add(bar.Items);
             return bar;

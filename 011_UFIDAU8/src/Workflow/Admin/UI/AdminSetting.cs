@@ -850,7 +850,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             EngStop();
         }
         /// <summary>
-        /// Runs only for a running engine (kind 2). The icon is left at 2 on success and set to 4
+        /// Runs only for a running engine (kind 2). The icon is set to 4 on success and left at 2
         /// on failure, and the broker's text is appended to the error caption.
         /// </summary>
         public void EngStop()
@@ -867,13 +867,13 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 string Retstr = "";
                 if (broker.EngineStop(ref Retstr))
                 {
-                    treeNode.ImageIndex = 2;
-                    treeNode.SelectedImageIndex = 2;
+                    treeNode.ImageIndex = 4;
+                    treeNode.SelectedImageIndex = 4;
                 }
                 else
                 {
-                    treeNode.ImageIndex = 4;
-                    treeNode.SelectedImageIndex = 4;
+                    treeNode.ImageIndex = 2;
+                    treeNode.SelectedImageIndex = 2;
                     string Titel = peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.flowmodel.00040");
                     string Caption = peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00188") + Retstr;
                     System.Windows.Forms.MessageBox.Show(this, Caption, Titel, MessageBoxButtons.OK, MessageBoxIcon.Stop);

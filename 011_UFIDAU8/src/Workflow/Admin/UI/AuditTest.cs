@@ -176,13 +176,19 @@ namespace UFIDA.U8.Workflow.Admin.UI
         /// thread1 hides the form (FindForm().Visible = false). Mono's X11 driver unmaps a window and then, still
         /// holding its display lock, waits on the calling thread for the unmap message, which only the form's own
         /// thread receives, and that thread needs the lock: both threads hang. So the hide runs on the form's thread.
+        /// The hide ends ShowDialog, but Mono enables the owner again only when the dialog closes, which the closing
+        /// guard refuses while thread1 runs: the owner is enabled here.
         /// </summary>
         protected override void SetVisibleCore(bool value)
         {
             if (this.InvokeRequired)
                 this.Invoke(new Action<bool>(this.SetVisibleCore), value);
             else
+            {
                 base.SetVisibleCore(value);
+                if (!value && this.Owner != null)
+                    this.Owner.Enabled = true;
+            }
         }
 
         /// <summary>
