@@ -5,7 +5,8 @@ namespace FileManageAccessRepairTool
 
     public partial class Form1 : Form
     {
-        // Old id -> the id a main row got in the new database because its old id was taken there.
+        // Old id -> the id its file has in the new database (a new id where the old one was taken,
+        // or the id of the file already there under that name).
         private readonly System.Collections.Generic.Dictionary<int, int> newIds = new System.Collections.Generic.Dictionary<int, int>();
 
         public Form1()
@@ -41,7 +42,7 @@ namespace FileManageAccessRepairTool
 
         /// <summary>
         /// Copies SubFileTable rows missing from the new database, keeping each row's old id unless
-        /// its file got a new id in SyncMainFileInfoTable. A row
+        /// its file has another id in the new database (see SyncMainFileInfoTable). A row
         /// counts as present when id, database, Account, Year and isRefed all match.
         /// </summary>
         private void SyncSubFileTable(string stroldaccessPath, string strnewAccessPath)
@@ -75,9 +76,9 @@ namespace FileManageAccessRepairTool
                        isRefed = Convert.ToInt32(result["isRefed"].ToString().TrimStart().TrimEnd());
                    else isRefed = 0;
 
-                     // Year and isRefed are ints and go into the SQL text. The two strings use
+                     // Year and isRefed are ints and go into the SQL text. The two strings and the id use
                      // positional ? markers, which OleDb fills by parameter order, not by name.
-                     string strSql2 = "select id from SubFileTable where [database]=? and [Account]=? and [Year]=" + Year.ToString() + " and [isRefed]=" + isRefed.ToString() + " and [id]=" + id.ToString();
+                     string strSql2 = "select id from SubFileTable where [database]=? and [Account]=? and [Year]=" + Year.ToString() + " and [isRefed]=" + isRefed.ToString() + " and [id]=?";
                      System.Data.OleDb.OleDbConnection conn2 = null;
                      System.Data.OleDb.OleDbCommand myCmd2 = null;
                      // Opens a new connection to the target file for each source row and closes it
@@ -86,6 +87,7 @@ namespace FileManageAccessRepairTool
                      myCmd2 = new System.Data.OleDb.OleDbCommand(strSql2, conn2);
                      myCmd2.Parameters.AddWithValue("@database", strdatabase);
                      myCmd2.Parameters.AddWithValue("@Account", strAccount);
+                     myCmd2.Parameters.AddWithValue("@id", id);
                      conn2.Open();
                      object result2 = myCmd2.ExecuteScalar();
                      int do_id = 0;
@@ -96,7 +98,7 @@ namespace FileManageAccessRepairTool
                      else do_id = (int)result2;
                      if (do_id == 0)
                      {
-                         // Reuses myCmd2, whose two bound parameters still fill the two ? markers
+                         // Reuses myCmd2, whose first two bound parameters still fill the two ? markers
                          // in database, Account order.
                          string strinsert = "insert into SubFileTable ([id],[isRefed], [database], [Account], [Year]) values (" + id + "," + isRefed + ",?,?," + Year + ")";
                          myCmd2.CommandText = strinsert;
@@ -156,21 +158,26 @@ namespace FileManageAccessRepairTool
                      int do_id = 0;
                      if (result2 == null) do_id = 0;
                      else do_id = (int)result2;
+                     int oldId = (int)result["id"];
                      if (do_id == 0)
                      {
-                         myCmd2.CommandText = "select id from MainFileInfoTable where [id]=" + result["id"];
-                         bool taken = myCmd2.ExecuteScalar() != null;
+                         System.Data.OleDb.OleDbCommand takenCmd = new System.Data.OleDb.OleDbCommand("select id from MainFileInfoTable where [id]=?", conn2);
+                         takenCmd.Parameters.AddWithValue("@id", oldId);
+                         bool taken = takenCmd.ExecuteScalar() != null;
                          string strinsert = taken ? "insert into MainFileInfoTable ([FileName],OwnerName,[FileSize],FileStatus) values (?,?," + FileSize + "," + FileStatus + ")"
-                             : "insert into MainFileInfoTable ([id],[FileName],OwnerName,[FileSize],FileStatus) values (" + result["id"] + ",?,?," + FileSize + "," + FileStatus + ")";
+                             : "insert into MainFileInfoTable ([FileName],OwnerName,[FileSize],FileStatus,[id]) values (?,?," + FileSize + "," + FileStatus + ",?)";
                          myCmd2.CommandText = strinsert;
                          // @FileName is still bound first, so @OwnerName is added second to fill
-                         // the second ? marker.
+                         // the second ? marker, and @id third (unused when the id is taken).
                          myCmd2.Parameters.AddWithValue("@OwnerName", strOwnerName);
+                         myCmd2.Parameters.AddWithValue("@id", oldId);
                          myCmd2.ExecuteNonQuery();
-                         // The new id, looked up by FileName, for the sub rows of the old id.
+                         // The id it got, looked up by FileName.
                          myCmd2.CommandText = strSql2;
-                         if (taken) newIds[(int)result["id"]] = (int)myCmd2.ExecuteScalar();
+                         do_id = (int)myCmd2.ExecuteScalar();
                      }
+                     // The id the file has in the new database, for the sub rows of the old id.
+                     newIds[oldId] = do_id;
                      conn2.Close();
 
                 }

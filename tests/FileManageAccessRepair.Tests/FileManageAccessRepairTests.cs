@@ -100,6 +100,8 @@ namespace FileManageAccessRepair.Tests
             string neu = Db("new.mdb", "insert into MainFileInfoTable values (1,'a.txt','admin',5,0),(4,'clash.doc','admin',9,0);");
 
             var dialogs = Click("button1_Click", ("oldAccessText", old), ("newAccessText", neu));
+            // A second import finds every file by name (c.txt at 5) and adds nothing.
+            Click("button1_Click", ("oldAccessText", old), ("newAccessText", neu));
 
             // c.txt's id 4 is clash.doc's in the new file: c.txt gets a new id and its sub row follows it.
             Assert.Single(dialogs);

@@ -230,6 +230,7 @@ namespace WorkflowAdmin.Tests
             {
                 TreeNode living = w.Engine().Nodes[0];
                 Assert.Equal(w.Engine().Tag + "|0", living.Tag);
+                Assert.Equal(new[] { "当前日志", "存档日志" }, new[] { living.Text, w.Engine().Nodes[1].Text });
                 w.Select(living);
                 Menu(w.Setting, "menuItemLogReflash");
                 EngineLogList list = Assert.IsType<EngineLogList>(w.Work);

@@ -55,10 +55,18 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
         #region the rows
         /// <summary>
         /// The select of this book's rows, newest first; the mail books add the grid's columns
-        /// isSelected and TaskState (0 success, 1 failed).
+        /// isSelected and TaskState (0 success, 1 failed). With ids, only those rows, passed as the
+        /// parameters @ID0, @ID1... (see Command).
         /// </summary>
-        private string SelectSql(string idFilter)
+        private string SelectSql(List<long> ids)
         {
+            string idFilter = null;
+            if (ids != null)
+            {
+                string[] names = new string[ids.Count];
+                for (int i = 0; i < names.Length; i++) names[i] = "@ID" + i;
+                idFilter = string.Join(",", names);
+            }
             string where = idFilter == null ? "" : " where ID in (" + idFilter + ")";
             if (IsMailBook)
             {
@@ -105,7 +113,7 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
             return cn;
         }
 
-        private DbCommand Command(DbConnection cn, string sql)
+        private DbCommand Command(DbConnection cn, string sql, List<long> ids = null)
         {
             DbCommand cmd = cn.CreateCommand();
             cmd.CommandText = sql;
@@ -116,14 +124,21 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
                 p.Value = logBookID ?? "";
                 cmd.Parameters.Add(p);
             }
+            for (int i = 0; ids != null && i < ids.Count; i++)
+            {
+                DbParameter p = cmd.CreateParameter();
+                p.ParameterName = "@ID" + i;
+                p.Value = ids[i];
+                cmd.Parameters.Add(p);
+            }
             return cmd;
         }
 
-        private DataSet Fill(string sql)
+        private DataSet Fill(string sql, List<long> ids = null)
         {
             DataSet ds = new DataSet();
             using (DbConnection cn = Open())
-            using (DbDataReader reader = Command(cn, sql).ExecuteReader())
+            using (DbDataReader reader = Command(cn, sql, ids).ExecuteReader())
                 ds.Tables.Add(Load(reader));
             return ds;
         }
@@ -213,7 +228,8 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
                 CursorBegin = page.Count > 0 ? (int)page[0] : 0;
                 CursorEnd = page.Count > 0 ? (int)page[page.Count - 1] : 0;
 
-                DataSet ds = page.Count == 0 ? Fill(SelectSql("-1")) : Fill(SelectSql(string.Join(",", page)));
+                if (page.Count == 0) page.Add(-1);
+                DataSet ds = Fill(SelectSql(page), page);
                 msg.Result = true;
                 return ds;
             }

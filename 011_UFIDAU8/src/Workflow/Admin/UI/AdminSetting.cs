@@ -661,9 +661,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     TreeNode eng = new TreeNode(name, 4, 4);
                     eng.Tag = name;
                     new TreeNodeLoader(eng, engManager.GetEngineBroker(name, ref msg)).Show();
-                    TreeNode living = new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00150"), 5, 5);
+                    TreeNode living = new TreeNode("当前日志", 5, 5);
                     living.Tag = name + "|0";
-                    TreeNode books = new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00179"), 19, 19);
+                    TreeNode books = new TreeNode("存档日志", 19, 19);
                     books.Tag = name;
                     foreach (EngineLogBook book in new EngineLogBookManager(LoginInfo.getWFConString(), name).GetHistoryLogBooksIDList(ref msg))
                         books.Nodes.Add(new TreeNode(book.LogBookName, 17, 17) { Tag = name + "|" + book.LogBookID });
