@@ -83,10 +83,9 @@ namespace UFIDA.U8.Workflow.Admin.Contraller
                     }
                     else
                     {
-                        // The named "@slid" marker is sent to an OleDb command, which only
-                        // understands positional markers; the query relies on the provider
-                        // accepting it.
-                        sql = "SELECT * FROM (SELECT Table_WorkFlowRelease.WK_ID,Table_WorkFlowRelease.ProcessID,Table_WorkFlowRelease.WorkflowName,Table_WorkFlowRelease.Version,Table_WorkFlowRelease.LastUpdatedDateTime,Table_WorkFlowRelease.ReleaseTime,Table_Solution.SL_ID FROM Table_Solution INNER JOIN Table_WorkFlowRelease ON Table_Solution.SL_ID = Table_WorkFlowRelease.SL_ID) as a WHERE a.SL_ID = @slid";
+                        // OleDb binds by position; the single "?" marker takes the "@slid"
+                        // parameter value.
+                        sql = "SELECT * FROM (SELECT Table_WorkFlowRelease.WK_ID,Table_WorkFlowRelease.ProcessID,Table_WorkFlowRelease.WorkflowName,Table_WorkFlowRelease.Version,Table_WorkFlowRelease.LastUpdatedDateTime,Table_WorkFlowRelease.ReleaseTime,Table_Solution.SL_ID FROM Table_Solution INNER JOIN Table_WorkFlowRelease ON Table_Solution.SL_ID = Table_WorkFlowRelease.SL_ID) as a WHERE a.SL_ID = ?";
                         cmd.CommandText = sql;
                         cmd.Parameters.Add("@slid", SqlDbType.UniqueIdentifier);
                         // new Guid throws FormatException when slid is not a valid GUID string,
@@ -105,7 +104,7 @@ namespace UFIDA.U8.Workflow.Admin.Contraller
                     }
                     else
                     {
-                        sql = "SELECT * FROM (SELECT Table_WorkFlow.WK_ID,Table_WorkFlow.ProcessID,Table_WorkFlow.WorkflowName,Table_WorkFlow.Version,Table_WorkFlow.LastUpdatedDateTime,Table_WorkFlow.Status,Table_Solution.SL_ID FROM Table_Solution INNER JOIN Table_WorkFlow ON Table_Solution.SL_ID = Table_WorkFlow.SL_ID) as a WHERE a.SL_ID = @slid AND Status=1";
+                        sql = "SELECT * FROM (SELECT Table_WorkFlow.WK_ID,Table_WorkFlow.ProcessID,Table_WorkFlow.WorkflowName,Table_WorkFlow.Version,Table_WorkFlow.LastUpdatedDateTime,Table_WorkFlow.Status,Table_Solution.SL_ID FROM Table_Solution INNER JOIN Table_WorkFlow ON Table_Solution.SL_ID = Table_WorkFlow.SL_ID) as a WHERE a.SL_ID = ? AND Status=1";
                         cmd.Parameters.Clear();
                         // Parameter is added by value, so its type is inferred from the Guid
                         // instead of being declared as in the release branch.
