@@ -201,9 +201,9 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
 				string dateTimeN = GetDateTimeString();
 				
 				//归档插入统一为系统名称
-				mSQL = "insert wf_hisLogIndex( hislogsid,keepintime,keepinuser,EngineServerName) values(@HisLogsID,@KeepInTime,'System',@EngineName)";
+				mSQL = "set xact_abort on;begin tran;insert wf_hisLogIndex( hislogsid,keepintime,keepinuser,EngineServerName) values(@HisLogsID,@KeepInTime,'System',@EngineName)";
 				mSQL +=  ";insert wf_hislog (ID,HisLogsID,PIID,LogApp,MesType,MesInfo,ErrType,ErrMsg,StackTrace,LogFromPC,ThreadID,CreateTime) select id,@HisLogsID as HisLogsID ,PIID,LogApp,MesType,MesInfo,ErrType,ErrMsg,StackTrace,LogFromPC,ThreadID,CreateTime from WF_CurrentLog ";
-				mSQL += ";delete WF_CurrentLog ";
+				mSQL += ";delete WF_CurrentLog where id in (select ID from wf_hislog where HisLogsID=@HisLogsID);commit tran";
 				oSqlCommand.CommandText = mSQL;
 				oSqlCommand.Parameters.AddWithValue("@HisLogsID", thislogid);
 				oSqlCommand.Parameters.AddWithValue("@KeepInTime", dateTimeN);
