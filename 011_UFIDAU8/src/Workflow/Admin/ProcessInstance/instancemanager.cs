@@ -498,7 +498,7 @@ namespace UFIDA.U8.WorkFlow.Admin.ProcessInstance
 
                 //打开
                 cn.Open();
-                string sSql = "select wk_id,processid,workflowname ,WF_ActiveFlow.id,piid,pdid,flagcode,resultcode,statuscode from WF_ActiveFlow,Table_WorkFlowRelease where   Table_WorkFlowRelease.PDID =WF_ActiveFlow.PDID" + " and id=@ID";
+                string sSql = "select wk_id,processid,workflowname ,WF_ActiveFlow.id,piid,WF_ActiveFlow.pdid,flagcode,resultcode,statuscode from WF_ActiveFlow,Table_WorkFlowRelease where   Table_WorkFlowRelease.PDID =WF_ActiveFlow.PDID" + " and WF_ActiveFlow.id=@ID";
                 SqlCommand cmd = new SqlCommand(sSql, cn);
                 cmd.Parameters.AddWithValue("@ID", InstanceID);
                 SqlDataReader dr = cmd.ExecuteReader();
