@@ -88,6 +88,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             Infragistics.Win.UltraWinTabControl.UltraTab ultraTab1 = new Infragistics.Win.UltraWinTabControl.UltraTab();
             this.ultraTabPageControl1 = new Infragistics.Win.UltraWinTabControl.UltraTabPageControl();
             this.flowInstanceTreeView1 = new FlowInstanceTreeView();
+            this.flowModelTreeView1 = new FlowModelTreeView();
             this.ultraTabControl1 = new Infragistics.Win.UltraWinTabControl.UltraTabControl();
             this.ultraTabSharedControlsPage1 = new Infragistics.Win.UltraWinTabControl.UltraTabSharedControlsPage();
             this.adminSetting1 = new AdminSetting();
