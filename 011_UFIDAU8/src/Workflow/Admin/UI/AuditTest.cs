@@ -245,7 +245,17 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
                 string filename1 = string.Format(@"{0}\AppServer\SelsaRo.U8.Framework.Login.BO.config", srv);
                 XmlDocument doc1 = new XmlDocument();
-                doc1.Load(filename1);
+                try
+                {
+                    doc1.Load(filename1);
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Debug.WriteLine(ex.Message.ToString());
+                    MessageBox.Show(ex.Message, ProcessResourceManager.GetString("U8.WF.Admin.adminmain.000882"));
+                    this.FindForm().Visible = false;
+                    this.thread1.Abort();
+                }
                 XmlNamespaceManager ns1 = new XmlNamespaceManager(doc1.NameTable);
                 ns1.AddNamespace("wf", "http://www.selsaro.com.cn/U8/Configuration");
                 XmlNode myNode = doc1.SelectSingleNode("//wf:u8appserversettings/wf:add[@key='WebServerName']", ns1);
@@ -299,7 +309,17 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
             string filename = string.Format(@"{0}\AppServer\SelsaRo.U8.Framework.Login.BO.config", srv);
             XmlDocument doc = new XmlDocument();
-            doc.Load(filename);
+            try
+            {
+                doc.Load(filename);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex.Message.ToString());
+                MessageBox.Show(ex.Message, ProcessResourceManager.GetString("U8.WF.Admin.adminmain.000882"));
+                this.FindForm().Visible = false;
+                this.thread1.Abort();
+            }
             XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
             ns.AddNamespace("wf", "http://www.selsaro.com.cn/U8/Configuration");
             XmlNode n = doc.SelectSingleNode("//wf:u8appserversettings/wf:add[@key='IISPort']", ns);
@@ -310,7 +330,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
             // Drops the first and last characters of the binding, so ":80:" gives "80". That text
             // must equal IISPort exactly.
-            string users = s.Substring(1, s.Length - 2);
+            string users = s.Length >= 2 ? s.Substring(1, s.Length - 2) : s;
             if (users != iisport)
             {
                 MessageBox.Show(string.Format(ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.007"), users.ToString(), iisport.ToString()), ProcessResourceManager.GetString("U8.WF.Admin.adminmain.000882"));
