@@ -163,11 +163,10 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
         {
             // Removes the first "PROVIDER=...;" segment so an OLE DB login string can be used by
             // SqlConnection. For example, "PROVIDER=SQLOLEDB;Data Source=s;User ID=u" becomes
-            // "Data Source=s;User ID=u". The match is case-sensitive, so only the upper-case key
-            // is found. A null argument throws here.
+            // "Data Source=s;User ID=u". The match ignores case. A null argument throws here.
             string strlog = OleDBConnectionString;
             //适配SQLServer
-            int index = strlog.IndexOf("PROVIDER");  //SQL老登录环境
+            int index = strlog.IndexOf("PROVIDER", StringComparison.OrdinalIgnoreCase);  //SQL老登录环境
             // With no PROVIDER key the string is already in SqlClient form and is returned
             // unchanged.
             if (index < 0 )

@@ -784,11 +784,11 @@ namespace UFIDA.U8.Workflow.Admin.UI
         private static string GetSQLConnctionStr( String OleDBConnectionString )
         {
             string result = OleDBConnectionString;
-            // IndexOf is case-sensitive, so only an uppercase PROVIDER is found. The segment from
+            // IndexOf ignores case, so PROVIDER is found in any case. The segment from
             // PROVIDER through the next ';' is removed, so "PROVIDER=SQLOLEDB;Data Source=s;"
             // becomes "Data Source=s;". Replace drops every copy of that segment. With no ';'
             // after it, everything from PROVIDER on is cut off.
-            int i = result.IndexOf("PROVIDER");
+            int i = result.IndexOf("PROVIDER", StringComparison.OrdinalIgnoreCase);
             if (i < 0)
                 return OleDBConnectionString;
             else

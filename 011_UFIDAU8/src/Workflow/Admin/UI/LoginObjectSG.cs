@@ -36,9 +36,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
         private string GetSQLConnctionStr(string OleDBConnectionString)
         {
             string sConnStr = OleDBConnectionString;
-            // Only the first upper-case "PROVIDER" is found; a lower-case "provider" key is left
-            // in place.
-            int idx = sConnStr.IndexOf("PROVIDER");
+            // The first "PROVIDER" key is found in any case.
+            int idx = sConnStr.IndexOf("PROVIDER", StringComparison.OrdinalIgnoreCase);
             if (idx < 0)
                 return OleDBConnectionString;
             else

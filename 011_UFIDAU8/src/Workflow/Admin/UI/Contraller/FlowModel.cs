@@ -29,9 +29,9 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
         public static string GetSQLConnctionStr(string OleDBConnectionString)
         {
             string Olestr = OleDBConnectionString;
-            // The match is case-sensitive, so only an upper-case "PROVIDER" key is found. For
+            // The match ignores case, so the "Provider" key is found in any case. For
             // example, "PROVIDER=SQLOLEDB;Data Source=s" becomes "Data Source=s".
-            int iPos = Olestr.IndexOf("PROVIDER");
+            int iPos = Olestr.IndexOf("PROVIDER", StringComparison.OrdinalIgnoreCase);
             if (iPos < 0)
             {
                 return OleDBConnectionString;
@@ -58,9 +58,9 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
         public static string GetOLEConnctionStr(string SQLDBConnectionString)
         {
             string Olestr = SQLDBConnectionString;
-            // This is the same case-sensitive check. A string holding "Provider=" in mixed case
-            // gets a second provider prefixed.
-            int iPos = Olestr.IndexOf("PROVIDER");
+            // The same check, ignoring case, so a string that already names its provider gets no
+            // second one.
+            int iPos = Olestr.IndexOf("PROVIDER", StringComparison.OrdinalIgnoreCase);
             if (iPos < 0)
             {
                 // For example, "Data Source=s" becomes "Provider=SQLOLEDB; Data Source=s".
@@ -132,9 +132,10 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
             {
                 FlowAdminException.LogException(ee);
                 string info = ProcessResourceManager.GetString("U8.WF.Admin.flowmodel.00040");
+                return false;
             }
 
-            // Reaching this point, including through the outer catch, always reports success.
+            // Reaching this point reports success.
             res = true;
 
             return res;
@@ -190,6 +191,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
             {
                 FlowAdminException.LogException(ee);
                 string info = ProcessResourceManager.GetString("U8.WF.Admin.flowmodel.00040");
+                return false;
             }
 
             res = true;
@@ -235,7 +237,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
             }
 
             //删除未使用过的取消发布的流程记录
-            bSuc = DeleteUnUsedCanceledPublishFlowMode(ConnectString);
+            bSuc = DeleteUnUsedCanceledPublishFlowMode(ConnectString) && bSuc;
 
             return bSuc;
         }
@@ -617,11 +619,11 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
 
                 string sql = "";
                 // The current release row is archived first, so the version being replaced is kept
-                // before the restore overwrites it. The history insert leaves out PDID, while the
-                // restore step below joins history to release on PDID.
-                sql = "	insert into Table_WorkFlowReleaseHistory(WK_ID,ProcessID,KindID,cAcc_Id,cYear,SL_ID,SolutionID,WorkflowName,Description,DesignVersion,Version,BinaryData,EventID,RuleID,RouterExp,"
+                // before the restore overwrites it. The history insert keeps PDID, which the
+                // restore step below uses to join history to release.
+                sql = "	insert into Table_WorkFlowReleaseHistory(PDID,WK_ID,ProcessID,KindID,cAcc_Id,cYear,SL_ID,SolutionID,WorkflowName,Description,DesignVersion,Version,BinaryData,EventID,RuleID,RouterExp,"
                     + "cBizObjectId,cBizEventId,ReleaseTime,LastUpdatedDateTime,bModifyBizData,bCheckDataPopedom) "
-                    + "select WK_ID,ProcessID,KindID,cAcc_Id,cYear,SL_ID,SolutionID,WorkflowName,Description,DesignVersion,Version,BinaryData,EventID,RuleID,RouterExp,"
+                    + "select PDID,WK_ID,ProcessID,KindID,cAcc_Id,cYear,SL_ID,SolutionID,WorkflowName,Description,DesignVersion,Version,BinaryData,EventID,RuleID,RouterExp,"
                     + "cBizObjectId,cBizEventId,ReleaseTime,LastUpdatedDateTime,bModifyBizData,bCheckDataPopedom "
                     + "from Table_WorkFlowRelease where WK_ID = @WK_ID  And cAcc_Id=@cAcc_Id And cYear=@cYear ";
                 SqlCommand Cmd = new SqlCommand(sql, con);
