@@ -350,10 +350,16 @@ namespace WorkflowAdmin.Tests
             byte[] xml = System.Text.Encoding.UTF8.GetBytes("<Process State=\"0\"><Variable Name=\"amount\" Type=\"System.Decimal\" Value=\"12\" /></Process>");
             AdminWindow.Scalar("update WF_ActiveFlow set Instance=@p0; update Table_WorkFlowRelease set BinaryData=@p0", xml);
             AdminWindow.Scalar("insert into WF_ActiveFlow (PIID,PDID,Version,FlagCode,Instance) values ('AAAAAAAA-0000-0000-0000-000000000002','11111111-1111-1111-1111-111111111111',1,3,@p0)", new byte[] { 1, 2 });
+            AdminWindow.Scalar("delete from Table_WorkFlow; insert into Table_WorkFlow (WK_ID) values ('33333333-3333-3333-3333-333333333333')");   // no binary data: passed over
             using (var w = new AdminWindow())
             {
                 AdminWindow.OnDialogs(f => AdminWindow.Find<Button>(f, "button1").PerformClick(), AdminWindow.Answer(DialogResult.OK));
+                // A run that ends half way leaves the dialog open: it is closed after a while so the checks below fail.
+                var stuck = new Timer { Interval = 10000 };
+                stuck.Tick += delegate { stuck.Dispose(); foreach (Form f in Application.OpenForms.OfType<DataCompress>().ToList()) f.Close(); };
+                stuck.Start();
                 Menu(w, ButtonKeyList.mnuDataCompress);
+                stuck.Dispose();
                 Assert.Equal(1, Convert.ToInt32(AdminWindow.Scalar("select count(*) from WF_ActiveFlow")));
                 byte[] instance = (byte[])AdminWindow.Scalar("select Instance from WF_ActiveFlow");
                 Assert.Equal(0x78, instance[0]);

@@ -55,7 +55,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             InitializeComponent();
             button1.Text = "Do";
             InitEvent();
-            ConnectionString = @"server=dbserver.example;uid=sa;pwd=<password>;database=u8workflow";
+            ConnectionString = String.Empty;
             label1.Text = "0/0";
         }
         #region DataCompress
@@ -318,11 +318,11 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     data = _command.ExecuteScalar();
                     compressing = data as Byte[];
 
-                    // A NULL column gives data == null. CompressBuffer then throws, and the whole
-                    // run ends in the general catch with later rows left unprocessed.
-                    compressed = CompressBuffer(compressing);
+                    // A NULL column gives data == null. Such a row is left as it is and still
+                    // counted as a step.
+                    compressed = compressing == null ? null : CompressBuffer(compressing);
                     //仅数据发生变化才进行更新
-                    if (!compressing.Equals(compressed))
+                    if (compressing != null && !compressing.Equals(compressed))
                     {
                         // Arrays compare by reference, so this runs only when CompressBuffer
                         // produced a new array, meaning the row was not already compressed.
@@ -343,9 +343,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     data = _command.ExecuteScalar();
                     compressing = data as Byte[];
 
-                    compressed = CompressBuffer(compressing);
+                    compressed = compressing == null ? null : CompressBuffer(compressing);
                     //仅数据发生变化才进行更新
-                    if (!compressing.Equals(compressed))
+                    if (compressing != null && !compressing.Equals(compressed))
                     {
                         _command.CommandText = "Update Table_WorkFlow Set BinaryData=@binary Where wk_id=@gid";
                         _command.Parameters["@binary"].Value = compressed;
@@ -364,9 +364,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     data = _command.ExecuteScalar();
                     compressing = data as Byte[];
 
-                    compressed = CompressBuffer(compressing);
+                    compressed = compressing == null ? null : CompressBuffer(compressing);
                     //仅数据发生变化才进行更新
-                    if (!compressing.Equals(compressed))
+                    if (compressing != null && !compressing.Equals(compressed))
                     {
                         _command.CommandText = "Update Table_WorkFlowRelease Set BinaryData=@binary Where wk_id=@gid";
                         _command.Parameters["@binary"].Value = compressed;
@@ -385,9 +385,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     data = _command.ExecuteScalar();
                     compressing = data as Byte[];
 
-                    compressed = CompressBuffer(compressing);
+                    compressed = compressing == null ? null : CompressBuffer(compressing);
                     //仅数据发生变化才进行更新
-                    if (!compressing.Equals(compressed))
+                    if (compressing != null && !compressing.Equals(compressed))
                     {
                         _command.CommandText = "Update Table_WorkFlowReleaseHistory Set BinaryData=@binary Where wk_id=@gid";
                         _command.Parameters["@binary"].Value = compressed;
@@ -406,9 +406,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     data = _command.ExecuteScalar();
                     compressing = data as Byte[];
 
-                    compressed = CompressBuffer(compressing);
+                    compressed = compressing == null ? null : CompressBuffer(compressing);
                     //仅数据发生变化才进行更新
-                    if (!compressing.Equals(compressed))
+                    if (compressing != null && !compressing.Equals(compressed))
                     {
                         _command.CommandText = "Update WF_ActiveFlow Set Instance=@binary Where id=@id";
                         _command.Parameters["@binary"].Value = compressed;
@@ -427,9 +427,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     data = _command.ExecuteScalar();
                     compressing = data as Byte[];
 
-                    compressed = CompressBuffer(compressing);
+                    compressed = compressing == null ? null : CompressBuffer(compressing);
                     //仅数据发生变化才进行更新
-                    if (!compressing.Equals(compressed))
+                    if (compressing != null && !compressing.Equals(compressed))
                     {
                         _command.CommandText = "Update WF_FlowState Set Instance=@binary Where id=@id";
                         _command.Parameters["@binary"].Value = compressed;
