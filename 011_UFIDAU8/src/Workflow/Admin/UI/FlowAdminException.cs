@@ -22,8 +22,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
         /// </summary>
         static FlowAdminException()
         {
-            string installPath = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\SelsaRo\WF\V8.700\Install\CurrentInstPath", (string)null, "").ToString();//设置配置文件路径
+            string installPath = Convert.ToString(Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\SelsaRo\WF\V8.700\Install\CurrentInstPath", (string)null, ""));//设置配置文件路径
             FileInfo fi = new FileInfo(Path.Combine( installPath, @"WorkFlow\AdminLogConfig.xml"));
+            XmlConfigurator.Configure(fi);
             log = log4net.LogManager.GetLogger("LogFileAppender");
         }
 
