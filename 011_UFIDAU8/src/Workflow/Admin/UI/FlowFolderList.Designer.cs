@@ -287,8 +287,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
             // splitter1
             // 
             this.splitter1.Cursor = System.Windows.Forms.Cursors.HSplit;
-            this.splitter1.Dock = System.Windows.Forms.DockStyle.Bottom;
-            this.splitter1.Location = new System.Drawing.Point(0, 461);
+            this.splitter1.Dock = System.Windows.Forms.DockStyle.Top;
+            this.splitter1.Location = new System.Drawing.Point(0, 336);
             this.splitter1.Name = "splitter1";
             this.splitter1.Size = new System.Drawing.Size(680, 3);
             this.splitter1.TabIndex = 3;
@@ -296,8 +296,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
             // 
             // FlowFolderList
             // 
-            this.Controls.Add(this.splitter1);
             this.Controls.Add(graphControl1);
+            this.Controls.Add(this.splitter1);
             this.Controls.Add(this.ultraGrid1);
             this.Name = "FlowFolderList";
             this.Size = new System.Drawing.Size(680, 464);
