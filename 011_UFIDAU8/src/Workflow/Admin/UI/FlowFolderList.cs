@@ -626,9 +626,11 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     components.Dispose();
                 }
             }
-            // Clearing the shared static fields affects every other live instance.
+            // The shared diagram control is cleared only while this instance still holds it;
+            // clearing BMPs affects every other live instance.
             // FlowFolderList_Resize checks for null for this reason.
-            graphControl1 = null;
+            if (graphControl1 != null && this.Contains(graphControl1))
+                graphControl1 = null;
             // After this, GetFlowStatusGraph throws until a constructor refills the table.
             BMPs = null;
             base.Dispose(disposing);
@@ -1115,7 +1117,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 else
                 {
                     this.Version = "current";
-                    if (row.ChildBands == null && this.Version != "current")
+                    if (row.ChildBands == null)
                     {
                         iVersion = row.Cells[1].Value.ToString();
                         this.Version = iVersion;
