@@ -33,8 +33,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		private System.Windows.Forms.Panel FlowInstanceInfo_Fill_Panel;    
 		/// <summary>
 		/// This control is static, so every FlowInstanceInfo shares one diagram. Each constructor
-		/// creates it only if it is null and then clears it. Dispose sets it back to null, so the
-		/// next instance builds a new one.
+		/// creates it only if it is null and then clears it. Dispose of the instance hosting it sets
+		/// it back to null, so the next instance builds a new one.
 		/// </summary>
 		private static GraphControl graphControl1;
 		private System.Windows.Forms.ListView listView1;
@@ -260,9 +260,17 @@ namespace UFIDA.U8.Workflow.Admin.UI
 					components.Dispose();
 				}
 			}
-			// The field is cleared even when disposing is false, so a later FlowInstanceInfo
-			// starts with a fresh diagram.
-			graphControl1 = null;
+			if(_pulse != null)
+			{
+				_pulse.StatusImageChanged -= new EventHandler(_pulse_StatusImageChanged);
+				_pulse = null;
+			}
+			// The field is cleared even when disposing is false, if this instance hosts the
+			// diagram, so a later FlowInstanceInfo starts with a fresh diagram.
+			if(graphControl1 != null && graphControl1.Parent == this)
+			{
+				graphControl1 = null;
+			}
 			base.Dispose( disposing );
 		}
         
