@@ -679,17 +679,12 @@ namespace UFIDA.U8.Workflow.Admin.UI
 					rows[i]["StartPerformer"] = dr["StartPerformer"].ToString();
 
 
-					// Codes "0" and "1" are both shown as running, so a suspended instance looks
-					// the same as a running one in this grid. If reading the code throws, it also
+					// Each code is shown with its own status. If reading the code throws, it
 					// falls back to "0".
 					string sFlag = "0";     // 内部使用数字代表实例状态
 					try
 					{
 						sFlag = dr["FlagCode"].ToString();
-						if (sFlag == "0" || sFlag == "1")
-						{
-							sFlag = "0";
-						}
 					}
 					catch (Exception ex)
 					{
@@ -700,7 +695,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
 					rows[i]["Status"] = sFlag;
 					// The status code is the index into the four-entry BMPs array. Codes 0 to 3
 					// line up with the icons built in GetFlowStatusBMP.
-					rows[i]["Flag"] = this.BMPs[Convert.ToInt32(sFlag)];
+					int iFlag = Convert.ToInt32(sFlag);
+					rows[i]["Flag"] = this.BMPs[(iFlag >= 0 && iFlag < this.BMPs.Length) ? iFlag : 0];
 					rows[i]["mesinfo"] = this.GetFlowStatusInfo(sFlag);
 
 					// The row Tag holds the PIID. The double-click, mouse-down and selection
@@ -1012,7 +1008,6 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
 						//实例ID
 						string flowID = ((Infragistics.Win.UltraWinDataSource.UltraDataRow)row.ListObject).Tag.ToString();
-						this.ModelID = flowID;
 						this.SelectFlowID = flowID;
 
 						Infragistics.Win.UltraWinGrid.RowSelectorUIElement rowSelector = ui.GetAncestor(typeof(Infragistics.Win.UltraWinGrid.RowSelectorUIElement)) as Infragistics.Win.UltraWinGrid.RowSelectorUIElement;
