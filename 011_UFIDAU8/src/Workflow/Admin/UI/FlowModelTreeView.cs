@@ -1021,11 +1021,11 @@ namespace UFIDA.U8.Workflow.Admin.UI
 						flowFolderList.Show();
 						if(version==1)
 						{
-							((FlowFolderList)Agency.GetWorkPlace().CurrentControl).Version="current";
+							flowFolderList.Version="current";
 						}
 						else
 						{
-							((FlowFolderList)Agency.GetWorkPlace().CurrentControl).Version="";
+							flowFolderList.Version="";
 						}
 						flowFolderList.ShowProcessModel(strSelectFlowID);
 						Agency.GetWorkPlace().Refresh(flowFolderList);
