@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using UFIDA.U8.Workflow.Admin.UI;
 
@@ -42,7 +43,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         SelsaRo.U8.Framework.LoginContext.UserData ud;
 
         /// <summary>
-        /// Function IDs passed to ApplyFunctionAuth. LogOut revokes AdminAuthId.
+        /// Function IDs passed to ApplyFunctionAuth. LogOut revokes the ones that were granted.
         /// </summary>
         public const string DesignerAuthId = "AS1701";
         public const string AdminAuthId = "AS1702";
@@ -227,7 +228,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
             // _instance must already exist here.
             if (_instance.AskForAuth)
             {
-                RevokeFunctionAuth(AdminAuthId, _instance.u8Login);
+                foreach (string grantedId in _instance._grantedAuthIds)
+                    RevokeFunctionAuth(grantedId, _instance.u8Login);
+                _instance._grantedAuthIds.Clear();
             }
             try
             {
@@ -259,6 +262,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
         }
 
         private bool _askForAuth = false;
+
+        private List<string> _grantedAuthIds = new List<string>();
 
         public bool AskForAuth
         {
@@ -322,6 +327,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 if (RET)
                 {
                     LoginInfo._instance.AskForAuth = true;
+                    if (!_instance._grantedAuthIds.Contains(authId))
+                        _instance._grantedAuthIds.Add(authId);
                     u8login.SubLogout("AS");
                 }
                 else
