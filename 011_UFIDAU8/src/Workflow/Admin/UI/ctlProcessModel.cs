@@ -14,10 +14,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
 	public partial class ctlProcessModel : System.Windows.Forms.UserControl
 	{
 		/// <summary>
-		/// Static, so every instance of this control shares one graph control; it is created only
-		/// on the first construction and reused afterwards.
+		/// Each instance of this control owns its own graph control, created during construction.
 		/// </summary>
-		private static GraphLib.UI.GraphControl GFControler;
+		private GraphLib.UI.GraphControl GFControler;
 		/// <summary>
 		/// 需要时将此图形应用持久化
 		/// </summary>
