@@ -464,24 +464,26 @@ namespace UFIDA.U8.Workflow.Admin.UI
             OleDbCommand cmd = new OleDbCommand(sSql, con);
             con.Open();
             // CloseConnection makes the connection close together with the reader.
-            OleDbDataReader dr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-            if (dr.HasRows)
+            using (OleDbDataReader dr = cmd.ExecuteReader(CommandBehavior.CloseConnection))
             {
-                dr.Read();
-                string momServer = dr["cParamValue"].ToString();
-                // ToString never returns null, so a DBNull value comes back as "" and makes
-                // ReadDesignTimeSetting skip the MOM setup.
-                if (momServer != null)
+                if (dr.HasRows)
                 {
-                    return momServer;
+                    dr.Read();
+                    string momServer = dr["cParamValue"].ToString();
+                    // ToString never returns null, so a DBNull value comes back as "" and makes
+                    // ReadDesignTimeSetting skip the MOM setup.
+                    if (momServer != null)
+                    {
+                        return momServer;
+                    }
+                    else
+                    {
+                        return "";
+                    }                
                 }
                 else
-                {
                     return "";
-                }                
             }
-            else
-                return "";
         }
 		#endregion
 #region Event Handler
