@@ -513,14 +513,14 @@ namespace UFIDA.U8.Pub.FileManager
                         oleDbMainCommand.CommandText = "delete from subFileTable where [id] =" + fileId.ToString() + " and [database] = ? and [account] = ? and [year] = " + year.ToString()
                                ;
                         SetCommandParameters(database, account);
-                        oleDbMainCommand.ExecuteNonQuery();
+                        fileCount -= oleDbMainCommand.ExecuteNonQuery();
                     }
                     catch (Exception exp)
                     {
                         Debug.WriteLine("UFFileManagerServices:oleDbMainCommand.CommandText:" + oleDbMainCommand.CommandText.ToString());
                         Debug.WriteLine("UFFileManagerServices:DeleteRef2:" + exp.Message.ToString());
                     }
-                    if (fileCount <= 1)
+                    if (fileCount <= 0)
                     {
                         SetFileStatus(fileName, FileStatus.Deleting);
                     }
@@ -1136,8 +1136,8 @@ namespace UFIDA.U8.Pub.FileManager
                     SetCommandParameters(tFileName);
                     int fileId = (int)oleDbMainCommand.ExecuteScalar();
 
-                    oleDbMainCommand.CommandText = "delete from SubFileTable where id=" + fileId.ToString();
-                    SetCommandParameters();
+                    oleDbMainCommand.CommandText = "delete from SubFileTable where id=" + fileId.ToString() + " and [database] = ? and [Account] = ? and [Year] = ?";
+                    SetCommandParameters(database, account, year);
                     oleDbMainCommand.ExecuteNonQuery();
                     oleDbMainCommand.CommandText = "insert into SubFileTable ([id], [database], [Account], [Year]) values ("
                         + fileId.ToString() + ",?,?,?)";
@@ -1150,6 +1150,7 @@ namespace UFIDA.U8.Pub.FileManager
                 log.Error(exp.Message);
                 log.Debug("fileName:" + fileName + "  database:" + database + " account:" + account + " year" + year);
                 log.Debug("oleDbMainCommand.CommandText:" + oleDbMainCommand.CommandText);
+                throw new System.ApplicationException(exp.Message);
             }
             finally
             {

@@ -30,6 +30,11 @@ namespace FileManager.Tests
             Assert.True(s.Fm.AddRef(name, FileServer.Db, "601", 2025));
             Assert.True(s.Fm.DeleteRef(name, FileServer.Db, "601", 2025));
             Assert.Equal(FileStatus.Normal, s.Fm.RequestStatus(name));   // still referenced by 2024
+            Assert.True(s.Fm.DeleteRef(name, FileServer.Db, "602", 2024));
+            Assert.Equal(FileStatus.Normal, s.Fm.RequestStatus(name));   // 602 held no reference
+            s.Fm.CopyFileSQL("{" + name + "}", FileServer.Db, "602", "2024");
+            Assert.Equal(2, s.Sql("select count(*) from SubFileTable s join MainFileInfoTable m on m.id = s.id where m.FileName = ?", name));
+            Assert.True(s.Fm.DeleteRef(name, FileServer.Db, "602", 2024));
             Assert.True(s.Fm.DeleteRef(name, FileServer.Db, "601", 2024));
             Assert.Equal(FileStatus.Deleting, s.Fm.RequestStatus(name));
             Assert.True(s.Fm.DeletedFile(name));
