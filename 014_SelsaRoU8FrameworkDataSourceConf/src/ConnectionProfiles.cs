@@ -365,6 +365,7 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
             }
             // Rebuilding the list also picks a new default if the old one was deleted.
             refreshDataSource();
+            IsChanged = true;
         }
 
         private void cmdUpdate_Click(object sender, System.EventArgs e)
@@ -374,6 +375,8 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
                 Common.CallDataSourceBO().UpdateElement((string)li.Text);
                 this.txtDefault.Text = (string)li.Text;
             }
+            refreshDataSource();
+            IsChanged = true;
         }
 
         private void btnSetPassword_Click(object sender, System.EventArgs e)
