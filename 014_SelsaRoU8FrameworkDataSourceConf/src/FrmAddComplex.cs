@@ -529,7 +529,8 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
 			dsi.DataBaseName = "master";
 			
 			// An empty box means 30 seconds; any other text must parse as an Int32, or Convert
-			// throws, because the Validating handler only shows a message and does not cancel.
+			// throws. The Validating handler only shows a message and does not cancel, so the
+			// callers check the text first.
 			if(this.txtTimeOut.Text.Length==0) 
 				dsi.ConnectTimeout = 30; 
 			else 
@@ -828,6 +829,13 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
 				txtDBServer.Focus();
 				return false;
 			}
+
+			if (this.txtTimeOut.Text.Length != 0 && !IsNumeric(this.txtTimeOut.Text))
+			{
+				CustomMsgBox.ShowMsg(Common.CallU8ResService().GetResString("U8.AA.AppServerConfig.InvalidNumeric"));
+				txtTimeOut.Focus();
+				return false;
+			}
 			return true;
 		}
 
@@ -882,6 +890,12 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
 
 		private void btnSetPassword_Click(object sender, System.EventArgs e)
 		{
+			if (this.txtTimeOut.Text.Length != 0 && !IsNumeric(this.txtTimeOut.Text))
+			{
+				CustomMsgBox.ShowMsg(Common.CallU8ResService().GetResString("U8.AA.AppServerConfig.InvalidNumeric"));
+				txtTimeOut.Focus();
+				return;
+			}
 			DataSourceInfo dsi = new DataSourceInfo();
 			dsi = CollectConnectionInfo();
 

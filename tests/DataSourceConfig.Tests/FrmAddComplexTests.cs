@@ -59,6 +59,9 @@ namespace DataSourceConfig.Tests
             Ui.Fill(d, null, null, null, null, "abc");
             Ui.Run(validate, Ui.Box("U8.AA.AppServerConfig.InvalidNumeric"));
             Assert.Equal("U8.AA.AppServerConfig.InvalidNumeric", Error(d, "txtTimeOut"));
+            Ui.Fill(d, "T", "srv", null, null, null);
+            Ui.Run(() => { Ui.Click(d, "cmdSubmit"); Ui.Click(d, "btnSetPassword"); },
+                Ui.Box("U8.AA.AppServerConfig.InvalidNumeric"), Ui.Box("U8.AA.AppServerConfig.InvalidNumeric"));
             Ui.Fill(d, null, null, null, null, "9999");
             Ui.Run(validate);
             Assert.Equal("", Error(d, "txtTimeOut"));
