@@ -45,8 +45,7 @@ namespace UFIDA.U8.Pub.MessageCenter
         #region IMessageDAO 成员
         public MsgEntity GetMessageById(int id)
         {
-            MsgEntity msg = new MsgEntity();
-            msg = GetMessageByIdFromSqlite(id);
+            MsgEntity msg = GetMessageByIdFromSqlite(id);
             return msg;
 
         }
@@ -144,8 +143,7 @@ namespace UFIDA.U8.Pub.MessageCenter
         }
         public IList GetAllMessages()
         {
-            IList list = new ArrayList();
-            list = GetAllMessagesFromSqlLite();
+            IList list = GetAllMessagesFromSqlLite();
             return list;
         }
         /// <summary>
@@ -392,8 +390,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                         new SQLiteParameter("@attached",msg.Attached),
                         new SQLiteParameter("@token",msg.UserToken)                            
 					};
-                    string insertstr1 = insertStr1.ToString();
-                    SQLiteCommand insertcommand1 = new SQLiteCommand(insertstr1, connection);
+                    SQLiteCommand insertcommand1 = new SQLiteCommand(insertStr1.ToString(), connection);
                     insertcommand1.Parameters.AddRange(parameter1);
                     if (connection.State != ConnectionState.Open)
                     {
@@ -438,8 +435,7 @@ namespace UFIDA.U8.Pub.MessageCenter
         public MsgTypeEntity GetMsgTypeById(int id)
         {
             log.Debug("Begin GetMsgTypeById with id:" + id);
-            MsgTypeEntity msgType = null;
-            msgType = GetMsgTypeByIdFromSqlLite(id);
+            MsgTypeEntity msgType = GetMsgTypeByIdFromSqlLite(id);
             return msgType;
         }
         /// <summary>
@@ -501,8 +497,7 @@ namespace UFIDA.U8.Pub.MessageCenter
         }
         public MsgStyleEntity GetMsgStyleById(int id)
         {
-            MsgStyleEntity msgStyle = null;
-            msgStyle = GetMsgStyleByIdFromSqlLite(id);
+            MsgStyleEntity msgStyle = GetMsgStyleByIdFromSqlLite(id);
             return msgStyle;
 
         }
@@ -561,8 +556,7 @@ namespace UFIDA.U8.Pub.MessageCenter
         }
         public MsgStyleEntity GetMsgStyleBySenderType(int typeid, byte sendType)
         {
-            MsgStyleEntity msgStyle = null;
-            msgStyle = GetMsgStyleBySenderTypeFromSqlLite(typeid, sendType);
+            MsgStyleEntity msgStyle = GetMsgStyleBySenderTypeFromSqlLite(typeid, sendType);
             return msgStyle;
         }
         /// <summary>
@@ -650,8 +644,7 @@ namespace UFIDA.U8.Pub.MessageCenter
 						new SQLiteParameter("@typeid", msgStyle.TypeId),
 						new SQLiteParameter("@sendertype", msgStyle.SenderType)
 					};
-                    string insertstr = insertStr.ToString();
-                    SQLiteCommand insertcommand = new SQLiteCommand(insertstr, connection);
+                    SQLiteCommand insertcommand = new SQLiteCommand(insertStr.ToString(), connection);
                     insertcommand.Parameters.AddRange(parameter);
                     //最终调整为using后，显式打开链接
                     if (connection.State != ConnectionState.Open)
@@ -706,8 +699,7 @@ namespace UFIDA.U8.Pub.MessageCenter
 						new SQLiteParameter("@typeid", msgStyle.TypeId),
 						new SQLiteParameter("@sendertype", msgStyle.SenderType)
 					};
-                    string insertstr1 = insertStr1.ToString();
-                    SQLiteCommand insertcommand1 = new SQLiteCommand(insertstr1, connection);
+                    SQLiteCommand insertcommand1 = new SQLiteCommand(insertStr1.ToString(), connection);
                     insertcommand1.Parameters.AddRange(parameter1);
                     if (connection.State != ConnectionState.Open)
                     {

@@ -47,8 +47,7 @@ namespace FileManageAccessRepairTool
         /// </summary>
         private void SyncSubFileTable(string stroldaccessPath, string strnewAccessPath)
         {
-            System.Data.OleDb.OleDbConnection conn = null;
-            conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + stroldaccessPath);
+            System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + stroldaccessPath);
             string strSql = "select * from SubFileTable";
             conn.ResetState();
             System.Data.OleDb.OleDbCommand myCmd = new System.Data.OleDb.OleDbCommand(strSql, conn);
@@ -79,12 +78,10 @@ namespace FileManageAccessRepairTool
                      // Year and isRefed are ints and go into the SQL text. The two strings and the id use
                      // positional ? markers, which OleDb fills by parameter order, not by name.
                      string strSql2 = "select id from SubFileTable where [database]=? and [Account]=? and [Year]=" + Year.ToString() + " and [isRefed]=" + isRefed.ToString() + " and [id]=?";
-                     System.Data.OleDb.OleDbConnection conn2 = null;
-                     System.Data.OleDb.OleDbCommand myCmd2 = null;
                      // Opens a new connection to the target file for each source row and closes it
                      // at the end of that row.
-                     conn2 = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + strnewAccessPath);
-                     myCmd2 = new System.Data.OleDb.OleDbCommand(strSql2, conn2);
+                     System.Data.OleDb.OleDbConnection conn2 = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + strnewAccessPath);
+                     System.Data.OleDb.OleDbCommand myCmd2 = new System.Data.OleDb.OleDbCommand(strSql2, conn2);
                      myCmd2.Parameters.AddWithValue("@database", strdatabase);
                      myCmd2.Parameters.AddWithValue("@Account", strAccount);
                      myCmd2.Parameters.AddWithValue("@id", id);
@@ -124,8 +121,7 @@ namespace FileManageAccessRepairTool
         private void SyncMainFileInfoTable(string stroldaccessPath, string strnewAccessPath)
         {
             newIds.Clear();
-            System.Data.OleDb.OleDbConnection conn = null;
-            conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + stroldaccessPath);
+            System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + stroldaccessPath);
             string strSql = "select * from MainFileInfoTable";
             System.Data.OleDb.OleDbCommand myCmd = new System.Data.OleDb.OleDbCommand(strSql, conn);
             conn.Open();
@@ -148,10 +144,8 @@ namespace FileManageAccessRepairTool
                      // Matches on FileName alone. A file with the same name but different size or
                      // owner is treated as already present.
                      string strSql2 = "select id from MainFileInfoTable where [FileName]=?";
-                     System.Data.OleDb.OleDbConnection conn2 = null;
-                     System.Data.OleDb.OleDbCommand myCmd2 = null;
-                     conn2 = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + strnewAccessPath);
-                     myCmd2 = new System.Data.OleDb.OleDbCommand(strSql2, conn2);
+                     System.Data.OleDb.OleDbConnection conn2 = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + strnewAccessPath);
+                     System.Data.OleDb.OleDbCommand myCmd2 = new System.Data.OleDb.OleDbCommand(strSql2, conn2);
                      myCmd2.Parameters.AddWithValue("@FileName", strFileName);
                      conn2.Open();
                      object result2 = myCmd2.ExecuteScalar();
@@ -240,27 +234,24 @@ namespace FileManageAccessRepairTool
         private void buttonFileImport_Click(object sender, EventArgs e)
         {
             string strFileDir = textBoxFileDir.Text.ToString().Trim();
-            string strFileNewDGG = textBoxNew.Text.ToString().Trim();
-            string[] Dirs = System.IO.Directory.GetFiles(strFileDir);
+            string strNewAccessFile = textBoxNew.Text.ToString().Trim();
+            string[] filePaths = System.IO.Directory.GetFiles(strFileDir);
 
-            foreach (string dir in Dirs)
+            foreach (string filePath in filePaths)
             {
-               if (System.IO.File.Exists(dir))
+               if (System.IO.File.Exists(filePath))
                {
-                   System.IO.FileInfo fileInfo = new System.IO.FileInfo(dir);
+                   System.IO.FileInfo fileInfo = new System.IO.FileInfo(filePath);
                    string _strFileName = fileInfo.Name;
                    string _strOwnerName = "demo";
-                   long _FileSize = 0;
                    // The size is a long and goes into the SQL text as a decimal number. For
                    // example, 10240 gives "...,10240,0)".
-                   _FileSize = fileInfo.Length;
+                   long _FileSize = fileInfo.Length;
                    int _FileStatus = 0;
 
                      string strSql = "select id from MainFileInfoTable where [FileName]=?";
-                     System.Data.OleDb.OleDbConnection conn = null;
-                     System.Data.OleDb.OleDbCommand myCmd = null;
-                     conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + strFileNewDGG);
-                     myCmd = new System.Data.OleDb.OleDbCommand(strSql, conn);
+                     System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + strNewAccessFile);
+                     System.Data.OleDb.OleDbCommand myCmd = new System.Data.OleDb.OleDbCommand(strSql, conn);
                      myCmd.Parameters.AddWithValue("@FileName", _strFileName);
                      conn.Open();
                      object result = myCmd.ExecuteScalar();
@@ -286,10 +277,9 @@ namespace FileManageAccessRepairTool
         /// </summary>
         private void button2_Click(object sender, EventArgs e)
         {
-            string strFileNewDGG = textBoxNew.Text.ToString();
+            string strNewAccessFile = textBoxNew.Text.ToString();
 
-            System.Data.OleDb.OleDbConnection conn = null;
-            conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + strFileNewDGG);
+            System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + strNewAccessFile);
             string strSql = "select * from MainFileInfoTable";
             conn.ResetState();
             System.Data.OleDb.OleDbCommand myCmd = new System.Data.OleDb.OleDbCommand(strSql, conn);
@@ -306,10 +296,8 @@ namespace FileManageAccessRepairTool
                    else _fid = 0;
 
                      string strSql2 = "select id from SubFileTable where [ID]=" + _fid.ToString();
-                     System.Data.OleDb.OleDbConnection conn2 = null;
-                     System.Data.OleDb.OleDbCommand myCmd2 = null;
-                     conn2 = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + strFileNewDGG);
-                     myCmd2 = new System.Data.OleDb.OleDbCommand(strSql2, conn2);
+                     System.Data.OleDb.OleDbConnection conn2 = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + strNewAccessFile);
+                     System.Data.OleDb.OleDbCommand myCmd2 = new System.Data.OleDb.OleDbCommand(strSql2, conn2);
                      conn2.Open();
                      object result2 = myCmd2.ExecuteScalar();
                      int do_id = 0;

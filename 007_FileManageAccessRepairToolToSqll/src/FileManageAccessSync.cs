@@ -23,15 +23,13 @@ namespace FileManageAccessRepairToolToSqllite
         /// </summary>
         public void SyncMainFileInfoTable(string stroldaccessPath, string strnewAccessPath)
         {
-            OleDbConnection catalogOraCon = null;
-
-            catalogOraCon = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + stroldaccessPath);
+            OleDbConnection catalogAccessCon = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + stroldaccessPath);
 
             string strSql = "select * from MainFileInfoTable";
 
-            OleDbCommand catalogCmd = new OleDbCommand(strSql, catalogOraCon);
+            OleDbCommand catalogCmd = new OleDbCommand(strSql, catalogAccessCon);
 
-            catalogOraCon.Open();
+            catalogAccessCon.Open();
 
             // CloseConnection makes closing the reader also close the Access connection.
             OleDbDataReader catalogRdr = catalogCmd.ExecuteReader(CommandBehavior.CloseConnection);
@@ -120,16 +118,16 @@ namespace FileManageAccessRepairToolToSqllite
                         // It is added again for the insert.
                         cmdU8.Parameters.Clear();
                         SQLiteDataReader ret2 = cmdU8.ExecuteReader();
-                        int recordIsNull = 0;
+                        int takenId = 0;
                         while (ret2.Read())
                         {
                             sOutPut = ret2["id"].ToString();
                             if (sOutPut == "")
                             {
-                                recordIsNull = 0;
+                                takenId = 0;
                             }
                             else
-                            { recordIsNull = int.Parse(sOutPut); }
+                            { takenId = int.Parse(sOutPut); }
                         }
                         ret2.Close();
 
@@ -140,7 +138,7 @@ namespace FileManageAccessRepairToolToSqllite
                             // If the source id is free it is kept, so references to it stay valid.
                             // Otherwise SQLite assigns a new id. For example, source id 7 with id
                             // 7 already used by another file name is inserted under a fresh id.
-                            if (recordIsNull == 0)
+                            if (takenId == 0)
                             {
                                 strSql = @"insert into MainFileInfoTable ([id],[FileName],OwnerName,[FileSize],FileStatus) values (" + id + ",@FileName,@OwnerName," + FileSize + "," + FileStatus + ")";
                             }
@@ -174,7 +172,7 @@ namespace FileManageAccessRepairToolToSqllite
 
                 }
             }
-            catalogOraCon.Close();
+            catalogAccessCon.Close();
 
         }
         /// <summary>
@@ -273,23 +271,23 @@ namespace FileManageAccessRepairToolToSqllite
                             cmdU82.CommandText = strSql;
                             cmdU82.Parameters.Clear();
                             SQLiteDataReader ret3 = cmdU82.ExecuteReader();
-                            int recordIsNull = 0;
+                            int takenId = 0;
                             while (ret3.Read())
                             {
                                 sOutPut = ret3["id"].ToString();
                                 if (sOutPut == "")
                                 {
-                                    recordIsNull = 0;
+                                    takenId = 0;
                                 }
                                 else
-                                { recordIsNull = int.Parse(sOutPut); }
+                                { takenId = int.Parse(sOutPut); }
                             }
                             ret3.Close();
 
 
                             if (recordId == 0)
                             {
-                                if (recordIsNull == 0)
+                                if (takenId == 0)
                                 {
                                     strSql = @"insert into MainFileInfoTable ([id],[FileName],OwnerName,[FileSize],FileStatus) values (" + id + ",@FileName,@OwnerName," + FileSize + "," + FileStatus + ")";
                                 }
@@ -346,19 +344,17 @@ namespace FileManageAccessRepairToolToSqllite
         /// </summary>
         public void SyncSubFileTable(string stroldaccessPath, string strnewAccessPath)
         {
-            OleDbConnection catalogOraCon = null;
-
-            catalogOraCon = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + stroldaccessPath);
+            OleDbConnection catalogAccessCon = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + stroldaccessPath);
 
             string strSql = "select * from SubFileTable";
 
             // ResetState refreshes the State property before the check below, so Open is called
             // only when the connection is not already open.
-            catalogOraCon.ResetState();
-            OleDbCommand catalogCmd = new OleDbCommand(strSql, catalogOraCon);
-            if (catalogOraCon.State != System.Data.ConnectionState.Open)
+            catalogAccessCon.ResetState();
+            OleDbCommand catalogCmd = new OleDbCommand(strSql, catalogAccessCon);
+            if (catalogAccessCon.State != System.Data.ConnectionState.Open)
             {
-                catalogOraCon.Open();
+                catalogAccessCon.Open();
             }
 
             OleDbDataReader catalogRdr = catalogCmd.ExecuteReader(CommandBehavior.CloseConnection);
@@ -457,7 +453,7 @@ namespace FileManageAccessRepairToolToSqllite
 
                 }
             }
-            catalogOraCon.Close();
+            catalogAccessCon.Close();
         }
         /// <summary>
         /// SQLite-to-SQLite version of SyncSubFileTable, with the same five-field match and the
@@ -599,20 +595,19 @@ namespace FileManageAccessRepairToolToSqllite
         /// </summary>
         public void SyncAccessFilesInfosTable(string m_filedir, string strnewAccessPath)
         {
-            string[] sfileName = Directory.GetFiles(m_filedir, "*", System.IO.SearchOption.TopDirectoryOnly);
+            string[] filePaths = Directory.GetFiles(m_filedir, "*", System.IO.SearchOption.TopDirectoryOnly);
 
-            foreach (string Name in sfileName)
+            foreach (string filePath in filePaths)
             {
                 // Guards against a file removed between the directory listing and this point.
-                if (File.Exists(Name))
+                if (File.Exists(filePath))
                 {
-                    FileInfo fileinfo = new FileInfo(Name);
+                    FileInfo fileinfo = new FileInfo(filePath);
                     string FileName = fileinfo.Name;
                     string OwnerName = "demo";
                     // The length is kept as Int64, so files over 2 GB are stored with their full
                     // size.
-                    Int64 FileSize = 0;
-                    FileSize = fileinfo.Length;
+                    Int64 FileSize = fileinfo.Length;
                     int FileStatus = 0;
 
                     string connectionString = "Data Source=" + strnewAccessPath + " ;Version=3;";

@@ -397,8 +397,8 @@ namespace UFIDA.U8.Pub.MessageCenter
                     log.Error("PeldaVik.U8.MA.MessageCenterPlugin.MAMessageCenter 加载失败！");
                     return;
                 }
-                object isa = pluginType.InvokeMember(null, BindingFlags.CreateInstance | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, null, null);
-                if (isa == null)
+                object pluginInstance = pluginType.InvokeMember(null, BindingFlags.CreateInstance | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, null, null);
+                if (pluginInstance == null)
                 {
                     log.Error("实例化YonYou.U8.MA.MessageCenterPlugin.MAMessageCenter失败！");
                 }
@@ -407,7 +407,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                 ParameterModifier[] paramModifiers = new ParameterModifier[] { param };
                 string message = "";
                 object[] args = new object[] { header, content, message };
-                pluginType.InvokeMember("SendMessage", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, isa, args, paramModifiers, null, null);
+                pluginType.InvokeMember("SendMessage", BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, pluginInstance, args, paramModifiers, null, null);
                 message = args[2] as string ?? "";
                 if (message != "")
                 {
@@ -576,10 +576,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                 messagecontent = messageNode.InnerXml.ToString();
                 try
                 {
-                    Byte[] EncryptStr = System.Text.UTF8Encoding.UTF8.GetBytes(messagecontent);
-                    string Encowen64String = System.Convert.ToBase64String(EncryptStr);
-
-                    messagecontent = Encowen64String;
+                    messagecontent = System.Convert.ToBase64String(System.Text.UTF8Encoding.UTF8.GetBytes(messagecontent));
                 }
                 catch (Exception)
                 {
@@ -955,9 +952,7 @@ namespace UFIDA.U8.Pub.MessageCenter
         public string PostMessage(int typeId, string header, string content)
         {
             log.Debug("content " + content);
-            string assdllPath = Assembly.GetExecutingAssembly().Location;
-            
-         OutputDebugStringByNet ("MessageClient: " + assdllPath);
+         OutputDebugStringByNet ("MessageClient: " + Assembly.GetExecutingAssembly().Location);
             MessageDispatcher.LoadDependentAssemblyDll_DotNet();
             MessageDispatcher.LoaddependentAssemblyDll_VC();
 
@@ -975,19 +970,16 @@ namespace UFIDA.U8.Pub.MessageCenter
 
             if (typeId == 5)
             {
-                String weichatRes = SenderWeiChatQiYeService(header, content);
-                return weichatRes;
+                return SenderWeiChatQiYeService(header, content);
             }
             if (typeId == 4)
             {
-                String weichatRes = SenderWeiChatGongZhongService(header, content);
-                return weichatRes;
+                return SenderWeiChatGongZhongService(header, content);
             }
 
              if (typeId == 7)
             {
-                String weichatRes = SenderWeiChatPushMessageService(header, content);
-                return weichatRes;
+                return SenderWeiChatPushMessageService(header, content);
             }
 
             if (typeId == 6 && !string.IsNullOrEmpty(header))
@@ -1018,9 +1010,9 @@ namespace UFIDA.U8.Pub.MessageCenter
                 }
             }
 
-            MsgTypeEntity listmsgType = msgDao.GetMsgTypeById(typeId);
+            MsgTypeEntity msgType = msgDao.GetMsgTypeById(typeId);
            
-            if (listmsgType == null)
+            if (msgType == null)
             {
                 log.Warn("类型不存在，请使用定义好的消息类型");
                 throw new ArgumentException("类型不存在，请使用定义好的消息类型");
@@ -1031,7 +1023,7 @@ namespace UFIDA.U8.Pub.MessageCenter
 
            schemaStream.Close();
             if (content.Length < 10 * 1024 * 1024)
-               ValidateMsg(content, listmsgType.Schema);
+               ValidateMsg(content, msgType.Schema);
 
             
 
@@ -1061,20 +1053,20 @@ namespace UFIDA.U8.Pub.MessageCenter
                     if (tempFileAttach.Length < 2)
                         continue;
 
-                    String uploadFile = Path.Combine(SQLDAOImp.GetInstallPath(), "attach");
+                    String uploadDir = Path.Combine(SQLDAOImp.GetInstallPath(), "attach");
 
 
                   
 
-                    if (!Directory.Exists(uploadFile))
-                        Directory.CreateDirectory(uploadFile);
+                    if (!Directory.Exists(uploadDir))
+                        Directory.CreateDirectory(uploadDir);
 
                     String tempFilePathStr = tempFileAttach[0].ToString();
 
                   
                     System.Diagnostics.Debug.WriteLine(string.Format("开始处理附件:",tempFilePathStr));
                    
-                    String destFileName = Path.Combine(uploadFile, Path.GetFileName(tempFilePathStr));
+                    String destFileName = Path.Combine(uploadDir, Path.GetFileName(tempFilePathStr));
 
                     System.Diagnostics.Debug.WriteLine(string.Format("开始处理附件:", destFileName));
                     
@@ -1083,7 +1075,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                     //判断文件是否已经存在，那么就需要重新生成新的文件名
                     if (System.IO.File.Exists(destFileName))
                     {
-                        bool IsDeleteFile = false;
+                        bool deleteFailed = false;
                         try
                         {
                             System.IO.File.Delete(destFileName);
@@ -1091,11 +1083,11 @@ namespace UFIDA.U8.Pub.MessageCenter
                         catch (Exception )
                         {
                            //说明文件有问题，存在文件不能被删除；
-                            IsDeleteFile = true;
+                            deleteFailed = true;
                         }
 
                         //发现文件是不能够删除的，或者被锁定不予被删除。
-                        if (IsDeleteFile)
+                        if (deleteFailed)
                         {
                             Random random=new Random ();
 
@@ -1106,7 +1098,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                             String strUUIndex = intnumb.ToString() + "-" + strTime;
 
                             int createNewDir=10;
-                          String destDirNameByTime=Path.Combine(uploadFile, strUUIndex);
+                          String destDirNameByTime=Path.Combine(uploadDir, strUUIndex);
                           System.Diagnostics.Debug.WriteLine(string.Format("开始处理附件1:", destDirNameByTime));
 
                          
@@ -1116,7 +1108,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                                 intnumb = random.Next(intnumb, int.MaxValue);
                                 strUUIndex = intnumb.ToString() + "-" + strTime;
 
-                                 destDirNameByTime = Path.Combine(uploadFile, strUUIndex);
+                                 destDirNameByTime = Path.Combine(uploadDir, strUUIndex);
                                  System.Diagnostics.Debug.WriteLine(string.Format("开始处理附件2:", destDirNameByTime));
                                 
                                 
@@ -1128,7 +1120,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                               if (Directory.Exists(destDirNameByTime))
                               {
 
-                                   destDirNameByTime = Path.Combine(uploadFile, System.Guid.NewGuid().ToString());
+                                   destDirNameByTime = Path.Combine(uploadDir, System.Guid.NewGuid().ToString());
                                    System.Diagnostics.Debug.WriteLine(string.Format("开始处理附件3:", destDirNameByTime));
                                  
 
@@ -1151,9 +1143,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                     BinaryWriter bw = new BinaryWriter(File.Open(destFileName, FileMode.Create));
                     try
                     {
-                        Byte[] dd = Convert.FromBase64String(tempFileAttach[1]);
-
-                        bw.Write(dd);
+                        bw.Write(Convert.FromBase64String(tempFileAttach[1]));
                     }
                     catch (Exception ex)
                     {
@@ -1284,9 +1274,7 @@ namespace UFIDA.U8.Pub.MessageCenter
         
             bool blClient = false;
             log.Debug("PostMessageForClient::content " + context);
-            string clientdllPath = Assembly.GetExecutingAssembly().Location;
-
-            OutputDebugStringByNet("MessageClient: " + clientdllPath);
+            OutputDebugStringByNet("MessageClient: " + Assembly.GetExecutingAssembly().Location);
             MessageDispatcher.LoadDependentAssemblyDll_DotNet();
             MessageDispatcher.LoaddependentAssemblyDll_VC();
 
@@ -1299,9 +1287,9 @@ namespace UFIDA.U8.Pub.MessageCenter
 
             
 
-            MsgTypeEntity listmsgType = msgDao.GetMsgTypeById(typeId);
+            MsgTypeEntity msgType = msgDao.GetMsgTypeById(typeId);
 
-            if (listmsgType == null)
+            if (msgType == null)
             {
                 log.Warn("类型不存在，请使用定义好的消息类型");
                 log.Debug("PostMessageForClient::类型不存在，请使用定义好的消息类型");
@@ -1313,7 +1301,7 @@ namespace UFIDA.U8.Pub.MessageCenter
 
             schemaStream.Close();
             if (context.Length < 10 * 1024 * 1024)
-                ValidateMsg(context, listmsgType.Schema);
+                ValidateMsg(context, msgType.Schema);
 
 
 
@@ -1344,20 +1332,20 @@ namespace UFIDA.U8.Pub.MessageCenter
                     if (tempFileAttach.Length < 2)
                         continue;
 
-                    String uploadFile = Path.Combine(SQLDAOImp.GetInstallPath(), "attach");
+                    String uploadDir = Path.Combine(SQLDAOImp.GetInstallPath(), "attach");
 
 
 
 
-                    if (!Directory.Exists(uploadFile))
-                        Directory.CreateDirectory(uploadFile);
+                    if (!Directory.Exists(uploadDir))
+                        Directory.CreateDirectory(uploadDir);
 
                     String tempFilePathStr = tempFileAttach[0].ToString();
 
 
                     System.Diagnostics.Debug.WriteLine(string.Format("开始处理附件:", tempFilePathStr));
 
-                    String destFileName = Path.Combine(uploadFile, Path.GetFileName(tempFilePathStr));
+                    String destFileName = Path.Combine(uploadDir, Path.GetFileName(tempFilePathStr));
 
                     System.Diagnostics.Debug.WriteLine(string.Format("开始处理附件:", destFileName));
 
@@ -1366,7 +1354,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                     //判断文件是否已经存在，那么就需要重新生成新的文件名
                     if (System.IO.File.Exists(destFileName))
                     {
-                        bool IsDeleteFile = false;
+                        bool deleteFailed = false;
                         try
                         {
                             System.IO.File.Delete(destFileName);
@@ -1374,11 +1362,11 @@ namespace UFIDA.U8.Pub.MessageCenter
                         catch (Exception)
                         {
                             //说明文件有问题，存在文件不能被删除；
-                            IsDeleteFile = true;
+                            deleteFailed = true;
                         }
 
                         //发现文件是不能够删除的，或者被锁定不予被删除。
-                        if (IsDeleteFile)
+                        if (deleteFailed)
                         {
                             Random random = new Random();
 
@@ -1389,7 +1377,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                             String strUUIndex = intnumb.ToString() + "-" + strTime;
 
                             int createNewDir = 10;
-                            String destDirNameByTime = Path.Combine(uploadFile, strUUIndex);
+                            String destDirNameByTime = Path.Combine(uploadDir, strUUIndex);
                             System.Diagnostics.Debug.WriteLine(string.Format("开始处理附件1:", destDirNameByTime));
 
 
@@ -1399,7 +1387,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                                 intnumb = random.Next(intnumb, int.MaxValue);
                                 strUUIndex = intnumb.ToString() + "-" + strTime;
 
-                                destDirNameByTime = Path.Combine(uploadFile, strUUIndex);
+                                destDirNameByTime = Path.Combine(uploadDir, strUUIndex);
                                 System.Diagnostics.Debug.WriteLine(string.Format("开始处理附件2:", destDirNameByTime));
 
 
@@ -1411,7 +1399,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                                 if (Directory.Exists(destDirNameByTime))
                                 {
 
-                                    destDirNameByTime = Path.Combine(uploadFile, System.Guid.NewGuid().ToString());
+                                    destDirNameByTime = Path.Combine(uploadDir, System.Guid.NewGuid().ToString());
                                     System.Diagnostics.Debug.WriteLine(string.Format("开始处理附件3:", destDirNameByTime));
 
 
@@ -1434,9 +1422,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                     BinaryWriter bw = new BinaryWriter(File.Open(destFileName, FileMode.Create));
                     try
                     {
-                        Byte[] dd = Convert.FromBase64String(tempFileAttach[1]);
-
-                        bw.Write(dd);
+                        bw.Write(Convert.FromBase64String(tempFileAttach[1]));
                     }
                     catch (Exception ex)
                     {
@@ -1780,7 +1766,7 @@ namespace UFIDA.U8.Pub.MessageCenter
      
               
 
-                bool blsendmail77 = false;
+                bool blSentBySmtp = false;
                 try
                 {
 
@@ -1802,17 +1788,17 @@ namespace UFIDA.U8.Pub.MessageCenter
                         myEmail.Dispose();
 
                       OutputDebugStringByNet("SendMailSuccess");
-                        blsendmail77 = true;
+                        blSentBySmtp = true;
                     }
                     else
                     {
                         UFIDA.U8.Pub.MessageCenter.MailSender.SetEmailRegistry("SendMailByNetMessageSenderForClient", "1");
-                        blsendmail77 = false;
+                        blSentBySmtp = false;
                     }
 
                     #endregion
 
-                    blmailsenderflag = blsendmail77;
+                    blmailsenderflag = blSentBySmtp;
                 }
                 catch (Exception ex)
                 {
@@ -1860,7 +1846,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                     else
                     {
                         OutputDebugStringByNet("SendMailByMessageSenderForClient_NotSuccess,Now BY ufmailForClient.dll");
-                        blsendmail77 = false;
+                        blSentBySmtp = false;
 
                         log.Error("5smtpclient.send 异常:!" + ex.Message);
 
@@ -1870,7 +1856,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                 }
 
 
-                if (blsendmail77 == false)
+                if (blSentBySmtp == false)
                 {
                     //当SmtpClient发送失败之后，需要通过ufmailForClient.dll进行发送邮件信息.
                     StringBuilder serror = new StringBuilder(255);
@@ -1980,7 +1966,7 @@ namespace UFIDA.U8.Pub.MessageCenter
         }
         public static string IsNeedDeleteFromSendMailFailedMessageTable(String smtpServer, String sendmailAddress, String sendmailError)
         {
-            String tmpFileValue = "";
+            String resultValue = "";
             bool blReceiveMailNotExit = false;
            
 
@@ -1996,9 +1982,9 @@ namespace UFIDA.U8.Pub.MessageCenter
 						 System.Xml.XmlDocument xmldom = new System.Xml.XmlDocument();
 						 xmldom.XmlResolver = null;
 						 xmldom.Load(strFSXMLFile);
-						 System.Xml.XmlNodeList books = xmldom.SelectNodes("MsgCenterSendMail/mailDealWith/ReveiveMailNotExist");
+						 System.Xml.XmlNodeList notExistNodes = xmldom.SelectNodes("MsgCenterSendMail/mailDealWith/ReveiveMailNotExist");
 						   	   
-						 foreach (System.Xml.XmlNode node in books)
+						 foreach (System.Xml.XmlNode node in notExistNodes)
                            
 						  {
 							 
@@ -2042,11 +2028,11 @@ namespace UFIDA.U8.Pub.MessageCenter
           
             if (blReceiveMailNotExit == true)
             {
-                tmpFileValue = "TRUE:";
+                resultValue = "TRUE:";
             }
             if (blReceiveMailNotExit == false)
             {
-                tmpFileValue = "FALSE:";
+                resultValue = "FALSE:";
             }
 
 
@@ -2055,7 +2041,7 @@ namespace UFIDA.U8.Pub.MessageCenter
             System.Diagnostics.Debug.WriteLine("IsNeedDeleteFromSendMailFailedMessageTable end ");
           #endregion
 
-            return tmpFileValue;
+            return resultValue;
 
 
         }
@@ -2444,19 +2430,19 @@ namespace UFIDA.U8.Pub.MessageCenter
             byte result = 0;
             if (string.Compare("SMS", senderType,true) == 0)
             {
-                result = 1;
+                result = (byte)SenderType.SMST;
             }
             else if (string.Compare("mail", senderType, true) == 0)
             {
-                result = 2;
+                result = (byte)SenderType.MAIL;
             }
             else if (string.Compare("portal", senderType, true) == 0)
             {
-                result = 4;
+                result = (byte)SenderType.PTLM;
             }
             else if (string.Compare("IM", senderType, true) == 0)
             {
-                result = 8;
+                result = (byte)SenderType.IM;
             }
             return result;
         }
@@ -2472,9 +2458,8 @@ namespace UFIDA.U8.Pub.MessageCenter
             XmlSerializer serializer = new XmlSerializer(typeof(MessageHeader));
             if (serializer.CanDeserialize(new XmlTextReader(new StringReader(header))))
             {
-                MessageHeader msgHeader = (MessageHeader)serializer.Deserialize(
+                return (MessageHeader)serializer.Deserialize(
                     new StringReader(header));
-                return msgHeader;
             }
             else
             {

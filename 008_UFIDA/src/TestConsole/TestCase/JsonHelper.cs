@@ -17,8 +17,7 @@ namespace TestConsole.TestCase
             JsonSerializer serializer = new JsonSerializer();
             StringReader sr = new StringReader(json);
             object o = serializer.Deserialize(new JsonTextReader(sr), typeof(T));
-            T t = o as T;
-            return t;
+            return o as T;
         }
 
         /// <summary>
@@ -30,8 +29,7 @@ namespace TestConsole.TestCase
             StringReader sr = new StringReader(json);
             // Input must be a JSON array; a JSON null gives a null list, not an empty one.
             object o = serializer.Deserialize(new JsonTextReader(sr), typeof(List<T>));
-            List<T> list = o as List<T>;
-            return list;
+            return o as List<T>;
         }
 
         /// <summary>  

@@ -20,9 +20,9 @@ namespace UFIDA.U8.Pub.MessageCenter
             log.Info("Begin Load Assembly!");
             // Creating the loader hooks assembly resolution to this assembly's folder before
             // MessageSender needs its dependencies.
-            assembly = new AssemblyLoader();
+            assemblyLoader = new AssemblyLoader();
             log.Info("End Load Assembly!");
-            log.Debug(assembly);
+            log.Debug(assemblyLoader);
             try
             {
                 sender = new MessageSender();
@@ -89,9 +89,7 @@ namespace UFIDA.U8.Pub.MessageCenter
         {
             log.Info("message client Begin calling PostMessage log");
 
-            string msgClientPostMessageLocation = System.Reflection.Assembly.GetExecutingAssembly().Location;
-
-            OutputDebugStringByNet("MessageClientPostMessage: " + msgClientPostMessageLocation);
+            OutputDebugStringByNet("MessageClientPostMessage: " + System.Reflection.Assembly.GetExecutingAssembly().Location);
 
             // The load is repeated on every post, so a host that skipped or lost the constructor's
             // load still has the libraries.
@@ -102,8 +100,7 @@ namespace UFIDA.U8.Pub.MessageCenter
             OutputDebugStringByNet("message client Begin calling PostMessage");
             
 
-            string tpsStr = Convert.ToString(typeId);
-            OutputDebugStringByNet(tpsStr);
+            OutputDebugStringByNet(Convert.ToString(typeId));
             OutputDebugStringByNet(header);
             OutputDebugStringByNet(content);
             bool messageIsSent = false;
@@ -144,11 +141,11 @@ namespace UFIDA.U8.Pub.MessageCenter
                 {
                     if (senderForClient == null)
                         senderForClient = new MessageSenderForClient();
-                    string NestStatus = senderForClient.PostMessageForWeiChat(typeId, header, content);
+                    string netStatus = senderForClient.PostMessageForWeiChat(typeId, header, content);
                     // Only this status means the internet channel is unreachable and the standard
                     // sender should take over. Any other status counts as delivered and returns at
                     // once, skipping the end log.
-                    if (NestStatus == "Netnotconnect_Client")
+                    if (netStatus == "Netnotconnect_Client")
                     {
                         messageIsSent = false;
                     }
@@ -214,7 +211,7 @@ namespace UFIDA.U8.Pub.MessageCenter
 
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(typeof(MessageClient));
 
-        private static AssemblyLoader assembly;
+        private static AssemblyLoader assemblyLoader;
 
         private static String dllpathBase;
     }

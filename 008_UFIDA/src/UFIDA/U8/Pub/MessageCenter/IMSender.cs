@@ -34,12 +34,12 @@ namespace UFIDA.U8.Pub.MessageCenter
             string path = "";
 
             // 注册表中获取程序所在路径 
-            Microsoft.Win32.RegistryKey Registry = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Selsaro\WF\V8.700\Install\CurrentInstPath");
-            if (Registry != null)
+            Microsoft.Win32.RegistryKey installKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Selsaro\WF\V8.700\Install\CurrentInstPath");
+            if (installKey != null)
             {
-                if (Registry.GetValue("") != null)
-                    path = (string)Registry.GetValue("");
-                Registry.Close();
+                if (installKey.GetValue("") != null)
+                    path = (string)installKey.GetValue("");
+                installKey.Close();
             }
 
             // 解析 .Login.BO.config 获取 UTU 服务端参数
@@ -54,15 +54,15 @@ namespace UFIDA.U8.Pub.MessageCenter
 
                 XmlNamespaceManager nsMgr = new XmlNamespaceManager(xmlDoc.NameTable);
                 nsMgr.AddNamespace("p", "http://www.selsaro.com.cn/U8/Configuration");
-                XmlNode xx = xmlDoc.SelectSingleNode("//p:u8appserversettings", nsMgr);
-                if (xx != null)
+                XmlNode settingsNode = xmlDoc.SelectSingleNode("//p:u8appserversettings", nsMgr);
+                if (settingsNode != null)
                 {
-                    XmlNode adds = xx.SelectSingleNode("p:add[@key='UTUServer']", nsMgr);
+                    XmlNode addNode = settingsNode.SelectSingleNode("p:add[@key='UTUServer']", nsMgr);
 
-                    if (adds != null)
+                    if (addNode != null)
                     {
                         // Throws if the add element has no value attribute.
-                        IMServer = adds.Attributes["value"].InnerText;
+                        IMServer = addNode.Attributes["value"].InnerText;
                     }
                 }
             }
@@ -119,8 +119,7 @@ namespace UFIDA.U8.Pub.MessageCenter
                 string format = "开始发送UTU信息 LoginInfo={0} header={1} content={2}";
 
                 // The password is masked before the login string is logged.
-                string strLog = string.Format(format, loginInfo.Replace("Password='" + utuPassword + "'", "Password='***'"), IMHeader, msgStr);
-                log.Debug(strLog);
+                log.Debug(string.Format(format, loginInfo.Replace("Password='" + utuPassword + "'", "Password='***'"), IMHeader, msgStr));
                 helper.SendMessage(loginInfo, IMHeader, msgStr);
                 log.Debug("完成发送UTU信息");
                 Trace.WriteLine("完成发送UTU信息");

@@ -36,8 +36,7 @@ namespace SelsaRo.U8.Framework.InvokeService.AssemblyUtil
       private void OnAssemblyLoaded(object sender, AssemblyLoadEventArgs args)
       {
         string[] strs = args.LoadedAssembly.Location.Split('\\');
-        int index = strs.Length - 1;
-        string fileName = strs[index];
+        string fileName = strs[strs.Length - 1];
 		 string message = string.Format( "Loaded Assembly:{0}", args.LoadedAssembly.Location );
       }
 
@@ -53,20 +52,20 @@ namespace SelsaRo.U8.Framework.InvokeService.AssemblyUtil
         String assemblyFile = strs[0] + ".dll";
        
         //直接使用构造Assembly 不能造成程序集间的引用  改为LoadFrom()方式
-        String workDir = Path.Combine(_referPath, assemblyFile); 
+        String assemblyPath = Path.Combine(_referPath, assemblyFile); 
         Assembly CurrentAssembly = null;
         try
         {
 			
             // LoadFrom lets dependencies of the loaded assembly resolve from its folder as well. A
             // failure returns null, so the runtime raises its usual load error.
-            CurrentAssembly = Assembly.LoadFrom(workDir);
+            CurrentAssembly = Assembly.LoadFrom(assemblyPath);
 
-			string message = string.Format( "Succeed Load Assembly:{0} Succeed!", workDir );
+			string message = string.Format( "Succeed Load Assembly:{0} Succeed!", assemblyPath );
         }
         catch (Exception ex)
         {
-			string message = string.Format( "Load Assembly:{0} Failed!\nEX:{1}", workDir, ex.Message );
+			string message = string.Format( "Load Assembly:{0} Failed!\nEX:{1}", assemblyPath, ex.Message );
         }
         return CurrentAssembly;
       }
@@ -77,8 +76,7 @@ namespace SelsaRo.U8.Framework.InvokeService.AssemblyUtil
 	  /// <returns></returns>
 	  private string GetCurrentAssemblyPath()
 	  {
-		  Assembly nowAssembly=Assembly.GetCallingAssembly();
-		  return nowAssembly.Location;
+		  return Assembly.GetCallingAssembly().Location;
         }
 
        private static string _referPath;
