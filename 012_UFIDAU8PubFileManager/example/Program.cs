@@ -1,5 +1,5 @@
 // Example caller of the file manager: does the part of the programs that use FileManagerClient
-// (J6 file operations, J7 package/unpackage) and the task server's calls of the COM TrashFileCleaner (J9).
+// (file operations, package/unpackage) and the task server's calls of the COM TrashFileCleaner.
 //   FileManagerExample files <host:port> <database> <account> <year> <local file>
 //   FileManagerExample delete <host:port> <database> <account> <year> <server file name>
 //   FileManagerExample package <host:port> <database> <account> <year> <to account> <to year> [password]

@@ -72,13 +72,9 @@ namespace UFIDA.U8.Pub.FileManager
         {
             try
             {
-                IntPtr pHeap = IntPtr.Zero;
-                UInt32 currentThreadId = 0;
-                UInt32 currentPid = 0;
-
-                pHeap = GetProcessHeap();
-                currentPid = GetCurrentProcessId();
-                currentThreadId = GetCurrentThreadId();
+                IntPtr pHeap = GetProcessHeap();
+                UInt32 currentPid = GetCurrentProcessId();
+                UInt32 currentThreadId = GetCurrentThreadId();
 
                 // The heap handle goes through ToInt32, which throws in a 64-bit process when the
                 // handle does not fit in 32 bits.
@@ -226,10 +222,10 @@ FileManagerBGServices.log.Debug("UFIDA.U8.Pub.FileManager.TrashFileCleaner UserT
                 // name is appended directly, e.g. "...;" + "database=UFDATA_001_2023".
                 sConnString = sConnString + "database=UFDATA_" + sAccount + "_" + sYear.ToString();
 
-                string serverInfo = "";
-                // serverInfo starts empty and receives the U8 data source through the ref
+                string u8DataSource = "";
+                // u8DataSource starts empty and receives the U8 data source through the ref
                 // parameter; the returned file server info string goes to the client.
-                UFileClient.SetServerInfoStr(GetFileServerInfo(sAccount, sYear, sDataSource, sAppServer, sUserToken, ref serverInfo));
+                UFileClient.SetServerInfoStr(GetFileServerInfo(sAccount, sYear, sDataSource, sAppServer, sUserToken, ref u8DataSource));
                 UFileClient.FileOperator = "UFFSManager";
                 UFileClient.OperatorPassWord = "<file-operator-password>";
 
@@ -262,7 +258,7 @@ FileManagerBGServices.log.Debug("UFIDA.U8.Pub.FileManager.TrashFileCleaner UserT
                         sw.WriteLine("#EMPTY#");
                         sw.Close();
                         sw = null;
-                        UFileClient.ClearRedundanceFiles(serverInfo, sAccount, (int)sYear, sAccEmpty);
+                        UFileClient.ClearRedundanceFiles(u8DataSource, sAccount, (int)sYear, sAccEmpty);
                     }
                 }
                 else//非空账套
@@ -274,7 +270,7 @@ FileManagerBGServices.log.Debug("UFIDA.U8.Pub.FileManager.TrashFileCleaner UserT
                     // the "#EMPTY#" marker file instead.
                     if (fi.Length > 0)	//有效业务日期
                     {
-                        m_Log.Debug("begin ClearRedundanceFiles: account=" + sAccount + @",year=" + sYear + @",datasource=" + serverInfo + @",AccFile=" + AccFile);
+                        m_Log.Debug("begin ClearRedundanceFiles: account=" + sAccount + @",year=" + sYear + @",datasource=" + u8DataSource + @",AccFile=" + AccFile);
                         StreamReader sr = File.OpenText(AccFile);
                         // Splits on "\r\n" only and drops empty entries, so a trailing newline or
                         // blank line adds no date; a file with lone "\n" separators stays one
@@ -293,7 +289,7 @@ FileManagerBGServices.log.Debug("UFIDA.U8.Pub.FileManager.TrashFileCleaner UserT
                         // (the server's cleaner splits on CRLF), built in the directory of AccFile
                         // rather than the temp directory.
                         arcFile.Close();
-                        UFileClient.ClearRedundanceFiles(serverInfo, sAccount, (int)sYear, arcFullName);
+                        UFileClient.ClearRedundanceFiles(u8DataSource, sAccount, (int)sYear, arcFullName);
                     }
                     else//无效业务日期
                     {
@@ -302,8 +298,8 @@ FileManagerBGServices.log.Debug("UFIDA.U8.Pub.FileManager.TrashFileCleaner UserT
                         sw.WriteLine("#EMPTY#");
                         sw.Close();
                         sw = null;
-                        m_Log.Debug("begin ClearRedundanceFiles: account=" + sAccount + @",year=" + sYear + @",datasource=" + serverInfo + @",AccFile=" + sAccEmpty);
-                        UFileClient.ClearRedundanceFiles(serverInfo, sAccount, (int)sYear, sAccEmpty);
+                        m_Log.Debug("begin ClearRedundanceFiles: account=" + sAccount + @",year=" + sYear + @",datasource=" + u8DataSource + @",AccFile=" + sAccEmpty);
+                        UFileClient.ClearRedundanceFiles(u8DataSource, sAccount, (int)sYear, sAccEmpty);
                     }
                 }
                 return resultXml.OuterXml;
@@ -440,8 +436,8 @@ FileManagerBGServices.log.Debug("UFIDA.U8.Pub.FileManager.TrashFileCleaner UserT
                         // throw and ends the whole run.
                         Int16 year = accSet.GetInt16(1);
 
-                        string serverInfo = "";
-                        UFileClient.SetServerInfoStr(GetFileServerInfo(account, year, DataSource, computerName, "", ref serverInfo));
+                        string u8DataSource = "";
+                        UFileClient.SetServerInfoStr(GetFileServerInfo(account, year, DataSource, computerName, "", ref u8DataSource));
                         UFileClient.FileOperator = "UFFSManager";
                         UFileClient.OperatorPassWord = "<file-operator-password>";
                         string connString;
@@ -464,7 +460,7 @@ FileManagerBGServices.log.Debug("UFIDA.U8.Pub.FileManager.TrashFileCleaner UserT
                                 wtr.WriteLine("#EMPTY#");
                                 wtr.Close();
                                 wtr = null;
-                                UFileClient.ClearRedundanceFiles(serverInfo, account, (int)year, sAccEmpty);
+                                UFileClient.ClearRedundanceFiles(u8DataSource, account, (int)year, sAccEmpty);
                             }
                         }
                         else//非空账套
@@ -473,10 +469,10 @@ FileManagerBGServices.log.Debug("UFIDA.U8.Pub.FileManager.TrashFileCleaner UserT
                             FileInfo fi = new FileInfo(AccFile);
                             if (fi.Length > 0)	//有效业务日期
                             {
-                                m_Log.Debug("begin ClearRedundanceFiles: account=" + account + @",year=" + year + @",datasource=" + serverInfo + @",AccFile=" + AccFile);
+                                m_Log.Debug("begin ClearRedundanceFiles: account=" + account + @",year=" + year + @",datasource=" + u8DataSource + @",AccFile=" + AccFile);
                                 // AccFile is passed straight through; the on-demand path copies its
                                 // names into a list file first.
-                                UFileClient.ClearRedundanceFiles(serverInfo, account, (int)year, AccFile);
+                                UFileClient.ClearRedundanceFiles(u8DataSource, account, (int)year, AccFile);
 
                             }
                             else//无效业务日期
@@ -486,8 +482,8 @@ FileManagerBGServices.log.Debug("UFIDA.U8.Pub.FileManager.TrashFileCleaner UserT
                                 wtr.WriteLine("#EMPTY#");
                                 wtr.Close();
                                 wtr = null;
-                                m_Log.Debug("begin ClearRedundanceFiles: account=" + account + @",year=" + year + @",datasource=" + serverInfo + @",AccFile=" + sAccEmpty);
-                                UFileClient.ClearRedundanceFiles(serverInfo, account, (int)year, sAccEmpty);
+                                m_Log.Debug("begin ClearRedundanceFiles: account=" + account + @",year=" + year + @",datasource=" + u8DataSource + @",AccFile=" + sAccEmpty);
+                                UFileClient.ClearRedundanceFiles(u8DataSource, account, (int)year, sAccEmpty);
                             }
                         }
                     }

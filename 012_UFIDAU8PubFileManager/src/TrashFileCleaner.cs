@@ -33,9 +33,8 @@ namespace UFIDA.U8.Pub.FileManager
             // exception goes back to the caller.
             Int16 sYear = Int16.Parse(argsElement.Attributes.GetNamedItem("year").InnerText);
             // The values are placed into the attributes without XML escaping.
-            string result = string.Format(@"<alert success='1' description='文件清理执行完毕' account='{0}' year='{1}'>
+            return string.Format(@"<alert success='1' description='文件清理执行完毕' account='{0}' year='{1}'>
 					                <mail description=''/><sms description=''/></alert>", sAccount, sYear.ToString());
-            return result;
         }
 
         /// <summary>

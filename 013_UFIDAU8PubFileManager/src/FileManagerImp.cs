@@ -383,10 +383,10 @@ namespace UFIDA.U8.Pub.FileManager
                 oleDbMainCommand.Connection = conn;
 
                 conn.Open();
-                object fileStatus = oleDbMainCommand.ExecuteScalar();
+                object sizeObj = oleDbMainCommand.ExecuteScalar();
 
                 //返回文件大小
-                if (fileStatus == null)
+                if (sizeObj == null)
                 {
                     return 0;
                 }
@@ -394,7 +394,7 @@ namespace UFIDA.U8.Pub.FileManager
                 {
                     try
                     {
-                        long.TryParse((fileStatus.ToString()), out fsize);
+                        long.TryParse((sizeObj.ToString()), out fsize);
                     }
                     catch (Exception exp)
                     {
@@ -567,14 +567,14 @@ namespace UFIDA.U8.Pub.FileManager
 
                 oleDbMainCommand.CommandText = "delete from MainFileInfoTable where ( [fileName] = ?)";
                 SetCommandParameters(fileName);
-                int fileId = oleDbMainCommand.ExecuteNonQuery();
+                int deletedRows = oleDbMainCommand.ExecuteNonQuery();
 
                 ThreadPool.QueueUserWorkItem(delegate(object o)
                 {
                     DeleteTargetUFFileManagerServicesAccessories();
                 });
 
-                if (fileId == 1)
+                if (deletedRows == 1)
                 {
 
                     try
@@ -659,8 +659,7 @@ namespace UFIDA.U8.Pub.FileManager
                     FileInfo fi = new FileInfo(s);
                     DateTime dt = fi.LastWriteTime;
                     DateTime n = System.DateTime.Now;
-                    long ticks = n.Ticks - dt.Ticks;
-                    TimeSpan ts = new TimeSpan(ticks);
+                    TimeSpan ts = new TimeSpan(n.Ticks - dt.Ticks);
 
                     //如果附件文件在2天内未被修改过，就删除这个文件
                     if (ts.TotalDays > 2)
@@ -1102,8 +1101,7 @@ namespace UFIDA.U8.Pub.FileManager
                 fc.dbConnStr = connStr;
                 fc.accessoriesPath = GetAccessoriesPath();
 
-                ThreadStart cleanRunner = new ThreadStart(fc.DoCleaning);
-                Thread cleanTask = new Thread(cleanRunner);
+                Thread cleanTask = new Thread(new ThreadStart(fc.DoCleaning));
                 cleanTask.Start();
             }
         }
@@ -1178,9 +1176,9 @@ namespace UFIDA.U8.Pub.FileManager
                 conn.Open();
                 oleDbMainCommand.CommandText = "select id from MainFileInfoTable where ( [fileName] = ?)";
                 SetCommandParameters(fileName);
-                object timeObj = oleDbMainCommand.ExecuteScalar();
+                object idObj = oleDbMainCommand.ExecuteScalar();
 
-                if (timeObj == System.DBNull.Value || timeObj == null)
+                if (idObj == System.DBNull.Value || idObj == null)
                 {
                     oleDbMainCommand.CommandText = "insert into MainFileInfoTable ([FileName],OwnerName,[FileSize],FileStatus) values (?,?,"
                          + fileSize.ToString() + "," + ((int)fileStatus).ToString() + ")";
@@ -1190,9 +1188,9 @@ namespace UFIDA.U8.Pub.FileManager
 
                     oleDbMainCommand.CommandText = "select id from MainFileInfoTable where ( [fileName] = ?)";
                     SetCommandParameters(fileName);
-                    timeObj = oleDbMainCommand.ExecuteScalar();
+                    idObj = oleDbMainCommand.ExecuteScalar();
 
-                    int fileId = (int)timeObj;
+                    int fileId = (int)idObj;
                     oleDbMainCommand.CommandText = "insert into SubFileTable ([id], [database], [Account], [Year]) values ("
                         + fileId.ToString() + ",?,?," + year.ToString() + ")";
                     SetCommandParameters(database, account);
@@ -1211,13 +1209,13 @@ namespace UFIDA.U8.Pub.FileManager
                     SetCommandParameters(owner, fileName);
                     oleDbMainCommand.ExecuteNonQuery();
 
-                    int fileId = (int)timeObj;
+                    int fileId = (int)idObj;
                     oleDbMainCommand.CommandText = "select id from SubFileTable where ([id] = " + fileId.ToString()
                         + " and year = " + year.ToString() + " and account = ? and database = ?)";
                     SetCommandParameters(account, database);
-                    timeObj = oleDbMainCommand.ExecuteScalar();
+                    idObj = oleDbMainCommand.ExecuteScalar();
 
-                    if (timeObj == null || timeObj == System.DBNull.Value)
+                    if (idObj == null || idObj == System.DBNull.Value)
                     {
                         oleDbMainCommand.CommandText = "insert into SubFileTable ([id], [database], [Account], [Year]) values ("
                               + fileId.ToString() + ",?,?," + year.ToString() + ")";
@@ -1262,9 +1260,9 @@ namespace UFIDA.U8.Pub.FileManager
                 conn.Open();
                 oleDbMainCommand.CommandText = "select id from MainFileInfoTable where ( [fileName] = ?)";
                 SetCommandParameters(fileName);
-                object timeObj = oleDbMainCommand.ExecuteScalar();
+                object idObj = oleDbMainCommand.ExecuteScalar();
 
-                if (timeObj == System.DBNull.Value || timeObj == null)
+                if (idObj == System.DBNull.Value || idObj == null)
                 {
                     oleDbMainCommand.CommandText = "insert into MainFileInfoTable ([FileName],OwnerName,[FileSize],FileStatus) values (?,?,"
                          + fileSize.ToString() + "," + ((int)fileStatus).ToString() + ")";
@@ -1274,9 +1272,9 @@ namespace UFIDA.U8.Pub.FileManager
 
                     oleDbMainCommand.CommandText = "select id from MainFileInfoTable where ( [fileName] = ?)";
                     SetCommandParameters(fileName);
-                    timeObj = oleDbMainCommand.ExecuteScalar();
+                    idObj = oleDbMainCommand.ExecuteScalar();
 
-                    int fileId = (int)timeObj;
+                    int fileId = (int)idObj;
                     oleDbMainCommand.CommandText = "insert into SubFileTable ([id], [database], [Account], [Year]) values ("
                         + fileId.ToString() + ",?,?," + year.ToString() + ")";
                     SetCommandParameters(database, account);
@@ -1295,13 +1293,13 @@ namespace UFIDA.U8.Pub.FileManager
                     SetCommandParameters(owner, fileName);
                     oleDbMainCommand.ExecuteNonQuery();
 
-                    int fileId = (int)timeObj;
+                    int fileId = (int)idObj;
                     oleDbMainCommand.CommandText = "select id from SubFileTable where ([id] = " + fileId.ToString()
                         + " and year = " + year.ToString() + " and account = ?)";
                     SetCommandParameters(account);
-                    timeObj = oleDbMainCommand.ExecuteScalar();
+                    idObj = oleDbMainCommand.ExecuteScalar();
 
-                    if (timeObj == null || timeObj == System.DBNull.Value)
+                    if (idObj == null || idObj == System.DBNull.Value)
                     {
                         oleDbMainCommand.CommandText = "insert into SubFileTable ([id], [database], [Account], [Year]) values ("
                               + fileId.ToString() + ",?,?," + year.ToString() + ")";
@@ -1387,8 +1385,7 @@ namespace UFIDA.U8.Pub.FileManager
         // 获得文件的真实创建时间
         public DateTime GetFileUpLoadTime(string FileName)
         {
-            String FullName = GetAccessoriesPath() + FileName;
-            FileInfo file = new FileInfo(FullName);
+            FileInfo file = new FileInfo(GetAccessoriesPath() + FileName);
             return file.CreationTime;
         }
 
@@ -1406,13 +1403,13 @@ namespace UFIDA.U8.Pub.FileManager
 
                 oleDbMainCommand.CommandText = "select OwnerName from MainFileInfoTable where [FileName]=?";
                 SetCommandParameters(fileName);
-                object idObj = oleDbMainCommand.ExecuteScalar();
-                if (idObj == System.DBNull.Value || idObj == null)
+                object ownerObj = oleDbMainCommand.ExecuteScalar();
+                if (ownerObj == System.DBNull.Value || ownerObj == null)
                 {
                     return string.Empty;
                 }
 
-                return idObj.ToString();
+                return ownerObj.ToString();
             }
             catch (Exception exp)
             {

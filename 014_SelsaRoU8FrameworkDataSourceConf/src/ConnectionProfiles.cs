@@ -25,7 +25,7 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
         /// Set to true while the code itself changes check marks. This lets lvDataSource_ItemCheck
         /// tell those changes apart from user clicks and allow unchecks it would otherwise block.
         /// </summary>
-        private bool lvDataSourceClicked =false;
+        private bool lvDataSourceCheckedByCode =false;
 
         public ConnectionProfiles()
         {
@@ -38,7 +38,7 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
 
         private void refreshDataSource()
         {
-            lvDataSourceClicked = false;
+            lvDataSourceCheckedByCode = false;
             string DefaultDataSource = SelsaRo.U8.Framework.DataSourceConfig.BO.ConfigFromXML.GetDefaultDataSource();
             this.txtDefault.Text = DefaultDataSource;
             this.lvDataSource.Items.Clear();
@@ -69,9 +69,9 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
                 this.txtDefault.Text = this.lvDataSource.Items[0].Text;
                 // With the flag set, ItemCheck treats this check as code-driven. It still saves
                 // the default and sets IsChanged.
-                lvDataSourceClicked = true;
+                lvDataSourceCheckedByCode = true;
                 this.lvDataSource.Items[0].Checked = true;
-                lvDataSourceClicked = false;
+                lvDataSourceCheckedByCode = false;
             }
 
 
@@ -356,11 +356,11 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
                 {
                     // The second argument is true only when the deleted profile is the current
                     // default.
-                    Common.CallDataSourceBO().DeleteElement((string)li.Text, true);
+                    Common.CallDataSourceBO().DeleteElement(li.Text, true);
                 }
                 else
                 {
-                    Common.CallDataSourceBO().DeleteElement((string)li.Text, false);
+                    Common.CallDataSourceBO().DeleteElement(li.Text, false);
                 }
             }
             // Rebuilding the list also picks a new default if the old one was deleted.
@@ -372,8 +372,8 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
         {
             foreach (ListViewItem li in this.lvDataSource.SelectedItems)
             {
-                Common.CallDataSourceBO().UpdateElement((string)li.Text);
-                this.txtDefault.Text = (string)li.Text;
+                Common.CallDataSourceBO().UpdateElement(li.Text);
+                this.txtDefault.Text = li.Text;
             }
             refreshDataSource();
             IsChanged = true;
@@ -410,8 +410,7 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
                 {
                    SynTaskServicePara Para = new SynTaskServicePara();
                    Para.DefaultCode =this.txtDefault.Text;
-                    ThreadStart ts = new ThreadStart(Para.ThreadRestartService);
-                    Thread MyThread = new Thread(ts);
+                    Thread MyThread = new Thread(new ThreadStart(Para.ThreadRestartService));
                     // The thread is started and not joined, so closing the dialog does not wait
                     // for the restart.
                     MyThread.Start();
@@ -466,7 +465,7 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
                                     {
                                         // Looks up the profile by the item text, which is the key
                                         // of the code2DataSource map.
-                                        DataSourceInfo ds = (DataSourceInfo)code2DataSource[(string)li.Text];
+                                        DataSourceInfo ds = (DataSourceInfo)code2DataSource[li.Text];
                                         FrmAddComplex fm = new FrmAddComplex(ds);
                                         fm.code2DataSource = code2DataSource;
                                         if (fm.ShowDialog() == DialogResult.OK)
@@ -500,11 +499,11 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
                                         {
                                             if (this.txtDefault.Text == li.Text)
                                             {
-                                                Common.CallDataSourceBO().DeleteElement((string)li.Text, true);
+                                                Common.CallDataSourceBO().DeleteElement(li.Text, true);
                                             }
                                             else
                                             {
-                                                Common.CallDataSourceBO().DeleteElement((string)li.Text, false);
+                                                Common.CallDataSourceBO().DeleteElement(li.Text, false);
                                             }
                                         }
                                         refreshDataSource();
@@ -521,8 +520,8 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
                             // checked code as the default.
                             foreach (ListViewItem li in this.lvDataSource.CheckedItems)
                             {
-                                Common.CallDataSourceBO().UpdateElement((string)li.Text);
-                                this.txtDefault.Text = (string)li.Text;
+                                Common.CallDataSourceBO().UpdateElement(li.Text);
+                                this.txtDefault.Text = li.Text;
                             }
                             IsChanged = true;
                             break;
@@ -563,7 +562,7 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
             {
                 // Blocks a user from unchecking the only checked item, so there is always a
                 // default. The flag lets code-driven unchecks through.
-                if (e.CurrentValue == CheckState.Checked && this.lvDataSource.CheckedItems.Count == 1 &&!lvDataSourceClicked )
+                if (e.CurrentValue == CheckState.Checked && this.lvDataSource.CheckedItems.Count == 1 &&!lvDataSourceCheckedByCode )
                 {
                     e.NewValue = CheckState.Checked;
                     return;
@@ -572,19 +571,19 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
                 // Checking a new item saves it as the default at once.
                 if (e.CurrentValue == CheckState.Unchecked)
                 {
-                    Common.CallDataSourceBO().UpdateElement((string)this.lvDataSource.Items[e.Index].Text);
-                    this.txtDefault.Text = (string)this.lvDataSource.Items[e.Index].Text;
+                    Common.CallDataSourceBO().UpdateElement(this.lvDataSource.Items[e.Index].Text);
+                    this.txtDefault.Text = this.lvDataSource.Items[e.Index].Text;
                     IsChanged = true;
                     // The flag must be set before the loop. Each temp.Checked = false raises this
                     // handler again, and without the flag the first test would re-check the old
                     // default.
-                    lvDataSourceClicked = true ;
+                    lvDataSourceCheckedByCode = true ;
                     e.NewValue = CheckState.Checked;
                     foreach (ListViewItem temp in this.lvDataSource.CheckedItems)
                     {
                         if (e.Index != temp.Index) temp.Checked = false; 
                     }
-                    lvDataSourceClicked = false ;
+                    lvDataSourceCheckedByCode = false ;
                 }
             }
             catch (System.Exception ex) { MessageBox.Show(ex.Message); }

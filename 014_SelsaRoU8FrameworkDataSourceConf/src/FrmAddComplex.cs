@@ -413,8 +413,7 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
 		{
 			//validate
 			if (!ValidateInput()) return;
-			DataSourceInfo dsi = new DataSourceInfo();
-			dsi = CollectConnectionInfo();
+			DataSourceInfo dsi = CollectConnectionInfo();
 			// CodeName is set before the save is tried, so it holds the code even when saving
 			// fails.
 			CodeName = dsi.DataSourceCode;
@@ -471,9 +470,8 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
 					// The restart runs on its own thread so the dialog can close without waiting
 					// for it; exceptions thrown inside that thread are not caught by this try
 					// block.
-					System.Threading.ThreadStart ts = new System.Threading.ThreadStart( sp.ThreadRestartService ); 
 					//创建线程  
-					System.Threading.Thread t = new System.Threading.Thread( ts ); 
+					System.Threading.Thread t = new System.Threading.Thread( new System.Threading.ThreadStart( sp.ThreadRestartService ) ); 
 					//运行新线程  
 					t.Start();
 				}
@@ -575,8 +573,7 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
 		{
 			//validate
 			if (!ValidateInput())return;
-			DataSourceInfo dsi = new DataSourceInfo();
-			dsi = CollectConnectionInfo();
+			DataSourceInfo dsi = CollectConnectionInfo();
 
 			try
 			{
@@ -896,8 +893,7 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
 				txtTimeOut.Focus();
 				return;
 			}
-			DataSourceInfo dsi = new DataSourceInfo();
-			dsi = CollectConnectionInfo();
+			DataSourceInfo dsi = CollectConnectionInfo();
 
 			//判断Windows集成安全性方式
 			if (dsi.UseTrusted)

@@ -214,8 +214,8 @@ namespace SelsaRo.U8.Framework.Login.BO
                 // The year comes from data.iBeginYear, not from m_AccYear.
                 myCommand.Parameters.AddWithValue("@iYear", data.iBeginYear);
                 myCommand.Parameters.Add("@cUser_Id", SqlDbType.NVarChar).Value = m_UserId ?? String.Empty;
-                Object reader = myCommand.ExecuteScalar();
-                if (reader != null)
+                Object adminRow = myCommand.ExecuteScalar();
+                if (adminRow != null)
                 {
                     bResult = true;
                 }
@@ -223,16 +223,14 @@ namespace SelsaRo.U8.Framework.Login.BO
                 if (!bResult)
                 {
 
-                    String sql = "Select distinct cGroup_id from ufsystem..UA_Role where cuser_id=@cUser_Id";
                     // This reuses the command, so @cUser_Id is still bound here.
-                    myCommand.CommandText = sql;
+                    myCommand.CommandText = "Select distinct cGroup_id from ufsystem..UA_Role where cuser_id=@cUser_Id";
                     SqlDataReader dr = myCommand.ExecuteReader();
                     while (dr.Read())
                     {
                         roles += ",'" + (String)dr["cGroup_id"] + "'";
                     }
-                    String c = ",";
-                    roles = roles.TrimStart(c.ToCharArray());
+                    roles = roles.TrimStart(",".ToCharArray());
                     dr.Close();
                 }
             }
