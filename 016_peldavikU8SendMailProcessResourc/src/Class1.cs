@@ -138,10 +138,7 @@ namespace peldavik.U8.SendMail.ProcessResourceManager
         /// <param name="ex">日志信息</param>
         public static void WriteLog(Exception ex)
         {
-            string Mes;
-            Mes = ex.Message + "\r\n" + ex.StackTrace;
-
-            WriteLog(Mes);
+            WriteLog(ex.Message + "\r\n" + ex.StackTrace);
         }
 
 

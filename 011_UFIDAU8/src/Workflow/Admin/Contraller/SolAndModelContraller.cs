@@ -73,7 +73,6 @@ namespace UFIDA.U8.Workflow.Admin.Contraller
             switch (key)
             {
                 case "release":
-                    sql = "";
                     // An empty slid selects released models that belong to no solution. A null
                     // slid throws NullReferenceException here.
                     if (slid.Equals(""))
@@ -94,7 +93,6 @@ namespace UFIDA.U8.Workflow.Admin.Contraller
                     }
                     break;
                 case "preRelease":
-                    sql = "";
                     if (slid.Equals(""))
                     {
                         // Pre-release means rows of Table_WorkFlow with Status=1, the same filter

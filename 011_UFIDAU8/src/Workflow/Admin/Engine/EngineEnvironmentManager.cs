@@ -220,10 +220,8 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
             string Sql = "select * from wf_engine where  (inuse is  null) or (inuse = 1)";
             ArrayList EngineObjectBrokerList = new ArrayList();
 
-			EngineBroker Eng = null;
-
             //ADD 工作流任务独立执行器，AppServerName == ServerName
-            Eng = new EngineBroker(_AppServer, _AppServer);
+            EngineBroker Eng = new EngineBroker(_AppServer, _AppServer);
             Eng.EngineServerDescrption = _AppServer;
             EngineObjectBrokerList.Add(Eng);
 
@@ -355,8 +353,7 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
 		/// <returns></returns>
 		public bool SetAppServerName(string AppServerName)
 		{
-			string mSQLPath = mConnectionString;
-			using (SqlConnection cn = new SqlConnection(mSQLPath))
+			using (SqlConnection cn = new SqlConnection(mConnectionString))
 			{
 				try
 				{
@@ -403,8 +400,7 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
 		/// <returns></returns>
 		public bool SetDataSource(string DataSourceName)
 		{
-			string mSQLPath = mConnectionString;
-			using (SqlConnection cn = new SqlConnection(mSQLPath))
+			using (SqlConnection cn = new SqlConnection(mConnectionString))
 			{
 				try
 				{
@@ -445,18 +441,16 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
         /// so ParamType must be between 0 and 255. The value itself is sent as ntext, so it has no
         /// length limit.
         /// </summary>
-        private bool UpdateEngineParam(string EngineName, string ParamID, string ParamName, int ParamType)
+        private bool UpdateEngineParam(string ParamValue, string ParamID, string ParamName, int ParamType)
         {
             //set a connection
-            string mSQLPath = mConnectionString;
-            using (SqlConnection cn = new SqlConnection(mSQLPath))
+            using (SqlConnection cn = new SqlConnection(mConnectionString))
             {
                 try
                 {
-                    string stringSql = "";
                     // Every row with this cParamID is updated. If none exists, nothing changes and
                     // true is still returned.
-                    stringSql = "UPDATE  Table_EngineParam set cParamName=@cParamName,cParamType=@cParamType,cParamValue=@cParamValue WHERE  cParamID=@cParamID";
+                    string stringSql = "UPDATE  Table_EngineParam set cParamName=@cParamName,cParamType=@cParamType,cParamValue=@cParamValue WHERE  cParamID=@cParamID";
                     SqlCommand Cmd = new SqlCommand(stringSql, cn);
                     Cmd.Parameters.Add(new SqlParameter("@cParamID", SqlDbType.NVarChar, 60));
                     Cmd.Parameters["@cParamID"].Value = ParamID;
@@ -465,7 +459,7 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
                     Cmd.Parameters.Add(new SqlParameter("@cParamType", SqlDbType.TinyInt));
                     Cmd.Parameters["@cParamType"].Value = ParamType;
                     Cmd.Parameters.Add(new SqlParameter("@cParamValue", SqlDbType.NText));
-                    Cmd.Parameters["@cParamValue"].Value = EngineName;
+                    Cmd.Parameters["@cParamValue"].Value = ParamValue;
                     cn.Open();
                     Cmd.ExecuteNonQuery();
                 }
@@ -487,17 +481,15 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
         /// This does not check for an existing row. Any duplicate-key handling depends on the
         /// table's constraints and would show up as a SqlException, which returns false.
         /// </summary>
-        private bool InsertEngineParam(string EngineName, string ParamID, string ParamName, int ParamType)
+        private bool InsertEngineParam(string ParamValue, string ParamID, string ParamName, int ParamType)
         {
             //set a connection
-            string mSQLPath = mConnectionString;
-            using (SqlConnection cn = new SqlConnection(mSQLPath))
+            using (SqlConnection cn = new SqlConnection(mConnectionString))
             {
                 try
                 {
                   
-                    string stringSql = "";
-                    stringSql = "Insert into  Table_EngineParam (cParamID,cParamName,cParamType,cParamValue) " +
+                    string stringSql = "Insert into  Table_EngineParam (cParamID,cParamName,cParamType,cParamValue) " +
                                 " Values(@cParamID,@cParamName,@cParamType,@cParamValue )";
                     SqlCommand Cmd = new SqlCommand(stringSql, cn);
                     Cmd.Parameters.Add(new SqlParameter("@cParamID", SqlDbType.NVarChar, 60));
@@ -507,7 +499,7 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
                     Cmd.Parameters.Add(new SqlParameter("@cParamType", SqlDbType.TinyInt));
                     Cmd.Parameters["@cParamType"].Value = ParamType;
                     Cmd.Parameters.Add(new SqlParameter("@cParamValue", SqlDbType.NText));
-                    Cmd.Parameters["@cParamValue"].Value = EngineName;
+                    Cmd.Parameters["@cParamValue"].Value = ParamValue;
                     cn.Open();
                     Cmd.ExecuteNonQuery();
                 }

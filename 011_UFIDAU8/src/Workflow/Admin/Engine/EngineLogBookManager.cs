@@ -182,10 +182,10 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
 				System.Data.SqlClient.SqlDataReader oSqlDataReader  = oSqlCommand.ExecuteReader();
 				// A count query always returns exactly one row, so this single Read is enough.
 				oSqlDataReader.Read();
-				int i = Convert.ToInt32( oSqlDataReader["logcount"].ToString());
+				int logCount = Convert.ToInt32( oSqlDataReader["logcount"].ToString());
 				// Archiving an empty current log is refused, so no archive index row is created
 				// without any entries.
-				if (i<1)
+				if (logCount<1)
 				{
 					mResultInfo.Result = false;
 					mResultInfo.Message = peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.AdminBO.enginelogbookmanager.00011");

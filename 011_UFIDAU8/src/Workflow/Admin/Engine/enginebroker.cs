@@ -114,8 +114,7 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
         /// <returns>true成功 or false 错误原因在errMessage返回</returns>
         public bool EngineStart(ref string errMessage)
         {
-            UFIDA.U8.Workflow.Common.EngineProxy model = null;
-            model = (UFIDA.U8.Workflow.Common.EngineProxy)UFIDA.U8.Workflow.Common.EngineProxy.LoginIn(_u8Login, mEngineServerName, ref errMessage);
+            UFIDA.U8.Workflow.Common.EngineProxy model = (UFIDA.U8.Workflow.Common.EngineProxy)UFIDA.U8.Workflow.Common.EngineProxy.LoginIn(_u8Login, mEngineServerName, ref errMessage);
             if(model == null)
             {
                 errMessage = ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.AdminBO.enginebroker.00001");//引擎名称不正确！
@@ -140,8 +139,7 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
         /// <returns>true成功 or false 错误原因在errMessage返回</returns>
         public bool GetEngineStatus(ref string errMessage)
         {
-            UFIDA.U8.Workflow.Common.EngineProxy model = null;
-            model = (UFIDA.U8.Workflow.Common.EngineProxy)UFIDA.U8.Workflow.Common.EngineProxy.LoginIn(_u8Login, mEngineServerName, ref errMessage);
+            UFIDA.U8.Workflow.Common.EngineProxy model = (UFIDA.U8.Workflow.Common.EngineProxy)UFIDA.U8.Workflow.Common.EngineProxy.LoginIn(_u8Login, mEngineServerName, ref errMessage);
             if (model == null)
             {
                 errMessage = ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.AdminBO.enginebroker.00001");//引擎名称不正确！
@@ -161,8 +159,7 @@ namespace UFIDA.U8.WorkFlow.Admin.Engine
         /// <returns>true成功 or false 错误原因在errMessage返回</returns>
         public bool EngineStop(ref string errMessage)
         {
-            UFIDA.U8.Workflow.Common.EngineProxy model = null;
-            model = (UFIDA.U8.Workflow.Common.EngineProxy)UFIDA.U8.Workflow.Common.EngineProxy.LoginIn(_u8Login, mEngineServerName, ref errMessage);
+            UFIDA.U8.Workflow.Common.EngineProxy model = (UFIDA.U8.Workflow.Common.EngineProxy)UFIDA.U8.Workflow.Common.EngineProxy.LoginIn(_u8Login, mEngineServerName, ref errMessage);
             if (model == null)
             {
                 errMessage = ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.AdminBO.enginebroker.00001");//引擎名称不正确！

@@ -67,10 +67,8 @@ namespace UFIDA.U8.WorkFlow.Admin.MOM
 
             // With no default, or a failed login, this still returns a broker with an empty name;
             // that broker's write-off then does nothing.
-            string moomServerName = GetDefaultMOMServerName();
-
             // 建立一个数据交互平台对象
-            return new MOMBroker(moomServerName);
+            return new MOMBroker(GetDefaultMOMServerName());
         }
 
 

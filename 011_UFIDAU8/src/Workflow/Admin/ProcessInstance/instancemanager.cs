@@ -153,11 +153,9 @@ namespace UFIDA.U8.WorkFlow.Admin.ProcessInstance
             " from WF_ActiveFlow   WITH (NOLOCK) left join auditbizobjects abo on abo.cbizobjectid = WF_ActiveFlow.cbizobjectid" +
             "  Where WF_ActiveFlow.PDID =@PDID Order By WF_ActiveFlow.StartTime DESC";
             string sSqlField = " WF_ActiveFlow.ID,WF_ActiveFlow.PIID,WF_ActiveFlow.FlagCode,WF_ActiveFlow.ResultCode,WF_ActiveFlow.StatusCode,WF_ActiveFlow.StartTime,WF_ActiveFlow.StartPerformer,abo.cbizobjectname as VoucherType,WF_ActiveFlow.VoucherId,WF_ActiveFlow.VoucherCode";
-            string sSqlFrom = "";
-            string sSqlTotal = "";
-            sSqlTotal = "select  count(*) as RecordSum from WF_ActiveFlow   WITH (NOLOCK)  Where PDID =@PDID " + Filter;
+            string sSqlTotal = "select  count(*) as RecordSum from WF_ActiveFlow   WITH (NOLOCK)  Where PDID =@PDID " + Filter;
 
-            sSqlFrom = " from WF_ActiveFlow   WITH (NOLOCK) left join auditbizobjects abo on abo.cbizobjectid = WF_ActiveFlow.cbizobjectid" +
+            string sSqlFrom = " from WF_ActiveFlow   WITH (NOLOCK) left join auditbizobjects abo on abo.cbizobjectid = WF_ActiveFlow.cbizobjectid" +
             " Where WF_ActiveFlow.PDID =@PDID " + Filter;
 
             //取得数据绑定

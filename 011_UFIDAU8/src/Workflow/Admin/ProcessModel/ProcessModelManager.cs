@@ -133,8 +133,7 @@ namespace UFIDA.U8.WorkFlow.Admin.ProcessModel
             // A new ResultInfo is always assigned, so callers never see the value they passed in.
             ErrorMessage = new ResultInfo();
             DataSet dataSet = new DataSet();
-            string selectCommand = "";
-            selectCommand = "select  PDID,UniqueKey,WorkflowName,ReleaseTime as LastUpdatedDateTime, '0' as Status,cBizEventId,Version as ReleaseVersion, DesignVersion as Version,WK_ID from Table_WorkFlowReleaseHistory   WITH (NOLOCK) where WK_ID=@WK_ID Order By ReleaseVersion DESC";
+            string selectCommand = "select  PDID,UniqueKey,WorkflowName,ReleaseTime as LastUpdatedDateTime, '0' as Status,cBizEventId,Version as ReleaseVersion, DesignVersion as Version,WK_ID from Table_WorkFlowReleaseHistory   WITH (NOLOCK) where WK_ID=@WK_ID Order By ReleaseVersion DESC";
             SqlConnection connection = null;
             try
             {
@@ -466,21 +465,21 @@ namespace UFIDA.U8.WorkFlow.Admin.ProcessModel
                 builder.Append("@id" + index + ",");
                 index++;
             }
-            string str2 = builder.ToString();
+            string placeholders = builder.ToString();
             // Any non-empty list yields at least "@id0," (5 characters). This check therefore only
             // catches an empty list.
-            if (str2.Length <= 2)
+            if (placeholders.Length <= 2)
             {
                 return dictionary;
             }
             // Drops the trailing comma left by the loop.
-            str2 = str2.Substring(0, str2.Length - 1);
+            placeholders = placeholders.Substring(0, placeholders.Length - 1);
             SqlConnection connection = null;
             try
             {
                 SqlDataReader reader;
                 connection = new SqlConnection(this.mConnectionString);
-                string cmdText = string.Format("select wk_id ,designversion from  Table_WorkFlowrelease where wk_id in( {0})", str2);
+                string cmdText = string.Format("select wk_id ,designversion from  Table_WorkFlowrelease where wk_id in( {0})", placeholders);
                 SqlCommand command = new SqlCommand(cmdText, connection);
                 for (int i = 0; i < ids.Count; i++)
                 {
@@ -590,8 +589,7 @@ namespace UFIDA.U8.WorkFlow.Admin.ProcessModel
             try
             {
                 connection = new SqlConnection(ConnectionString);
-                string cmdText = "";
-                cmdText = "SELECT  KindID,FatherID,KindName FROM Table_Kind Where  (FatherID =@FatherID) ";
+                string cmdText = "SELECT  KindID,FatherID,KindName FROM Table_Kind Where  (FatherID =@FatherID) ";
                 SqlCommand command = new SqlCommand(cmdText, connection);
                 command.Parameters.Add(new SqlParameter("@FatherID", SqlDbType.UniqueIdentifier));
                 command.Parameters["@FatherID"].Value = new Guid(wkind.KindID);
@@ -726,17 +724,16 @@ namespace UFIDA.U8.WorkFlow.Admin.ProcessModel
             SqlConnection connection = null;
             try
             {
-                string d = "";
                 connection = new SqlConnection(ConnectionString);
                 // This text is inserted as the subquery filter on release status for type 0.
-                d = includeDeleted ? "status not in (2)" : "status=2 or status =0 or status =1";
+                string statusFilter = includeDeleted ? "status not in (2)" : "status=2 or status =0 or status =1";
                 string s = "";
                 if (type == 0)
                 {
                     s = "select   WK_ID,ProcessID,WorkflowName,Version from Table_WorkFlow where  Status = 1 ";
                     s = s + " And KindID is null ";
                     s = s + " And WK_ID not In ";
-                    s = s + " (Select WK_ID From Table_WorkFlowRelease where " + d + " )";
+                    s = s + " (Select WK_ID From Table_WorkFlowRelease where " + statusFilter + " )";
                     s = s + " union ";
                     s = s + " select   WK_ID,ProcessID,WorkflowName,Version  from Table_WorkFlow where  Status = 1 ";
                     s = s + " And KindID is null ";
