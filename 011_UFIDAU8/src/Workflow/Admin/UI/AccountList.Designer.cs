@@ -42,8 +42,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
             item = new ListViewItem(new string[] { ProcessResourceManager.GetString("U8.WF.Admin.accountlist.00049") }, -1, System.Drawing.Color.Empty, System.Drawing.Color.White, null);
             item.Tag = accountID + "." + Year + "." + beginYear + "." + "1";
-            item.ImageIndex = 7;
-            item.StateImageIndex = 7;
+            item.ImageIndex = ImageKeyList.FlowUsed;
+            item.StateImageIndex = ImageKeyList.FlowUsed;
             listView1.Items.Add(item);
 
 
@@ -51,8 +51,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
             {
                 item = new ListViewItem(new string[] { ProcessResourceManager.GetString("U8.WF.Admin.accountlist.00050") }, -1, System.Drawing.Color.Empty, System.Drawing.Color.White, null);
                 item.Tag = accountID + "." + Year + "." + beginYear + "." + "0";
-                item.ImageIndex = 6;
-                item.StateImageIndex = 6;
+                item.ImageIndex = ImageKeyList.FlowNew;
+                item.StateImageIndex = ImageKeyList.FlowNew;
                 listView1.Items.Add(item);
             }
 

@@ -48,8 +48,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     ListViewItem item = new ListViewItem(new string[] { string.Format("{0}-{1}", year, endYear) }, -1, System.Drawing.Color.Empty, System.Drawing.Color.White, null);
                     item.Tag = AccountID + "." + year;
 
-                    item.ImageIndex = 12;
-                    item.StateImageIndex = 12;
+                    item.ImageIndex = ImageKeyList.Year;
+                    item.StateImageIndex = ImageKeyList.Year;
                     listView1.Items.Add(item);
                 }
             }

@@ -27,13 +27,13 @@ namespace UFIDA.U8.Workflow.Admin.UI
         // tools act on whatever mail list is open).
         private static readonly Dictionary<int, string[]> barTools = new Dictionary<int, string[]>
         {
-            { 0, new[] { ButtonKeyList.btnEngineReg } },
-            { 1, new[] { ButtonKeyList.btnStop, ButtonKeyList.btnEngineRegCancle, ButtonKeyList.btnSeeView, ButtonKeyList.btnDel, ButtonKeyList.btnExport, ButtonKeyList.btnRefresh } },
-            { 4, new[] { ButtonKeyList.btnDel, ButtonKeyList.btnExport, ButtonKeyList.btnRefresh } },
-            { 5, new[] { ButtonKeyList.btnRegMom, ButtonKeyList.btnCheck } },
-            { 6, new[] { ButtonKeyList.btnStart, ButtonKeyList.btnEngineRegCancle, ButtonKeyList.btnSeeView } },
-            { 7, new[] { ButtonKeyList.btnEngineReg, ButtonKeyList.btnEngineRegCancle } },
-            { 25, new[] { ButtonKeyList.btnRefresh, ButtonKeyList.btnExport } },
+            { TreeViewNodeType.EngineGroup, new[] { ButtonKeyList.btnEngineReg } },
+            { TreeViewNodeType.Engine, new[] { ButtonKeyList.btnStop, ButtonKeyList.btnEngineRegCancle, ButtonKeyList.btnSeeView, ButtonKeyList.btnDel, ButtonKeyList.btnExport, ButtonKeyList.btnRefresh } },
+            { TreeViewNodeType.HistoryLogArchive, new[] { ButtonKeyList.btnDel, ButtonKeyList.btnExport, ButtonKeyList.btnRefresh } },
+            { TreeViewNodeType.MomServer, new[] { ButtonKeyList.btnRegMom, ButtonKeyList.btnCheck } },
+            { TreeViewNodeType.EngineStop, new[] { ButtonKeyList.btnStart, ButtonKeyList.btnEngineRegCancle, ButtonKeyList.btnSeeView } },
+            { TreeViewNodeType.EngineGroupCancel, new[] { ButtonKeyList.btnEngineReg, ButtonKeyList.btnEngineRegCancle } },
+            { TreeViewNodeType.AuditLog, new[] { ButtonKeyList.btnRefresh, ButtonKeyList.btnExport } },
         };
 
         public AdminMain()

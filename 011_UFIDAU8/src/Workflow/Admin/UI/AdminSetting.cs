@@ -147,32 +147,30 @@ namespace UFIDA.U8.Workflow.Admin.UI
             if (treeNode == null) return;
             // The node kind comes from its ImageIndex. Kind 5 is a log node, 25 is the audit log
             // and 17 is the run log.
-            if (treeNode.ImageIndex == 5)
+            if (treeNode.ImageIndex == ImageKeyList.Log)
             {
                 #region 错误日志 错误类型详情列表
 
 
-                string engineServerName = "";
-                int LogType = 0;
                 // Log node tags have the form "server|type", for example "bishop|4" gives server
                 // "bishop" and type 4. A tag without a '|' makes arr[1] throw.
                 String[] arr = treeNode.Tag.ToString().Split(new char[] { '|' });
                 string fullname = treeNode.Tag.ToString();
-                engineServerName = arr[0];
-                LogType = System.Convert.ToInt32(arr[1]);
+                string engineServerName = arr[0];
+                int LogType = System.Convert.ToInt32(arr[1]);
                 // Only type 0 searches the grid. The open control must then be an EngineLogList,
                 // or the cast throws InvalidCastException.
-                if (LogType == 0)
+                if (LogType == EngineLogType.Living)
                 {
                     Infragistics.Win.UltraWinGrid.UltraGrid grid = ((EngineLogList)Agency.GetWorkPlace().CurrentControl).ultraGrid1;
                     FindKey(key, grid);
                 }
-                if (LogType == 1)
+                if (LogType == EngineLogType.History)
                 {
                 }
                 #endregion
             }
-            if (treeNode.ImageIndex == 25)
+            if (treeNode.ImageIndex == ImageKeyList.AuditLog)
             {
                 #region  审计日志表格
 
@@ -181,7 +179,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 FindKey(key, grid);
                 #endregion
             }
-            if (treeNode.ImageIndex == 17)
+            if (treeNode.ImageIndex == ImageKeyList.LogHistory)
             {
                 #region   运行日志 统计信息；
                 // The open control must be an EngineLogList for this cast to work.
@@ -203,8 +201,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
             {
                 gridRow.Selected = false;
             }
-            // isExist stays true until a match is found. Its meaning is the reverse of its name.
-            bool isExist = true;
+            // notFound stays true until a match is found.
+            bool notFound = true;
 
             #region
             // First pass: rows already in selHash are skipped. The first row not yet visited that
@@ -227,12 +225,12 @@ namespace UFIDA.U8.Workflow.Admin.UI
                             // in the cell's ToString text. Null cells are skipped.
                             if (cell.Value.ToString().Contains(key))
                             {
-                                isExist = false;
+                                notFound = false;
                                 break;
                             }
                         }
                     }
-                    if (!isExist)
+                    if (!notFound)
                     {
                         // The ContainsKey guard keeps Hashtable.Add from throwing on a duplicate
                         // Tag. Two rows with the same Tag count as one visited row.
@@ -249,7 +247,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             // Second pass, used only when the first pass found nothing new. selHash is cleared and
             // the scan starts again from the top, so the search wraps around to the first match.
             // If nothing in the grid matches, no row stays selected and selHash is left empty.
-            if (isExist)
+            if (notFound)
             {
                 selHash = new Hashtable();
                 foreach (Infragistics.Win.UltraWinGrid.UltraGridRow gridRow in grid.Rows)
@@ -268,12 +266,12 @@ namespace UFIDA.U8.Workflow.Admin.UI
                             {
                                 if (cell.Value.ToString().Contains(key))
                                 {
-                                    isExist = false;
+                                    notFound = false;
                                     break;
                                 }
                             }
                         }
-                        if (!isExist)
+                        if (!notFound)
                         {
                             if (!selHash.ContainsKey(((Infragistics.Win.UltraWinDataSource.UltraDataRow)(gridRow.ListObject)).Tag))
                                 selHash.Add(((Infragistics.Win.UltraWinDataSource.UltraDataRow)(gridRow.ListObject)).Tag, gridRow);
@@ -654,23 +652,23 @@ namespace UFIDA.U8.Workflow.Admin.UI
             try
             {
                 momManger = new UFIDA.U8.WorkFlow.Admin.MOM.MOMServerManager(LoginInfo.getWFConString());
-                TreeNode root = new TreeNode(LoginInfo.getAppServer(), 3, 3);
+                TreeNode root = new TreeNode(LoginInfo.getAppServer(), ImageKeyList.EngineGroup, ImageKeyList.EngineGroup);
                 root.Tag = LoginInfo.getAppServer();
                 foreach (string name in LoadEngList())
                 {
-                    TreeNode eng = new TreeNode(name, 4, 4);
+                    TreeNode eng = new TreeNode(name, ImageKeyList.EngineStop, ImageKeyList.EngineStop);
                     eng.Tag = name;
                     new TreeNodeLoader(eng, engManager.GetEngineBroker(name, ref msg)).Show();
-                    TreeNode living = new TreeNode("当前日志", 5, 5);
+                    TreeNode living = new TreeNode("当前日志", ImageKeyList.Log, ImageKeyList.Log);
                     living.Tag = name + "|0";
-                    TreeNode books = new TreeNode("存档日志", 19, 19);
+                    TreeNode books = new TreeNode("存档日志", ImageKeyList.FolderClose, ImageKeyList.FolderClose);
                     books.Tag = name;
                     foreach (EngineLogBook book in new EngineLogBookManager(LoginInfo.getWFConString(), name).GetHistoryLogBooksIDList(ref msg))
-                        books.Nodes.Add(new TreeNode(book.LogBookName, 17, 17) { Tag = name + "|" + book.LogBookID });
+                        books.Nodes.Add(new TreeNode(book.LogBookName, ImageKeyList.LogHistory, ImageKeyList.LogHistory) { Tag = name + "|" + book.LogBookID });
                     eng.Nodes.AddRange(new TreeNode[] { living, books });
                     root.Nodes.Add(eng);
                 }
-                root.Nodes.Add(new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.loginobjectsg.00001") + " " + momManger.GetDefaultMOMServerName(), 22, 22) { Tag = "" });
+                root.Nodes.Add(new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.loginobjectsg.00001") + " " + momManger.GetDefaultMOMServerName(), ImageKeyList.MomServer, ImageKeyList.MomServer) { Tag = "" });
                 BeginInvoke(new LayoutFactory.RunableDelegate(delegate
                 {
                     if (engineRoot != null) engineRoot.Remove();
@@ -697,46 +695,46 @@ namespace UFIDA.U8.Workflow.Admin.UI
             // The root tag has no '|', so code that splits node tags must not be handed the root
             // node.
             RootTreeNode.Tag = "000000000000000000";
-            RootTreeNode.ImageIndex = 15;
-            RootTreeNode.SelectedImageIndex = 15;
+            RootTreeNode.ImageIndex = ImageKeyList.Sys;
+            RootTreeNode.SelectedImageIndex = ImageKeyList.Sys;
 
             //审计日志
             TreeNode AuditNode = new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.001900"));
             // Audit node: kind 25, type 2.
-            AuditNode.Tag = BishopNodeGuid + "|" + 2.ToString();
-            AuditNode.ImageIndex = 25;
-            AuditNode.SelectedImageIndex = 25;
+            AuditNode.Tag = BishopNodeGuid + "|" + EngineLogType.audtList.ToString();
+            AuditNode.ImageIndex = ImageKeyList.AuditLog;
+            AuditNode.SelectedImageIndex = ImageKeyList.AuditLog;
 
             RootTreeNode.Nodes.Add(AuditNode);
-            //错误日志
-            TreeNode ErrTreeNode = new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00150"));
-            // Error node: kind 5, type 4.
-            ErrTreeNode.Tag = BishopNodeGuid + "|" + 4.ToString();
-            ErrTreeNode.ImageIndex = 5;
-            ErrTreeNode.SelectedImageIndex = 5;
+            //邮件发送成功日志
+            TreeNode SuccessTreeNode = new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00150"));
+            // Success node: kind 5, type 4.
+            SuccessTreeNode.Tag = BishopNodeGuid + "|" + EngineLogType.mailsuccess.ToString();
+            SuccessTreeNode.ImageIndex = ImageKeyList.Log;
+            SuccessTreeNode.SelectedImageIndex = ImageKeyList.Log;
 
-            RootTreeNode.Nodes.Add(ErrTreeNode);
+            RootTreeNode.Nodes.Add(SuccessTreeNode);
 
-            //统计日志
-            TreeNode CountTreeNode = new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00179"));
-            // Count node: kind 5, type 5. It is added after the unknown-address node, so it is the
+            //邮件发送失败日志
+            TreeNode FailedTreeNode = new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00179"));
+            // Failed node: kind 5, type 5. It is added after the unknown-address node, so it is the
             // last child.
-            CountTreeNode.Tag = BishopNodeGuid + "|" + 5.ToString();
-            CountTreeNode.ImageIndex = 5;
-            CountTreeNode.SelectedImageIndex = 5;
+            FailedTreeNode.Tag = BishopNodeGuid + "|" + EngineLogType.mailfailed.ToString();
+            FailedTreeNode.ImageIndex = ImageKeyList.Log;
+            FailedTreeNode.SelectedImageIndex = ImageKeyList.Log;
 
             //邮箱账号不存在
             TreeNode UserNameInvalidTreeNode = new TreeNode(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.sendmailusernotfound.001"));
             // Unknown recipient address node: kind 5, type 6.
-            UserNameInvalidTreeNode.Tag = BishopNodeGuid + "|" + 6.ToString();
-            UserNameInvalidTreeNode.ImageIndex = 5;
-            UserNameInvalidTreeNode.SelectedImageIndex = 5;
+            UserNameInvalidTreeNode.Tag = BishopNodeGuid + "|" + EngineLogType.usernofound.ToString();
+            UserNameInvalidTreeNode.ImageIndex = ImageKeyList.Log;
+            UserNameInvalidTreeNode.SelectedImageIndex = ImageKeyList.Log;
 
             RootTreeNode.Nodes.Add(UserNameInvalidTreeNode);
 
-            // The child order is audit, error, unknown address, count. Active relies on the audit
+            // The child order is audit, success, unknown address, failed. Active relies on the audit
             // node being the first child.
-            RootTreeNode.Nodes.Add(CountTreeNode);
+            RootTreeNode.Nodes.Add(FailedTreeNode);
             RootTreeNode.Expand();
             this.treeView1.Nodes.Add(RootTreeNode);
             if (engineRoot != null) this.treeView1.Nodes.Add(engineRoot);
@@ -783,7 +781,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         {
             TreeNode treeNode = treeView1.SelectedNode;
             // A null selection makes this throw, because SelectedNode is not checked.
-            if (treeNode.ImageIndex == 2 || treeNode.ImageIndex == 4)
+            if (treeNode.ImageIndex == ImageKeyList.Engine || treeNode.ImageIndex == ImageKeyList.EngineStop)
             {
                 string engineServerName = treeNode.Tag.ToString();
                 DialogResult rdialogResult = System.Windows.Forms.MessageBox.Show(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00181")
@@ -791,10 +789,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (rdialogResult == DialogResult.Yes)
                 {
-                    UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager engineAdmin = null;
-                    UFIDA.U8.WorkFlow.Admin.ResultInfo msg = new UFIDA.U8.WorkFlow.Admin.ResultInfo();
-                    engineAdmin = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(LoginInfo.getU8Login());
-                    msg = engineAdmin.WriteOffEngine(engineServerName);
+                    UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager engineAdmin = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(LoginInfo.getU8Login());
+                    UFIDA.U8.WorkFlow.Admin.ResultInfo msg = engineAdmin.WriteOffEngine(engineServerName);
                     if (msg.Result)
                     {
                         treeView1.SelectedNode.Remove();
@@ -819,24 +815,22 @@ namespace UFIDA.U8.Workflow.Admin.UI
         public void EngStart()
         {
             TreeNode treeNode = treeView1.SelectedNode;
-            if (treeNode.ImageIndex == 2 || treeNode.ImageIndex == 4)
+            if (treeNode.ImageIndex == ImageKeyList.Engine || treeNode.ImageIndex == ImageKeyList.EngineStop)
             {
                 string engineServerName = treeNode.Tag.ToString();
-                UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager engineAdmin = null;
                 UFIDA.U8.WorkFlow.Admin.ResultInfo msg = new UFIDA.U8.WorkFlow.Admin.ResultInfo();
-                UFIDA.U8.WorkFlow.Admin.Engine.EngineBroker broker = null;
-                engineAdmin = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(LoginInfo.getU8Login());
+                UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager engineAdmin = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(LoginInfo.getU8Login());
                 string Retstr = "";
-                broker = engineAdmin.GetEngineBroker(engineServerName, ref msg);
+                UFIDA.U8.WorkFlow.Admin.Engine.EngineBroker broker = engineAdmin.GetEngineBroker(engineServerName, ref msg);
                 if (broker.EngineStart(ref Retstr))
                 {
-                    treeNode.ImageIndex = 2;
-                    treeNode.SelectedImageIndex = 2;
+                    treeNode.ImageIndex = ImageKeyList.Engine;
+                    treeNode.SelectedImageIndex = ImageKeyList.Engine;
                 }
                 else
                 {
-                    treeNode.ImageIndex = 4;
-                    treeNode.SelectedImageIndex = 4;
+                    treeNode.ImageIndex = ImageKeyList.EngineStop;
+                    treeNode.SelectedImageIndex = ImageKeyList.EngineStop;
                     string Titel = peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.flowmodel.00040");
                     string Caption = peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00186");
                     System.Windows.Forms.MessageBox.Show(this, Caption + "\n" + Retstr, Titel, MessageBoxButtons.OK, MessageBoxIcon.Stop);
@@ -856,24 +850,22 @@ namespace UFIDA.U8.Workflow.Admin.UI
         public void EngStop()
         {
             TreeNode treeNode = treeView1.SelectedNode;
-            if (treeNode.ImageIndex == 2)
+            if (treeNode.ImageIndex == ImageKeyList.Engine)
             {
                 string engineServerName = treeNode.Tag.ToString();
-                UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager engineAdmin = null;
                 UFIDA.U8.WorkFlow.Admin.ResultInfo msg = new UFIDA.U8.WorkFlow.Admin.ResultInfo();
-                UFIDA.U8.WorkFlow.Admin.Engine.EngineBroker broker = null;
-                engineAdmin = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(LoginInfo.getU8Login());
-                broker = engineAdmin.GetEngineBroker(engineServerName, ref msg);
+                UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager engineAdmin = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(LoginInfo.getU8Login());
+                UFIDA.U8.WorkFlow.Admin.Engine.EngineBroker broker = engineAdmin.GetEngineBroker(engineServerName, ref msg);
                 string Retstr = "";
                 if (broker.EngineStop(ref Retstr))
                 {
-                    treeNode.ImageIndex = 4;
-                    treeNode.SelectedImageIndex = 4;
+                    treeNode.ImageIndex = ImageKeyList.EngineStop;
+                    treeNode.SelectedImageIndex = ImageKeyList.EngineStop;
                 }
                 else
                 {
-                    treeNode.ImageIndex = 2;
-                    treeNode.SelectedImageIndex = 2;
+                    treeNode.ImageIndex = ImageKeyList.Engine;
+                    treeNode.SelectedImageIndex = ImageKeyList.Engine;
                     string Titel = peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.flowmodel.00040");
                     string Caption = peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00188") + Retstr;
                     System.Windows.Forms.MessageBox.Show(this, Caption, Titel, MessageBoxButtons.OK, MessageBoxIcon.Stop);
@@ -898,12 +890,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
         {
             TreeNode treeNode = treeView1.SelectedNode;
 
-            string engineServerName = "";
-            int LogType = 0;
             String[] arr = treeNode.Tag.ToString().Split(new char[] { '|' });
-            engineServerName = arr[0];
-            LogType = System.Convert.ToInt32(arr[1]);
-            EngineLogList LogList = new EngineLogList(engineServerName, "", LogType, 2);
+            string engineServerName = arr[0];
+            int LogType = System.Convert.ToInt32(arr[1]);
+            EngineLogList LogList = new EngineLogList(engineServerName, "", LogType, EngineLogAction.KeepInArchive);
             LogList.Dock = System.Windows.Forms.DockStyle.Fill;
             LogList.Show();
             Agency.GetWorkPlace().Refresh(LogList);
@@ -928,7 +918,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
             // The chosen node is forced to kind 5 with tag "bishop|2", so TreeViewClick opens the
             // type 2 audit list. The node's own icon and tag are overwritten permanently.
-            activeNode.ImageIndex = 5;
+            activeNode.ImageIndex = ImageKeyList.Log;
             activeNode.Tag = "bishop|2";
             if (activeNode != null)
                 TreeViewClick(activeNode);
@@ -944,10 +934,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
             {
                 // Clicks made before Run has finished are ignored.
                 if (IsInitialize) return;
-                if (node.ImageIndex == 15)
+                if (node.ImageIndex == ImageKeyList.Sys)
                 {
                     #region 日志管理系统
-                    Agency.ToolBarVisible(1);
+                    Agency.ToolBarVisible(TreeViewNodeType.Engine);
                     selHash = new Hashtable();
                     string ServerName =LoginInfo.getAppServer();
 
@@ -957,17 +947,17 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     Agency.GetWorkPlace().Refresh(logformframform);
                     #endregion
                 }
-                if (node.ImageIndex == 3)
+                if (node.ImageIndex == ImageKeyList.EngineGroup)
                 {
                     #region 服务器节点
                     // The toolbar set depends on whether the server node has engines under it.
                     if (node.Nodes.Count > 0)
                     {
-                        Agency.ToolBarVisible(7);
+                        Agency.ToolBarVisible(TreeViewNodeType.EngineGroupCancel);
                     }
                     else
                     {
-                        Agency.ToolBarVisible(0);
+                        Agency.ToolBarVisible(TreeViewNodeType.EngineGroup);
                     }
 
                     // engManager is assigned only in LoadEngList.
@@ -979,12 +969,12 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
                     #endregion
                 }
-                if (node.ImageIndex == 2)
+                if (node.ImageIndex == ImageKeyList.Engine)
                 {
                     #region 当前服务器节点
 
 
-                    Agency.ToolBarVisible(1);
+                    Agency.ToolBarVisible(TreeViewNodeType.Engine);
                     string ServerName = node.Tag.ToString();
                     EngineLog logformframe = new EngineLog(ServerName);
                     logformframe.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -992,12 +982,12 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     Agency.GetWorkPlace().Refresh(logformframe);
                     #endregion
                 }
-                if (node.ImageIndex == 4)
+                if (node.ImageIndex == ImageKeyList.EngineStop)
                 {
                     #region 未启动服务器节点
 
 
-                    Agency.ToolBarVisible(6);
+                    Agency.ToolBarVisible(TreeViewNodeType.EngineStop);
                     string ServerName = node.Tag.ToString();
                     EngineLog logformframe = new EngineLog(ServerName);
                     selHash = new Hashtable();
@@ -1006,7 +996,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     Agency.GetWorkPlace().Refresh(logformframe);
                     #endregion
                 }
-                if (node.ImageIndex == 5)
+                if (node.ImageIndex == ImageKeyList.Log)
                 {
                     #region  日志管理系统
                     SelsaRo.U8.Framework.SecurityCommon.UserContext userContext = LoginInfo.getU8Login();
@@ -1014,46 +1004,43 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     // below is put in the workplace.
                     String LocalServer = System.Environment.MachineName;
                     EngineLog logformframemain = new EngineLog(LocalServer);
-                    string engineServerName = "";
-                    string LogType = "";
-                    int LogTypeInt = 0;
                     String[] arr = node.Tag.ToString().Split(new char[] { '|' });
                     selHash = new Hashtable();
 
                     string fullname = node.Tag.ToString();
-                    engineServerName = arr[0];
-                    LogType = arr[1];
-                    LogTypeInt = System.Convert.ToInt32(arr[1]);
+                    string engineServerName = arr[0];
+                    string LogType = arr[1];
+                    int LogTypeInt = System.Convert.ToInt32(arr[1]);
 
 
                     // Types 4, 5 and 6 each open an AuditLogList for that type. Any other type
                     // opens nothing in this branch.
-                    if (LogTypeInt == 4)
+                    if (LogTypeInt == EngineLogType.mailsuccess)
                     {
-                        AuditLogList auditList = new AuditLogList(engineServerName, LogType, 4, "");
+                        AuditLogList auditList = new AuditLogList(engineServerName, LogType, EngineLogType.mailsuccess, "");
                         auditList.Dock = System.Windows.Forms.DockStyle.Fill;
                         auditList.Show();
                         Agency.GetWorkPlace().Refresh(auditList);
                     }
-                    if (LogTypeInt == 5)
+                    if (LogTypeInt == EngineLogType.mailfailed)
                     {
-                        AuditLogList auditList = new AuditLogList(engineServerName, LogType, 5, "");
+                        AuditLogList auditList = new AuditLogList(engineServerName, LogType, EngineLogType.mailfailed, "");
                         auditList.Dock = System.Windows.Forms.DockStyle.Fill;
                         auditList.Show();
                         Agency.GetWorkPlace().Refresh(auditList);
                     }
-                    if (LogTypeInt == 6)
+                    if (LogTypeInt == EngineLogType.usernofound)
                     {
-                        AuditLogList auditList = new AuditLogList(engineServerName, LogType, 6, "");
+                        AuditLogList auditList = new AuditLogList(engineServerName, LogType, EngineLogType.usernofound, "");
                         auditList.Dock = System.Windows.Forms.DockStyle.Fill;
                         auditList.Show();
                         Agency.GetWorkPlace().Refresh(auditList);
                     }
                     // Type 2 also rebuilds the admin tree after opening its list, which clears the
                     // current selection.
-                    if (LogTypeInt == 2)
+                    if (LogTypeInt == EngineLogType.audtList)
                     {
-                        AuditLogList auditList = new AuditLogList(engineServerName, LogType, 2, "");
+                        AuditLogList auditList = new AuditLogList(engineServerName, LogType, EngineLogType.audtList, "");
                         auditList.Dock = System.Windows.Forms.DockStyle.Fill;
                         auditList.Show();
                         Agency.GetWorkPlace().Refresh(auditList);
@@ -1063,60 +1050,56 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
                     #endregion
                 }
-                if (node.ImageIndex == 25)
+                if (node.ImageIndex == ImageKeyList.AuditLog)
                 {
                     #region  审计日志
 
-                    Agency.ToolBarVisible(25);
-                    string engineServerName = "";
-                    string LogType = "";
+                    Agency.ToolBarVisible(TreeViewNodeType.AuditLog);
                     String[] arr = node.Tag.ToString().Split(new char[] { '|' });
                     selHash = new Hashtable();
                     string _fullname = node.Tag.ToString();
 
 
-                    engineServerName = arr[0];
-                    LogType = arr[1];
+                    string engineServerName = arr[0];
+                    string LogType = arr[1];
 
                     // The audit node always opens list type 2, whatever type its tag holds.
-                    AuditLogList logList = new AuditLogList(engineServerName, LogType, 2, "");
+                    AuditLogList logList = new AuditLogList(engineServerName, LogType, EngineLogType.audtList, "");
                     logList.Dock = System.Windows.Forms.DockStyle.Fill;
                     logList.Show();
                     Agency.GetWorkPlace().Refresh(logList);
 
                     #endregion
                 }
-                if (node.ImageIndex == 17)
+                if (node.ImageIndex == ImageKeyList.LogHistory)
                 {
                     #region 运行日志节点
 
-                    Agency.ToolBarVisible(4);
+                    Agency.ToolBarVisible(TreeViewNodeType.HistoryLogArchive);
                     selHash = new Hashtable();
-                    string engineServerName = "";
-                    string LogType = "";
                     String[] arr = node.Tag.ToString().Split(new char[] { '|' });
                     string fullname = node.Tag.ToString();
-                    engineServerName = arr[0];
-                    LogType = arr[1];
+                    string engineServerName = arr[0];
+                    string LogType = arr[1];
 
                     // The run log opens an EngineLogList with the tag's type string and mode 1.
-                    EngineLogList logList = new EngineLogList(engineServerName, LogType, 1, "");
+                    EngineLogList logList = new EngineLogList(engineServerName, LogType, EngineLogType.History, "");
                     logList.Dock = System.Windows.Forms.DockStyle.Fill;
                     logList.Show();
                     Agency.GetWorkPlace().Refresh(logList);
                     #endregion
                 }
-                if (node.ImageIndex == 19)
+                if (node.ImageIndex == ImageKeyList.FolderClose)
                 {
                     // The archived books of an engine (its group node's tag).
                     EngineLogHistory history = new EngineLogHistory(node.Tag.ToString());
                     history.Dock = System.Windows.Forms.DockStyle.Fill;
                     Agency.GetWorkPlace().Refresh(history);
                 }
-                if (node.ImageIndex == 22)
+                if (node.ImageIndex == ImageKeyList.MomServer)
                 {
                     #region 通讯参数
-                    Agency.ToolBarVisible(5);
+                    Agency.ToolBarVisible(TreeViewNodeType.MomServer);
                     MOMInfoShow(0);
                     #endregion
                 }
@@ -1132,8 +1115,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         /// </summary>
         private void menuItemOpen_Click(object sender, System.EventArgs e)
         {
-            TreeNode selectedNode = treeView1.SelectedNode;
-            TreeViewClick(selectedNode);
+            TreeViewClick(treeView1.SelectedNode);
         }
 
         private void menuItemLogClear_Click(object sender, System.EventArgs e)
@@ -1148,33 +1130,29 @@ namespace UFIDA.U8.Workflow.Admin.UI
         public void LogClear()
         {
             TreeNode treeNode = treeView1.SelectedNode;
-            if (treeNode.ImageIndex == 5)
+            if (treeNode.ImageIndex == ImageKeyList.Log)
             {
-                string engineServerName = "";
-                int LogType = 0;
                 String[] arr = treeNode.Tag.ToString().Split(new char[] { '|' });
-                engineServerName = arr[0];
-                LogType = System.Convert.ToInt32(arr[1]);
+                string engineServerName = arr[0];
+                int LogType = System.Convert.ToInt32(arr[1]);
                 DialogResult dr = System.Windows.Forms.MessageBox.Show(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00189"), peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00190"), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (dr == DialogResult.Yes)
                 {
-                    EngineLogList LogList = new EngineLogList(engineServerName, "", LogType, 1);
+                    EngineLogList LogList = new EngineLogList(engineServerName, "", LogType, EngineLogAction.Clear);
                     LogList.Dock = System.Windows.Forms.DockStyle.Fill;
                     LogList.Show();
                     Agency.GetWorkPlace().Refresh(LogList);
                 }
             }
-            if (treeNode.ImageIndex == 17) //运行日志
+            if (treeNode.ImageIndex == ImageKeyList.LogHistory) //运行日志
             {
-                string engineServerName = "";
-                string LogType = "";
                 String[] arr = treeNode.Tag.ToString().Split(new char[] { '|' });
-                engineServerName = arr[0];
-                LogType = arr[1];
+                string engineServerName = arr[0];
+                string LogType = arr[1];
                 DialogResult dr = System.Windows.Forms.MessageBox.Show(peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00189"), peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.adminsetting.00190"), MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (dr == DialogResult.Yes)
                 {
-                    EngineLogList LogList = new EngineLogList(engineServerName, LogType, 1, 1);
+                    EngineLogList LogList = new EngineLogList(engineServerName, LogType, EngineLogType.History, EngineLogAction.Clear);
                     LogList.Dock = System.Windows.Forms.DockStyle.Fill;
                     LogList.Show();
                     Agency.GetWorkPlace().Refresh(LogList);
@@ -1190,26 +1168,22 @@ namespace UFIDA.U8.Workflow.Admin.UI
         private void menuItemLogReflash_Click(object sender, System.EventArgs e)
         {
             TreeNode treeNode = treeView1.SelectedNode;
-            if (treeNode.ImageIndex == 5)
+            if (treeNode.ImageIndex == ImageKeyList.Log)
             {
-                string engineServerName = "";
-                int LogType = 0;
                 String[] arr = treeNode.Tag.ToString().Split(new char[] { '|' });
-                engineServerName = arr[0];
-                LogType = System.Convert.ToInt32(arr[1]);
-                EngineLogList LogList = new EngineLogList(engineServerName, "", LogType, 0);
+                string engineServerName = arr[0];
+                int LogType = System.Convert.ToInt32(arr[1]);
+                EngineLogList LogList = new EngineLogList(engineServerName, "", LogType, EngineLogAction.Show);
                 LogList.Dock = System.Windows.Forms.DockStyle.Fill;
                 LogList.Show();
                 Agency.GetWorkPlace().Refresh(LogList);
             }
-            if (treeNode.ImageIndex == 17) //运行日志
+            if (treeNode.ImageIndex == ImageKeyList.LogHistory) //运行日志
             {
-                string engineServerName = "";
-                string LogType = "";
                 String[] arr = treeNode.Tag.ToString().Split(new char[] { '|' });
-                engineServerName = arr[0];
-                LogType = arr[1];
-                EngineLogList LogList = new EngineLogList(engineServerName, LogType, 1, 0);
+                string engineServerName = arr[0];
+                string LogType = arr[1];
+                EngineLogList LogList = new EngineLogList(engineServerName, LogType, EngineLogType.History, EngineLogAction.Show);
                 LogList.Dock = System.Windows.Forms.DockStyle.Fill;
                 LogList.Show();
                 Agency.GetWorkPlace().Refresh(LogList);
@@ -1227,13 +1201,11 @@ namespace UFIDA.U8.Workflow.Admin.UI
         public void LogExport()
         {
             TreeNode treeNode = treeView1.SelectedNode;
-            if (treeNode.ImageIndex == 5)
+            if (treeNode.ImageIndex == ImageKeyList.Log)
             {
-                string engineServerName = "";
-                int LogType = 0;
                 String[] arr = treeNode.Tag.ToString().Split(new char[] { '|' });
-                engineServerName = arr[0];
-                LogType = System.Convert.ToInt32(arr[1]);
+                string engineServerName = arr[0];
+                int LogType = System.Convert.ToInt32(arr[1]);
 
                 saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
                 // The filter pattern is also used as DefaultExt.
@@ -1246,20 +1218,18 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 LogList.Show();
                 Agency.GetWorkPlace().Refresh(LogList);
             }
-            if (treeNode.ImageIndex == 17) //运行日志
+            if (treeNode.ImageIndex == ImageKeyList.LogHistory) //运行日志
             {
-                string engineServerName = "";
-                string LogType = "";
                 String[] arr = treeNode.Tag.ToString().Split(new char[] { '|' });
-                engineServerName = arr[0];
-                LogType = arr[1];
+                string engineServerName = arr[0];
+                string LogType = arr[1];
 
                 saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
                 saveFileDialog1.DefaultExt = "*.log|*.LOG";
                 saveFileDialog1.Filter = "*.log|*.LOG";
                 saveFileDialog1.OverwritePrompt = true;
                 DialogResult dr = saveFileDialog1.ShowDialog();
-                EngineLogList LogList = new EngineLogList(engineServerName, LogType, 1, saveFileDialog1.FileName);
+                EngineLogList LogList = new EngineLogList(engineServerName, LogType, EngineLogType.History, saveFileDialog1.FileName);
                 LogList.Dock = System.Windows.Forms.DockStyle.Fill;
                 LogList.Show();
                 Agency.GetWorkPlace().Refresh(LogList);
@@ -1293,7 +1263,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     // that node's view.
                     treeView1.SelectedNode = nodeAt;
 
-                    if (nodeAt.ImageIndex == 3)
+                    if (nodeAt.ImageIndex == ImageKeyList.EngineGroup)
                     {
                         if (nodeAt.Nodes.Count > 0)
                         {
@@ -1311,7 +1281,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                         this.menuItemEngReg.Enabled = false;
                         this.menuItemEngReg.Visible = false;
                     }
-                    if (nodeAt.ImageIndex == 22)
+                    if (nodeAt.ImageIndex == ImageKeyList.MomServer)
                     {
                         menuItemMomRegister.Visible = false;
                         menuItemMoMCheck.Visible = true;
@@ -1324,15 +1294,13 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
                     // && binds before ||, so this means (kind 5 with a tag ending in "|0") or kind
                     // 17. None of the tags built in AdminTreeViewRefresh end in "|0".
-                    if (nodeAt.ImageIndex == 5 && nodeAt.Tag.ToString().EndsWith("|0") || nodeAt.ImageIndex == 17)
+                    if (nodeAt.ImageIndex == ImageKeyList.Log && nodeAt.Tag.ToString().EndsWith("|0") || nodeAt.ImageIndex == ImageKeyList.LogHistory)
                     {
                         #region 处理右键菜单
                         {
-                            string engineServerName = "";
-                            string LogType = "";
                             String[] arr = nodeAt.Tag.ToString().Split(new char[] { '|' });
-                            engineServerName = arr[0];
-                            LogType = arr[1];
+                            string engineServerName = arr[0];
+                            string LogType = arr[1];
                             // Archive and refresh are offered only for type 0 logs. Clear and
                             // export are offered for both.
                             if (nodeAt.Tag.ToString().EndsWith("|0"))
@@ -1373,11 +1341,11 @@ namespace UFIDA.U8.Workflow.Admin.UI
         private void treeView1_AfterExpand(object sender, System.Windows.Forms.TreeViewEventArgs e)
         {
             treeView1.SelectedNode = e.Node;
-            if (e.Node.ImageIndex == 19 || e.Node.ImageIndex == 18)
+            if (e.Node.ImageIndex == ImageKeyList.FolderClose || e.Node.ImageIndex == ImageKeyList.FolderOpen)
             {
                 if (e.Node.IsExpanded)
                 {
-                    e.Node.SelectedImageIndex = 18;
+                    e.Node.SelectedImageIndex = ImageKeyList.FolderOpen;
                     if (e.Node.Parent != null)
                     {
                         e.Node.Parent.Expand();
@@ -1386,7 +1354,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 }
                 else
                 {
-                    e.Node.SelectedImageIndex = 19;
+                    e.Node.SelectedImageIndex = ImageKeyList.FolderClose;
                 }
             }
         }
@@ -1398,11 +1366,11 @@ namespace UFIDA.U8.Workflow.Admin.UI
         private void treeView1_AfterCollapse(object sender, System.Windows.Forms.TreeViewEventArgs e)
         {
             treeView1.SelectedNode = e.Node;
-            if (e.Node.ImageIndex == 19 || e.Node.ImageIndex == 18)
+            if (e.Node.ImageIndex == ImageKeyList.FolderClose || e.Node.ImageIndex == ImageKeyList.FolderOpen)
             {
                 if (e.Node.IsExpanded)
                 {
-                    e.Node.SelectedImageIndex = 18;
+                    e.Node.SelectedImageIndex = ImageKeyList.FolderOpen;
                     if (e.Node.Parent != null)
                     {
                         e.Node.Parent.Expand();
@@ -1411,7 +1379,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 }
                 else
                 {
-                    e.Node.SelectedImageIndex = 19;
+                    e.Node.SelectedImageIndex = ImageKeyList.FolderClose;
                 }
             }
         }
@@ -1459,8 +1427,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         /// </summary>
         public void MomReg()
         {
-            UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager engManager = null;
-            engManager = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(LoginInfo.getU8Login());
+            UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager engManager = new UFIDA.U8.WorkFlow.Admin.Engine.EngineEnvironmentManager(LoginInfo.getU8Login());
             System.Collections.ArrayList engnameList = engManager.GetRegisterEngineList();
             if (engnameList == null || engnameList.Count == 0)
             {
@@ -1488,7 +1455,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         private void treeView1_AfterSelect(object sender, System.Windows.Forms.TreeViewEventArgs e)
         {
             treeView1.SelectedNode = e.Node;
-            if (e.Node.ImageIndex == 19 || e.Node.ImageIndex == 18)
+            if (e.Node.ImageIndex == ImageKeyList.FolderClose || e.Node.ImageIndex == ImageKeyList.FolderOpen)
             {
                 if (e.Node.IsExpanded)
                 {
@@ -1496,13 +1463,13 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     {
                         e.Node.Parent.Expand();
                     }
-                    e.Node.SelectedImageIndex = 18;
+                    e.Node.SelectedImageIndex = ImageKeyList.FolderOpen;
                     e.Node.ExpandAll();
 
                 }
                 else
                 {
-                    e.Node.SelectedImageIndex = 19;
+                    e.Node.SelectedImageIndex = ImageKeyList.FolderClose;
                 }
             }
             TreeNode selectedNode = treeView1.SelectedNode;
@@ -1523,7 +1490,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         public void EngineInfo()
         {
             TreeNode treeNode = treeView1.SelectedNode;
-            if (treeNode.ImageIndex == 2 || treeNode.ImageIndex == 4)
+            if (treeNode.ImageIndex == ImageKeyList.Engine || treeNode.ImageIndex == ImageKeyList.EngineStop)
             {
                 string engineServerName = treeNode.Tag.ToString();
 

@@ -158,7 +158,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         private void ultraTabControl1_SelectedTabChanged(object sender, Infragistics.Win.UltraWinTabControl.SelectedTabChangedEventArgs e)
         {
             // The toolbar is reset on every tab change. Tab 0 is the only tab, the settings tab.
-            Agency.ShowToolBar(0);
+            Agency.ShowToolBar(DockViewType.Setting);
             if (ultraTabControl1.Tabs[0].Selected)
             {
                 adminSetting1.Active();

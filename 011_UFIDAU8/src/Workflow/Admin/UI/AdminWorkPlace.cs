@@ -41,20 +41,20 @@ namespace UFIDA.U8.Workflow.Admin.UI
             // oldest entry at index 0 is dropped.
             if (Agency.GetUserControlList().Count > 5)
             {
-                bool flag = false;
+                bool removed = false;
                 //把FlowInstanceInfo控件优先移除
                 foreach (UserControl uc in Agency.GetUserControlList())
                 {
                     if (uc is UFIDA.U8.Workflow.Admin.UI.FlowInstanceInfo)
                     {
                         Agency.GetUserControlList().Remove(uc);
-                        flag = true;
+                        removed = true;
                         // The break must directly follow Remove, because changing the list ends
                         // the foreach enumerator.
                         break;
                     }
                 }
-                if (!flag) Agency.GetUserControlList().RemoveAt(0);
+                if (!removed) Agency.GetUserControlList().RemoveAt(0);
 
             }
             // A new panel always goes to the end of the history, even when CurrentControl was an
@@ -548,8 +548,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                             string[] tagValues = node.Tag.ToString().Split('.');
                             if (tagValues.Length > 2)
                             {
-                                string flowfolderid = tagValues[2];
-                                ctr.DelModel(flowfolderid);
+                                ctr.DelModel(tagValues[2]);
                             }
                         }
                     }

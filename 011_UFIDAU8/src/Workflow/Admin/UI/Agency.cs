@@ -132,8 +132,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             UFIDA.U8.Workflow.Admin.UI.persistent.XMLPersistent p = new persistent.XMLPersistent();
             try
             {
-                DateTime newdate = p.GetDBServerDateTime();
-                result += newdate.TimeOfDay;
+                result += p.GetDBServerDateTime().TimeOfDay;
             }
             catch (Exception e)
             {
@@ -146,8 +145,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         public DateTime GetNowDateTime()
         {
             // Local machine clock, unlike GetDBServerDateTime.
-            DateTime result = System.DateTime.Now;
-            return result;
+            return System.DateTime.Now;
         }
         #endregion GetServerTime        
         /// <summary>
@@ -252,8 +250,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         {
             if (ImagePath != "")
             {
-                object image = BitmapContainer.GetImage(ImagePath);
-                return (System.Drawing.Bitmap)image;
+                return BitmapContainer.GetImage(ImagePath);
             }
             return null;
         }

@@ -174,7 +174,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
 		public static string GetDebugInfo()
 		{
-			string m_DebugOutPrint = "";
+			string mailDebug = "";
 			RegistryKey myKey = Registry.LocalMachine;
 			myKey = myKey.OpenSubKey("SOFTWARE\\SELSARO\\WF\\V8.700\\Login");
 
@@ -183,20 +183,20 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				object objDebugRegValue = myKey.GetValue("MailDebug");
 				if (objDebugRegValue == null)
 				{
-					m_DebugOutPrint = "";
+					mailDebug = "";
 				}
 				else
 				{
-					m_DebugOutPrint = objDebugRegValue.ToString();
+					mailDebug = objDebugRegValue.ToString();
 				}
 				myKey.Close();
 			}
 			else
 			{
-				m_DebugOutPrint = "";
+				mailDebug = "";
 			}
-			if (m_DebugOutPrint == null) { m_DebugOutPrint = ""; }
-			return m_DebugOutPrint;
+			if (mailDebug == null) { mailDebug = ""; }
+			return mailDebug;
 		}
 
 		public static void OutputDebugStringByNet(string message)
@@ -350,7 +350,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		{
 			#region 定位行
 			int nIndex = ultraGrid1.ActiveRow.Index;
-			string strAct = ((System.Object)ultraGrid1.Rows[nIndex].Cells[0].Value).ToString().Trim();
+			string strAct = ultraGrid1.Rows[nIndex].Cells[0].Value.ToString().Trim();
 			#endregion 定位行
 
 			#region 选择行
@@ -380,7 +380,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			// 保存选中的ID
 			try
 			{
-				id = ((System.Object)((Infragistics.Win.UltraWinDataSource.UltraDataRow)gridRow.ListObject).Tag).ToString();
+				id = ((Infragistics.Win.UltraWinDataSource.UltraDataRow)gridRow.ListObject).Tag.ToString();
 			}
 			catch (Exception ex)
 			{
@@ -437,9 +437,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		public UFIDA.U8.WorkFlow.Admin.ResultInfo ClearAuditLogs(string ids)
 		{
 			UFIDA.U8.WorkFlow.Admin.ResultInfo ret = new ResultInfo();
-			string sql = "";
 			// ids must already be a valid SQL list; it is inserted into the statement as given.
-			sql = " delete wf_auditcurrentlog where id in ( " + ids + ")";
+			string sql = " delete wf_auditcurrentlog where id in ( " + ids + ")";
 			try
 			{
 				SqlConnection con = new SqlConnection(LoginInfo.getWFConString());
@@ -460,14 +459,13 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		public UFIDA.U8.WorkFlow.Admin.ResultInfo ClearAuditLogsFromLoacalMessageCenterDBSqlLite(string ids, string tablename)
 		{
 			UFIDA.U8.WorkFlow.Admin.ResultInfo ret = new ResultInfo();
-			string sql = "";
 			// The caller's list may end with a comma; only the last one is removed.
 			if (ids.EndsWith(","))
 			{
 				int noendlength = ids.LastIndexOf(",");
 				ids = ids.Substring(0, noendlength);
 			}
-			sql = " delete from " + tablename + " where SendMailDateTime in ( " + ids + ")";
+			string sql = " delete from " + tablename + " where SendMailDateTime in ( " + ids + ")";
 			// Very long statements are not logged, to keep debug output short.
 			if (sql.Length < 2048)
 			{
@@ -493,7 +491,6 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		public UFIDA.U8.WorkFlow.Admin.ResultInfo ClearAuditLogsFromLoacalMessageCenterDBByTableSqlLite(string tablename, string strDeleteRules)
 		{
 			UFIDA.U8.WorkFlow.Admin.ResultInfo ret = new ResultInfo();
-			string sql = "";
 			string strLocalMessageCenterDatabse = "Data Source=" + UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBook.GetInstallPath() + "\\MsgCenterSendMail.dll" + " ;Version=3;";
 			try
 			{
@@ -553,7 +550,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 					int noendlength = ids.LastIndexOf(",");
 					ids = ids.Substring(0, noendlength);
 				}
-				sql = " delete from " + tablename + " where SendMailDateTime in ( " + ids + ")";
+				string sql = " delete from " + tablename + " where SendMailDateTime in ( " + ids + ")";
 
 				try
 				{
@@ -732,8 +729,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		public UFIDA.U8.WorkFlow.Admin.ResultInfo ClearAllSuccessAuditLogsFromLoacalMessageCenterDBSqlLite()
 		{
 			UFIDA.U8.WorkFlow.Admin.ResultInfo ret = new ResultInfo();
-			string sql = "";
-			sql = " delete from SendMailSuccessMessageTable ";
+			string sql = " delete from SendMailSuccessMessageTable ";
 			try
 			{
 				EngineLogBook.SqLiteExecuteNonQuery(sql);
@@ -752,10 +748,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		public UFIDA.U8.WorkFlow.Admin.ResultInfo ClearAllFailedAuditLogsFromLoacalMessageCenterDBSqlLite()
 		{
 			UFIDA.U8.WorkFlow.Admin.ResultInfo ret = new ResultInfo();
-			string sql = "";
-			string sql1 = "";
-			sql = " delete from SendMailFailedMessageTable ";
-			sql1 = " delete from SendMailUserNotFoundMessageTable";
+			string sql = " delete from SendMailFailedMessageTable ";
+			string sql1 = " delete from SendMailUserNotFoundMessageTable";
 			try
 			{
 				EngineLogBook.SqLiteExecuteNonQuery(sql);
@@ -777,17 +771,12 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		{
 			OutputDebugStringByNet(" START  InsertMessageCenterDBTableAndDefaultColumnSqlLite ");
 			UFIDA.U8.WorkFlow.Admin.ResultInfo ret = new ResultInfo();
-			string sql = "";
-			string sql2 = "";
-			string sql3 = "";
-			string sql4 = "";
-			string sql5 = "";
 
-			sql = "CREATE TABLE if not exists SendMailSuccessMessageTable(ID INTEGER PRIMARY KEY AUTOINCREMENT not null,smtpServer nvarchar(255),smtpPort bigint, sendmailaccount nvarchar(255),sendmailFrom nvarchar(255),sendmailAddress nvarchar(255),sendmailContend_type nvarchar(255),sendmailContendValue text null,sendmailTopic text null,sendmailCharset nvarchar(255),bSSL bigint default 0,sendmailError text null,sendmailSenderName nvarchar(255),sendmailAttachmentFiles text null,SendMailDateTime nvarchar(255),SendCount bigint default 0)";
-			sql2 = "CREATE TABLE if not exists SendMailFailedMessageTable(ID INTEGER PRIMARY KEY AUTOINCREMENT not null,smtpServer nvarchar(255),smtpPort bigint, sendmailaccount nvarchar(255),sendmailFrom nvarchar(255),sendmailAddress nvarchar(255),sendmailContend_type nvarchar(255),sendmailContendValue text null,sendmailTopic text null,sendmailCharset nvarchar(255),bSSL bigint default 0,sendmailError text null,sendmailSenderName nvarchar(255),sendmailAttachmentFiles text null,SendMailDateTime nvarchar(255),SendCount bigint default 0)";
-			sql3 = "CREATE TABLE if not exists SendMailUserNotFoundMessageTable(ID INTEGER PRIMARY KEY AUTOINCREMENT not null,smtpServer nvarchar(255),smtpPort bigint,sendmailaccount nvarchar(255),sendmailFrom nvarchar(255),sendmailAddress nvarchar(255),sendmailContend_type nvarchar(255),sendmailContendValue text null,sendmailTopic text null,sendmailCharset nvarchar(255),bSSL bigint default 0,sendmailError text null,sendmailSenderName nvarchar(255),sendmailAttachmentFiles text null,SendMailDateTime nvarchar(255),SendCount bigint default 0)";
-			sql4 = "CREATE TABLE if not exists SendMailConfig(ID INTEGER PRIMARY KEY AUTOINCREMENT not null,isfailedcountbig bigint default 0,isattachfilespacebig bigint default 0,ishourcount bigint default 24,isdaycount bigint default 1,isweekcount bigint default 1,ismonthcount bigint default 1)";
-			sql5 = "insert into SendMailConfig(isfailedcountbig ,isattachfilespacebig ,ishourcount ,isdaycount ,isweekcount ,ismonthcount ) select 0,0,148,7,1,1 where not exists(select * from SendMailConfig where ishourcount>=1 )";
+			string sql = "CREATE TABLE if not exists SendMailSuccessMessageTable(ID INTEGER PRIMARY KEY AUTOINCREMENT not null,smtpServer nvarchar(255),smtpPort bigint, sendmailaccount nvarchar(255),sendmailFrom nvarchar(255),sendmailAddress nvarchar(255),sendmailContend_type nvarchar(255),sendmailContendValue text null,sendmailTopic text null,sendmailCharset nvarchar(255),bSSL bigint default 0,sendmailError text null,sendmailSenderName nvarchar(255),sendmailAttachmentFiles text null,SendMailDateTime nvarchar(255),SendCount bigint default 0)";
+			string sql2 = "CREATE TABLE if not exists SendMailFailedMessageTable(ID INTEGER PRIMARY KEY AUTOINCREMENT not null,smtpServer nvarchar(255),smtpPort bigint, sendmailaccount nvarchar(255),sendmailFrom nvarchar(255),sendmailAddress nvarchar(255),sendmailContend_type nvarchar(255),sendmailContendValue text null,sendmailTopic text null,sendmailCharset nvarchar(255),bSSL bigint default 0,sendmailError text null,sendmailSenderName nvarchar(255),sendmailAttachmentFiles text null,SendMailDateTime nvarchar(255),SendCount bigint default 0)";
+			string sql3 = "CREATE TABLE if not exists SendMailUserNotFoundMessageTable(ID INTEGER PRIMARY KEY AUTOINCREMENT not null,smtpServer nvarchar(255),smtpPort bigint,sendmailaccount nvarchar(255),sendmailFrom nvarchar(255),sendmailAddress nvarchar(255),sendmailContend_type nvarchar(255),sendmailContendValue text null,sendmailTopic text null,sendmailCharset nvarchar(255),bSSL bigint default 0,sendmailError text null,sendmailSenderName nvarchar(255),sendmailAttachmentFiles text null,SendMailDateTime nvarchar(255),SendCount bigint default 0)";
+			string sql4 = "CREATE TABLE if not exists SendMailConfig(ID INTEGER PRIMARY KEY AUTOINCREMENT not null,isfailedcountbig bigint default 0,isattachfilespacebig bigint default 0,ishourcount bigint default 24,isdaycount bigint default 1,isweekcount bigint default 1,ismonthcount bigint default 1)";
+			string sql5 = "insert into SendMailConfig(isfailedcountbig ,isattachfilespacebig ,ishourcount ,isdaycount ,isweekcount ,ismonthcount ) select 0,0,148,7,1,1 where not exists(select * from SendMailConfig where ishourcount>=1 )";
 			try
 			{
 				EngineLogBook.SqLiteExecuteNonQuery(sql);
@@ -834,31 +823,31 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			EngineName = System.Environment.MachineName;
 			logManger = new EngineLogBookManager(strLocalMessageCenterDatabse, EngineName);
 
-			if (type == 0)
+			if (type == EngineLogType.Living)
 			{
-				ShowLivingLog(0, filename);
+				ShowLivingLog(EngineLogAction.Show, filename);
 			}
-			if (type == 4)
+			if (type == EngineLogType.mailsuccess)
 			{
 				OutputDebugStringByNet(" ShowSuccessAuditLog ");
 				this.ShowSuccessAuditLog(filename);//发送成功的日志Sendmail成功日志
 			}
-			if (type == 5)
+			if (type == EngineLogType.mailfailed)
 			{
 				OutputDebugStringByNet(" ShowFailedAuditLog ");
 				this.ShowFailedAuditLog(filename);//发送失败的日志Sendmail失败日志
 			}
-			if (type == 6)
+			if (type == EngineLogType.usernofound)
 			{
 				OutputDebugStringByNet(" ShowUserNoFoundAuditLog ");
 				this.ShowUserNoFoundAuditLog(filename);//收件邮箱用户找不到的日志
 			}
-			if (type == 1)
+			if (type == EngineLogType.History)
 			{
 				OutputDebugStringByNet(" ShowHistoryLog ");
-				ShowHistoryLog(bookID, 0, filename);
+				ShowHistoryLog(bookID, EngineLogAction.Show, filename);
 			}
-			if (type == 2)
+			if (type == EngineLogType.audtList)
 			{
 				OutputDebugStringByNet(" ShowAuditLog ");
 				this.ShowAuditLog(filename);
@@ -932,20 +921,20 @@ namespace UFIDA.U8.Workflow.Admin.UI
 					if (isselect)
 					{
 						int isselectvalue = System.Convert.ToInt32(isselect);
-						string SendMailDateTime = ((System.Object)row.Cells[2].Value).ToString().TrimStart().TrimEnd();
-						string smtpServer = ((System.Object)row.Cells[3].Value).ToString().TrimStart().TrimEnd();
+						string SendMailDateTime = row.Cells[2].Value.ToString().TrimStart().TrimEnd();
+						string smtpServer = row.Cells[3].Value.ToString().TrimStart().TrimEnd();
 						int smtpPort = 25;
-						if (((System.Object)row.Cells[4].Value).ToString().TrimStart().TrimEnd() != null && ((System.Object)row.Cells[4].Value).ToString().TrimStart().TrimEnd() != "")
+						if (row.Cells[4].Value.ToString().TrimStart().TrimEnd() != null && row.Cells[4].Value.ToString().TrimStart().TrimEnd() != "")
 						{
-							smtpPort = System.Convert.ToInt32(((System.Object)row.Cells[4].Value).ToString().TrimStart().TrimEnd());
+							smtpPort = System.Convert.ToInt32(row.Cells[4].Value.ToString().TrimStart().TrimEnd());
 						}
 						else
 						{
 							smtpPort = 25;
 						}
-						string sendmailaccount = ((System.Object)row.Cells[5].Value).ToString().TrimStart().TrimEnd();
-						string sendmailFrom = ((System.Object)row.Cells[6].Value).ToString().TrimStart().TrimEnd();
-						string sendmailAddress = ((System.Object)row.Cells[7].Value).ToString().TrimStart().TrimEnd();
+						string sendmailaccount = row.Cells[5].Value.ToString().TrimStart().TrimEnd();
+						string sendmailFrom = row.Cells[6].Value.ToString().TrimStart().TrimEnd();
+						string sendmailAddress = row.Cells[7].Value.ToString().TrimStart().TrimEnd();
 						int taskstatus = 1;
 						System.Drawing.Bitmap taskstatusimage = (System.Drawing.Bitmap)row.Cells[8].Value;
 						// Status is judged by reference to the success icon: 0 means success and 1
@@ -965,22 +954,22 @@ namespace UFIDA.U8.Workflow.Admin.UI
 						}
 
 						int SendCount = 0;
-						if (((System.Object)row.Cells[9].Value).ToString().TrimStart().TrimEnd() != null && ((System.Object)row.Cells[9].Value).ToString().TrimStart().TrimEnd() != "")
+						if (row.Cells[9].Value.ToString().TrimStart().TrimEnd() != null && row.Cells[9].Value.ToString().TrimStart().TrimEnd() != "")
 						{
-							SendCount = System.Convert.ToInt32(((System.Object)row.Cells[9].Value).ToString().TrimStart().TrimEnd());
+							SendCount = System.Convert.ToInt32(row.Cells[9].Value.ToString().TrimStart().TrimEnd());
 						}
 						else
 						{
 							SendCount = 1;
 						}
-						string FailedReason = ((System.Object)row.Cells[10].Value).ToString().TrimStart().TrimEnd();
+						string FailedReason = row.Cells[10].Value.ToString().TrimStart().TrimEnd();
 						if (FailedReason == null || FailedReason == "(null)") { FailedReason = ""; }//修改默认为null值的情况
 						string failedreson = FailedReason;
-						string Content_type = ((System.Object)row.Cells[11].Value).ToString().TrimStart().TrimEnd();
-						string Topic = ((System.Object)row.Cells[12].Value).ToString().TrimStart().TrimEnd();
-						string SenderName = ((System.Object)row.Cells[13].Value).ToString().TrimStart().TrimEnd();
+						string Content_type = row.Cells[11].Value.ToString().TrimStart().TrimEnd();
+						string Topic = row.Cells[12].Value.ToString().TrimStart().TrimEnd();
+						string SenderName = row.Cells[13].Value.ToString().TrimStart().TrimEnd();
 						int bSSL = 0;
-						if (((System.Object)row.Cells[14].Value).ToString().ToLower() == "true")
+						if (row.Cells[14].Value.ToString().ToLower() == "true")
 						{
 							bSSL = 1;
 						}
@@ -989,11 +978,11 @@ namespace UFIDA.U8.Workflow.Admin.UI
 							bSSL = 0;
 						}
 						bool bSmtpSSL = (bSSL == 1) ? true : false;
-						string Charset = ((System.Object)row.Cells[15].Value).ToString().TrimStart().TrimEnd();
-						string Attachmentfiles = ((System.Object)row.Cells[16].Value).ToString().TrimStart().TrimEnd();
+						string Charset = row.Cells[15].Value.ToString().TrimStart().TrimEnd();
+						string Attachmentfiles = row.Cells[16].Value.ToString().TrimStart().TrimEnd();
 						if (Attachmentfiles == ";") { Attachmentfiles = ""; }
 						string emailattachmentfiles = Attachmentfiles;
-						String ContendValue = ((System.Object)row.Cells[17].Value).ToString().TrimStart().TrimEnd().Replace("^", (System.Convert.ToChar(39).ToString()));
+						String ContendValue = row.Cells[17].Value.ToString().TrimStart().TrimEnd().Replace("^", (System.Convert.ToChar(39).ToString()));
 						ContendValue = ContendValue.TrimStart('\'').TrimEnd('\'');
 						string emailcontendvalue = ContendValue;
 						if (!bIsSetup)
@@ -1221,13 +1210,11 @@ namespace UFIDA.U8.Workflow.Admin.UI
 					}
 					string SendMailDateTime = allrowinfo.SendMailDateTime;//时间
 					string smtpServer = allrowinfo.SmtpServer;//服务器地址
-					int smtpPort = 25;
-					smtpPort = allrowinfo.SmtpPort;                       //SMTP端口
+					int smtpPort = allrowinfo.SmtpPort;                       //SMTP端口
 					string sendmailaccount = allrowinfo.SendmailAccount;//邮件账号
 					string sendmailFrom = allrowinfo.SendmailFrom;
 					string sendmailAddress = allrowinfo.SendmailAddress;
-					int SendCount = 0;
-					SendCount = allrowinfo.SendCount;
+					int SendCount = allrowinfo.SendCount;
 					string FailedReason = allrowinfo.SendmailError;
 					string Content_type = allrowinfo.SendmailContend_type;
 					string Topic = allrowinfo.SendmailTopic;
@@ -1255,10 +1242,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
 					}
 
 					bool issendmailSuccess = false;
-					string strresult = "";
 					string strmessage = "";
 
-					strresult = this.SendMailByNet(sendmailAddress, emailcontendvalue, Topic, sendmailFrom, SenderName, Content_type, Charset, emailattachmentfiles, smtpServer, bSmtpSSL, smtpPort, sendmailaccount, out strmessage);
+					string strresult = this.SendMailByNet(sendmailAddress, emailcontendvalue, Topic, sendmailFrom, SenderName, Content_type, Charset, emailattachmentfiles, smtpServer, bSmtpSSL, smtpPort, sendmailaccount, out strmessage);
 					if (strresult.Contains("false:"))
 					{
 						issendmailSuccess = false;
@@ -1306,7 +1292,6 @@ namespace UFIDA.U8.Workflow.Admin.UI
 					if (!issendmailSuccess)
 					{
 						string strFailedmessage = "";
-						bool isFailedSuccess = false;
 						//移除\n\r不支持符号
 						string contendvaluestring = Topic;
 						contendvaluestring = contendvaluestring.Replace("\r\n", "");
@@ -1330,7 +1315,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 							}
 						}
 
-						isFailedSuccess = this.SendMailByUfmail8(sendmailAddress, emailcontendvalue, contendvaluestring, attachmentfilespath
+						bool isFailedSuccess = this.SendMailByUfmail8(sendmailAddress, emailcontendvalue, contendvaluestring, attachmentfilespath
 														, out strFailedmessage);
 						if (isFailedSuccess)
 						{
@@ -1520,20 +1505,20 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				{
 					isselectrowflag = isselect;
 					int isselectvalue = System.Convert.ToInt32(isselect);
-					string SendMailDateTime = ((System.Object)row.Cells[2].Value).ToString().TrimStart().TrimEnd();
-					string smtpServer = ((System.Object)row.Cells[3].Value).ToString().TrimStart().TrimEnd();
+					string SendMailDateTime = row.Cells[2].Value.ToString().TrimStart().TrimEnd();
+					string smtpServer = row.Cells[3].Value.ToString().TrimStart().TrimEnd();
 					int smtpPort = 25;
-					if (((System.Object)row.Cells[4].Value).ToString().TrimStart().TrimEnd() != null && ((System.Object)row.Cells[4].Value).ToString().TrimStart().TrimEnd() != "")
+					if (row.Cells[4].Value.ToString().TrimStart().TrimEnd() != null && row.Cells[4].Value.ToString().TrimStart().TrimEnd() != "")
 					{
-						smtpPort = System.Convert.ToInt32(((System.Object)row.Cells[4].Value).ToString().TrimStart().TrimEnd());
+						smtpPort = System.Convert.ToInt32(row.Cells[4].Value.ToString().TrimStart().TrimEnd());
 					}
 					else
 					{
 						smtpPort = 25;
 					}
-					string sendmailaccount = ((System.Object)row.Cells[5].Value).ToString().TrimStart().TrimEnd();
-					string sendmailFrom = ((System.Object)row.Cells[6].Value).ToString().TrimStart().TrimEnd();
-					string sendmailAddress = ((System.Object)row.Cells[7].Value).ToString().TrimStart().TrimEnd();
+					string sendmailaccount = row.Cells[5].Value.ToString().TrimStart().TrimEnd();
+					string sendmailFrom = row.Cells[6].Value.ToString().TrimStart().TrimEnd();
+					string sendmailAddress = row.Cells[7].Value.ToString().TrimStart().TrimEnd();
 					int taskstatus = 1;
 					System.Drawing.Bitmap taskstatusimage = (System.Drawing.Bitmap)row.Cells[8].Value;
 					if (taskstatusimage == BMPs[0])
@@ -1553,9 +1538,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
 					}
 
 					int SendCount = 0;
-					if (((System.Object)row.Cells[9].Value).ToString().TrimStart().TrimEnd() != null && ((System.Object)row.Cells[9].Value).ToString().TrimStart().TrimEnd() != "")
+					if (row.Cells[9].Value.ToString().TrimStart().TrimEnd() != null && row.Cells[9].Value.ToString().TrimStart().TrimEnd() != "")
 					{
-						SendCount = System.Convert.ToInt32(((System.Object)row.Cells[9].Value).ToString().TrimStart().TrimEnd());
+						SendCount = System.Convert.ToInt32(row.Cells[9].Value.ToString().TrimStart().TrimEnd());
 					}
 					else
 					{
@@ -1575,15 +1560,15 @@ namespace UFIDA.U8.Workflow.Admin.UI
 						continue;
 					}
 
-					string FailedReason = ((System.Object)row.Cells[10].Value).ToString().TrimStart().TrimEnd();
+					string FailedReason = row.Cells[10].Value.ToString().TrimStart().TrimEnd();
 					if (FailedReason == null || FailedReason == "(null)") { FailedReason = ""; }//修改默认为null值的情况
 					string failedreson = FailedReason;
-					string Content_type = ((System.Object)row.Cells[11].Value).ToString().TrimStart().TrimEnd();
-					string Topic = ((System.Object)row.Cells[12].Value).ToString().TrimStart().TrimEnd();
+					string Content_type = row.Cells[11].Value.ToString().TrimStart().TrimEnd();
+					string Topic = row.Cells[12].Value.ToString().TrimStart().TrimEnd();
 					//根据Mail表的编码规则，转换信息，重建发送队列
-					string SenderName = ((System.Object)row.Cells[13].Value).ToString().TrimStart().TrimEnd();
+					string SenderName = row.Cells[13].Value.ToString().TrimStart().TrimEnd();
 					int bSSL = 0;
-					if (((System.Object)row.Cells[14].Value).ToString().ToLower() == "true")
+					if (row.Cells[14].Value.ToString().ToLower() == "true")
 					{
 						bSSL = 1;
 					}
@@ -1592,13 +1577,13 @@ namespace UFIDA.U8.Workflow.Admin.UI
 						bSSL = 0;
 					}
 					bool bSmtpSSL = (bSSL == 1) ? true : false;
-					string Charset = ((System.Object)row.Cells[15].Value).ToString().TrimStart().TrimEnd();
-					string Attachmentfiles = ((System.Object)row.Cells[16].Value).ToString().TrimStart().TrimEnd();
+					string Charset = row.Cells[15].Value.ToString().TrimStart().TrimEnd();
+					string Attachmentfiles = row.Cells[16].Value.ToString().TrimStart().TrimEnd();
 					if (Attachmentfiles == ";") { Attachmentfiles = ""; }
 					string emailattachmentfiles = Attachmentfiles;
 					// '^' is stored in place of a single quote. It is turned back into one, and
 					// any outer quotes are trimmed.
-					String ContendValue = ((System.Object)row.Cells[17].Value).ToString().TrimStart().TrimEnd().Replace("^", (System.Convert.ToChar(39).ToString()));
+					String ContendValue = row.Cells[17].Value.ToString().TrimStart().TrimEnd().Replace("^", (System.Convert.ToChar(39).ToString()));
 					ContendValue = ContendValue.TrimStart('\'').TrimEnd('\'');
 					string emailcontendvalue = ContendValue;
 					if (!bIsSetup)
@@ -1623,10 +1608,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
 						smtpPort = ISmtpPort;
 					}
 					bool issendmailSuccess = false;
-					string strresult = "";
 					string strmessage = "";
 
-					strresult = this.SendMailByNet(sendmailAddress, emailcontendvalue, Topic, sendmailFrom, SenderName, Content_type, Charset, emailattachmentfiles, smtpServer, bSmtpSSL, smtpPort, sendmailaccount, out strmessage);
+					string strresult = this.SendMailByNet(sendmailAddress, emailcontendvalue, Topic, sendmailFrom, SenderName, Content_type, Charset, emailattachmentfiles, smtpServer, bSmtpSSL, smtpPort, sendmailaccount, out strmessage);
 					if (strresult.Contains("false:"))
 					{
 						issendmailSuccess = false;
@@ -1667,7 +1651,6 @@ namespace UFIDA.U8.Workflow.Admin.UI
 					if (!issendmailSuccess)
 					{
 						string strFailedmessage = "";
-						bool isFailedSuccess = false;
 						//移除\n\r不支持符号
 						string contendvaluestring = Topic;
 						contendvaluestring = contendvaluestring.Replace("\r\n", "");
@@ -1691,7 +1674,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 							}
 						}
 
-						isFailedSuccess = this.SendMailByUfmail8(sendmailAddress, emailcontendvalue, contendvaluestring, attachmentfilespath
+						bool isFailedSuccess = this.SendMailByUfmail8(sendmailAddress, emailcontendvalue, contendvaluestring, attachmentfilespath
 														, out strFailedmessage);
 						if (isFailedSuccess)
 						{
@@ -1724,8 +1707,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		{
 			bool ret = false;
 
-			ResultInfo resultresout = new ResultInfo();
-			resultresout = UpdateMessageCenterDBSqlLite(m_SendMailDateTime, m_sendmailAddress, tablename);
+			ResultInfo resultresout = UpdateMessageCenterDBSqlLite(m_SendMailDateTime, m_sendmailAddress, tablename);
 			ret = resultresout.Result;
 			return ret;
 		}
@@ -2093,8 +2075,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			bool ret = false;
 			try
 			{
-				int iStatus = -1;
-				iStatus = IniSend();
+				int iStatus = IniSend();
 				int nRet = 0;
 
 				StringBuilder sbError = new StringBuilder();
@@ -2144,8 +2125,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 					ret = false;
 					OutputDebugStringByNet("ufmail8.Sendmail 邮件发送地址:" + m_sendmailAddress);
 				}
-				int iStatus2 = -1;
-				iStatus2 = CloseSend();
+				int iStatus2 = CloseSend();
 			}
 			catch (System.Exception exp)
 			{
@@ -2209,7 +2189,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				}
 				if (issuccessstatus)
 				{
-					strSql.Append("'" + ((System.Object)row.Cells[2].Value).ToString().TrimStart().TrimEnd() + "'");
+					strSql.Append("'" + row.Cells[2].Value.ToString().TrimStart().TrimEnd() + "'");
 					strSql.Append(",");
 				}
 			}
@@ -2250,7 +2230,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				}
 				if (issuccessstatus)
 				{
-					strSql.Append("'" + ((System.Object)row.Cells[2].Value).ToString().TrimStart().TrimEnd() + "'");
+					strSql.Append("'" + row.Cells[2].Value.ToString().TrimStart().TrimEnd() + "'");
 					strSql.Append(",");
 				}
 			}
@@ -2284,7 +2264,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				}
 				if (isselect)
 				{
-					strSql.Append("'" + ((System.Object)row.Cells[2].Value).ToString().TrimStart().TrimEnd().Replace("'", "''") + "'");
+					strSql.Append("'" + row.Cells[2].Value.ToString().TrimStart().TrimEnd().Replace("'", "''") + "'");
 					strSql.Append(",");
 				}
 			}
@@ -2330,7 +2310,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				}
 				if (isselect)
 				{
-					strSql.Append("'" + ((System.Object)row.Cells[2].Value).ToString().TrimStart().TrimEnd().Replace("'", "''") + "'");
+					strSql.Append("'" + row.Cells[2].Value.ToString().TrimStart().TrimEnd().Replace("'", "''") + "'");
 					strSql.Append(",");
 				}
 			}
@@ -3214,34 +3194,30 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
 		public static int GetSendMailConfigishourcountSqlLite(string m_SendMailConfig)
 		{
-			int ret = 0;
 			string sql = "select ishourcount as countVaule from " + m_SendMailConfig + "";
 			string wherestring = "";
-			ret = UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBook.SqLiteExecuteGetID(sql, wherestring);
+			int ret = UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBook.SqLiteExecuteGetID(sql, wherestring);
 			return ret;
 		}
 		public static int GetSendMailConfigisdaycountSqlLite(string m_SendMailConfig)
 		{
-			int ret = 0;
 			string sql = "select isdaycount as countVaule from " + m_SendMailConfig + "";
 			string wherestring = "";
-			ret = UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBook.SqLiteExecuteGetID(sql, wherestring);
+			int ret = UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBook.SqLiteExecuteGetID(sql, wherestring);
 			return ret;
 		}
 		public static int GetSendMailConfigisweekcountSqlLite(string m_SendMailConfig)
 		{
-			int ret = 0;
 			string sql = "select isweekcount as countVaule from " + m_SendMailConfig + "";
 			string wherestring = "";
-			ret = UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBook.SqLiteExecuteGetID(sql, wherestring);
+			int ret = UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBook.SqLiteExecuteGetID(sql, wherestring);
 			return ret;
 		}
 		public static int GetSendMailConfigismonthcountSqlLite(string m_SendMailConfig)
 		{
-			int ret = 0;
 			string sql = "select ismonthcount as countVaule from " + m_SendMailConfig + "";
 			string wherestring = "";
-			ret = UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBook.SqLiteExecuteGetID(sql, wherestring);
+			int ret = UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBook.SqLiteExecuteGetID(sql, wherestring);
 			return ret;
 		}
 
@@ -3298,11 +3274,11 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			BMPs = this.GetFlowStatusBMP();
 
 			logManger = new EngineLogBookManager(LoginInfo.getWFConString(), EngineName);
-			if (type == 0)
+			if (type == EngineLogType.Living)
 			{
 				ShowLivingLog(action, "");
 			}
-			if (type == 1)
+			if (type == EngineLogType.History)
 			{
 				ShowHistoryLog(bookID, action, "");
 			}
@@ -3469,13 +3445,13 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		private void ShowLivingLog(int action, string filename)
 		{
 			logBook = null;
-			if (action == 2)
+			if (action == EngineLogAction.KeepInArchive)
 			{
 				//转移到历史日志本
 				msg = logManger.KeepInArchives();
 			}
 			logBook = logManger.GetLivingLogBook();
-			if (action == 1)
+			if (action == EngineLogAction.Clear)
 			{
 				//清空
 				logBook.ClearLogs();
@@ -3528,7 +3504,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			// and type picks the view: 4 success, 5 failed, 6 receiver not found, 2 audit.
 			if (selectNode.Tag.ToString() == "000000000000000000")
 			{
-				type = 2;//AuditLog Book
+				type = EngineLogType.audtList;//AuditLog Book
 			}
 			else
 			{
@@ -3538,21 +3514,21 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				bookType = aa[1];
 				type = System.Convert.ToInt32(aa[1]);
 			}
-			if (type == 4)
+			if (type == EngineLogType.mailsuccess)
 			{
-				logList = new AuditLogList(bookID, bookType, 4, "");
+				logList = new AuditLogList(bookID, bookType, EngineLogType.mailsuccess, "");
 			}
-			else if (type == 5)
+			else if (type == EngineLogType.mailfailed)
 			{
-				logList = new AuditLogList(bookID, bookType, 5, "");
+				logList = new AuditLogList(bookID, bookType, EngineLogType.mailfailed, "");
 			}
-			else if (type == 6)
+			else if (type == EngineLogType.usernofound)
 			{
-				logList = new AuditLogList(bookID, bookType, 6, "");
+				logList = new AuditLogList(bookID, bookType, EngineLogType.usernofound, "");
 			}
-			else if (type == 2)
+			else if (type == EngineLogType.audtList)
 			{
-				logList = new AuditLogList(bookID, bookType, 2, "");
+				logList = new AuditLogList(bookID, bookType, EngineLogType.audtList, "");
 			}
 			else
 			{
@@ -3718,7 +3694,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			logBook = null;
 			if (BookID == null || BookID == "") return;
 			logBook = logManger.GetHistoryLogBook(BookID, ref msg);
-			if (action == 1)
+			if (action == EngineLogAction.Clear)
 			{
 				logBook.ClearLogs();
 			}
@@ -4256,7 +4232,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				// 保存选中的FlowID
 				try
 				{
-					flowID = ((System.Object)((Infragistics.Win.UltraWinDataSource.UltraDataRow)gridRow.ListObject).Tag).ToString();
+					flowID = ((Infragistics.Win.UltraWinDataSource.UltraDataRow)gridRow.ListObject).Tag.ToString();
 				}
 				catch (Exception ex)
 				{

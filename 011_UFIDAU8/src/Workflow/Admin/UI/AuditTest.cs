@@ -233,7 +233,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             // file and site checks below.
             string srv = ReadRegValue("Software\\SelsaRo\\WF\\V8.700\\Install\\CurrentInstPath", "");
             string iisport = "";
-            string s = "";
+            string serverBindings = "";
             string webservername = "";
 
             label1.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.004");
@@ -284,13 +284,13 @@ namespace UFIDA.U8.Workflow.Admin.UI
             try
             {
                 // Only the first IIsWebServer under w3svc is read, and its ServerBindings is kept
-                // in s.
+                // in serverBindings.
                 foreach (DirectoryEntry wType in wPages.Children)
                 {
 
                     if (wType.SchemaClassName.Equals("IIsWebServer", StringComparison.OrdinalIgnoreCase))
                     {
-                        s = wType.Properties["ServerBindings"].Value.ToString();
+                        serverBindings = wType.Properties["ServerBindings"].Value.ToString();
                         break;
                     }
                 }
@@ -330,10 +330,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
             // Drops the first and last characters of the binding, so ":80:" gives "80". That text
             // must equal IISPort exactly.
-            string users = s.Length >= 2 ? s.Substring(1, s.Length - 2) : s;
-            if (users != iisport)
+            string bindingPort = serverBindings.Length >= 2 ? serverBindings.Substring(1, serverBindings.Length - 2) : serverBindings;
+            if (bindingPort != iisport)
             {
-                MessageBox.Show(string.Format(ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.007"), users.ToString(), iisport.ToString()), ProcessResourceManager.GetString("U8.WF.Admin.adminmain.000882"));
+                MessageBox.Show(string.Format(ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.007"), bindingPort.ToString(), iisport.ToString()), ProcessResourceManager.GetString("U8.WF.Admin.adminmain.000882"));
                 this.FindForm().Visible = false;
                 this.thread1.Abort();
             }

@@ -32,7 +32,6 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
             // Default when the query returns no row: a missing setting means enabled.
             bool b = true;
             int n = 1;
-            string sAuditAction;
             string connString = LoginInfo.getWFConString();
             System.Data.SqlClient.SqlConnection conn =
                 new System.Data.SqlClient.SqlConnection(connString);
@@ -51,8 +50,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
 
                     // cParamType is read as a tinyint; any stored value other than 1, for example
                     // 0 or 2, gives false.
-                    sAuditAction = Convert.ToString(rd.GetSqlByte(0));
-                    n = Convert.ToInt32(sAuditAction);
+                    n = Convert.ToInt32(Convert.ToString(rd.GetSqlByte(0)));
                     if (n == 1)
                     {
                         b = true;
@@ -152,9 +150,8 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
 
             try
             {
-                string sql = "";
 
-                sql = "UPDATE  Table_EngineParam set cParamType=@cParamType,cParamValue=@cParamValue " +
+                string sql = "UPDATE  Table_EngineParam set cParamType=@cParamType,cParamValue=@cParamValue " +
                     " WHERE  cParamID=@cParamID And cParamName=@cParamName";
                 SqlCommand cmd = new SqlCommand(sql, conn);
                 cmd.Parameters.Add(new SqlParameter("@cParamID", SqlDbType.NVarChar, 60));
@@ -195,8 +192,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
 
             try
             {
-                string sql = "";
-                sql = "Insert into  Table_EngineParam (cParamID,cParamName,cParamType,cParamValue) " +
+                string sql = "Insert into  Table_EngineParam (cParamID,cParamName,cParamType,cParamValue) " +
                     " Values(@cParamID,@cParamName,@cParamType,@cParamValue )";
                 SqlCommand cmd = new SqlCommand(sql, conn);
                 cmd.Parameters.Add(new SqlParameter("@cParamID", SqlDbType.NVarChar, 60));
