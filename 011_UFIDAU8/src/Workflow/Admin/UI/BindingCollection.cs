@@ -29,8 +29,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             List<T> list = this.Items as List<T>;
             if (list != null)
             {
-                WFInstanceCompare<T> wfComparer = new WFInstanceCompare<T>(property, direction);
-                list.Sort(wfComparer);
+                list.Sort(new WFInstanceCompare<T>(property, direction));
                 this.isSorted = true;
             }
             else

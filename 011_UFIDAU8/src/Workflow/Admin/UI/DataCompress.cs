@@ -101,8 +101,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         {
             if (isSucess)
             {
-                String message = String.Format(ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.DataCompress.TaskFinishSuccessed"), progressBar1.Maximum);
-                MessageBox.Show(this, message);
+                MessageBox.Show(this, String.Format(ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.DataCompress.TaskFinishSuccessed"), progressBar1.Maximum));
             }
             // Closes whether or not the shrink succeeded.
             Close();
@@ -227,9 +226,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
             try
             {
                 _command.Connection = conn;
-                SqlDataReader rs = null;
                 _command.CommandText = "Select id From Table_Template";
-                rs = _command.ExecuteReader();
+                SqlDataReader rs = _command.ExecuteReader();
                 List<Guid> ids_templ = new List<Guid>();
                 while (rs.Read())
                     ids_templ.Add(rs.GetGuid(0));
@@ -462,8 +460,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     // The failure message is shown directly from the worker thread. OnFinish and
                     // OnShrinkFinish still run, but they skip the success texts.
                     isSucess = false;
-                    String message = ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.DataCompress.TimeOut");
-                    MessageBox.Show(message);                    
+                    MessageBox.Show(ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.DataCompress.TimeOut"));                    
                 }
                 // BeginInvoke calls run in the order they are queued, so the end label follows the
                 // begin label and comes before OnFinish closes the form.

@@ -144,29 +144,26 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		{
 			try
 			{
-				string EngineServerName="";
-				string LogType = "";
-				int SuLogtype =0;
 				// Throws when the selection is cleared or the item has no Tag, as with the
 				// designer items of the parameterless constructor. The catch below only writes the
 				// message.
 				string[] str = listView1.SelectedItems[0].Tag.ToString().Split('|');
 				string strName = listView1.SelectedItems[0].Tag.ToString();
-				EngineServerName = str[0];
+				string EngineServerName = str[0];
 				// An n outside 0..3 matches no branch and opens nothing.
-				SuLogtype =  System.Convert.ToInt32(str[1]);
-				LogType = str[1];
+				int SuLogtype =  System.Convert.ToInt32(str[1]);
+				string LogType = str[1];
 				// The same n is passed both as text and as the matching LogType_e value.
 				if(SuLogtype==0)
 				{
-					AuditLogList aud =new AuditLogList(EngineServerName,LogType,(int)EngineLogType.Living,"");
+					AuditLogList aud =new AuditLogList(EngineServerName,LogType,EngineLogType.Living,"");
 					aud.Dock = DockStyle.Fill;
 					aud.Show();
 					Agency.GetWorkPlace().Refresh(aud);
 				}
 				if(SuLogtype==1)
 				{
-					AuditLogList aud = new AuditLogList(EngineServerName,LogType,(int)EngineLogType.History,"");
+					AuditLogList aud = new AuditLogList(EngineServerName,LogType,EngineLogType.History,"");
 					aud.Dock = DockStyle.Fill;
 					aud.Show();
 					Agency.GetWorkPlace().Refresh(aud);
@@ -175,14 +172,14 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				{
 					// Only the latest-items view calls ToolBarVisible before opening its list.
 					Agency.ToolBarVisible(25);
-					AuditLogList aud = new AuditLogList(EngineServerName,LogType,(int)EngineLogType.audtList,"");
+					AuditLogList aud = new AuditLogList(EngineServerName,LogType,EngineLogType.audtList,"");
 					aud.Dock = DockStyle.Fill;
 					aud.Show();
 					Agency.GetWorkPlace().Refresh(aud);
 				}
 				if(SuLogtype==3)
 				{
-					AuditLogList aud = new AuditLogList(EngineServerName,LogType,(int)EngineLogType.usernofound,"");
+					AuditLogList aud = new AuditLogList(EngineServerName,LogType,EngineLogType.usernofound,"");
 					aud.Dock = DockStyle.Fill;
 					aud.Show();
 					Agency.GetWorkPlace().Refresh(aud);

@@ -67,8 +67,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		{
 			this.listView1.Items.Clear();
 
-			System.Collections.ArrayList al = null;
-			al = this.logManger.GetHistoryLogBooksIDList(ref msg);
+			System.Collections.ArrayList al = this.logManger.GetHistoryLogBooksIDList(ref msg);
 			// A null or empty result leaves the list empty. Every element must be an EngineLogBook
 			// or the cast throws.
 			if(al!=null)		
@@ -148,9 +147,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			{
 				return;
 			}
-			string LogType = "";
-			LogType =listView1.SelectedItems[0].Tag.ToString();
-			EngineLogList log = new EngineLogList(EngineServerName,LogType,(int)EngineLogType.History,"");
+			string LogType =listView1.SelectedItems[0].Tag.ToString();
+			EngineLogList log = new EngineLogList(EngineServerName,LogType,EngineLogType.History,"");
 			log.Dock = DockStyle.Fill;
 			log.Show();
 			Agency.GetWorkPlace().Refresh(log);

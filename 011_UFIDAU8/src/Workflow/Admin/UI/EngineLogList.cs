@@ -215,15 +215,15 @@ namespace UFIDA.U8.Workflow.Admin.UI
             logManger = new UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBookManager(LoginInfo.getWFConString(), EngineName);
 			// type 0 shows the current (living) log and type 1 shows the archived book given by
 			// bookID. Any other type leaves the grid empty and logBook null.
-			if(type == 0)
+			if(type == EngineLogType.Living)
 			{
                 // Action 0 means no archive or clear. Only the export to filename happens, and
                 // only when filename is not blank.
-                ShowLivingLog(0, filename);
+                ShowLivingLog(EngineLogAction.Show, filename);
 			}
-			if(type == 1)
+			if(type == EngineLogType.History)
 			{
-                ShowHistoryLog(bookID, 0, filename);
+                ShowHistoryLog(bookID, EngineLogAction.Show, filename);
 			}
 
             ultraGrid1.DoubleClickCell +=
@@ -295,12 +295,12 @@ namespace UFIDA.U8.Workflow.Admin.UI
             Action = "Frist";
             BMPs = GetFlowStatusBMP();
             logManger = new UFIDA.U8.WorkFlow.Admin.Engine.EngineLogBookManager(LoginInfo.getWFConString(), EngineName);
-            if (type == 0)
+            if (type == EngineLogType.Living)
             {
                 // action 1 clears the log and action 2 archives it first; no export is done here.
                 ShowLivingLog(action, "");
             }
-            if (type == 1)
+            if (type == EngineLogType.History)
             {
                 ShowHistoryLog(bookID, action, "");
             }
@@ -341,12 +341,12 @@ namespace UFIDA.U8.Workflow.Admin.UI
             // Resetting logBook first means a failure below leaves it null, and then the paging
             // buttons do nothing.
             logBook = null;
-            if (action == 2)
+            if (action == EngineLogAction.KeepInArchive)
             {
                 msg = logManger.KeepInArchives();
             }
             logBook = logManger.GetLivingLogBook();
-            if (action == 1)
+            if (action == EngineLogAction.Clear)
             {
                 logBook.ClearLogs();
             }
@@ -469,10 +469,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				milliSec = "0" + milliSec;
 			}
 
-            string timeString = year + "-" + month + "-" + day + " "
+            return year + "-" + month + "-" + day + " "
                 + hour + ":" + minute + ":" + second + "." + milliSec;
-
-				return timeString;
 
 		}
         private void ShowHistoryLog(String BookID, int action, String filename)
@@ -484,7 +482,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             // History log books take no archive step. Only clear (action 1) and export apply to
             // them.
             logBook = logManger.GetHistoryLogBook(BookID,ref msg);
-            if (action == 1)
+            if (action == EngineLogAction.Clear)
             {
                 logBook.ClearLogs();
             }
@@ -506,7 +504,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		{
             ArrayList logBooksID = null;
 
-            if (action == 1)
+            if (action == EngineLogAction.Clear)
             {
                 logBooksID = logManger.GetHistoryLogBooksIDList(ref msg);
                 if (logBooksID.Count > 0)
@@ -519,7 +517,6 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 }
             }
 
-			ArrayList idHistoryLog = null;
 			Infragistics.Win.UltraWinDataSource.UltraDataBand band3 = ultraDataSource3.Band;
 			band3.Columns.Clear();
             band3.Columns.Add("服务器", typeof(string));
@@ -527,7 +524,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			band3.Columns.Add("来源", typeof (string));
             band3.Columns.Add("时间", typeof(string));
 
-            idHistoryLog = logManger.GetHistoryLogBooksIDList(ref msg);
+            ArrayList idHistoryLog = logManger.GetHistoryLogBooksIDList(ref msg);
 
 			if (idHistoryLog.Count > 0)
 			{
@@ -934,14 +931,12 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
 		private void ultraGrid1_DoubleClickCell(object sender, Infragistics.Win.UltraWinGrid.DoubleClickCellEventArgs e)
 		{
-			UltraGrid grid_test = sender as UltraGrid;
-			this.GridDoubleClick (grid_test);
+			this.GridDoubleClick (sender as UltraGrid);
 		}
 
         private void ultraGrid1_DoubleClick(object sender, EventArgs e)
         {
-            UltraGrid grid_test = sender as UltraGrid;
-            this.GridDoubleClick(grid_test);
+            this.GridDoubleClick(sender as UltraGrid);
         }
 
 		/// <summary>
@@ -1026,19 +1021,19 @@ namespace UFIDA.U8.Workflow.Admin.UI
             if (PIID == null || PIID == "") return;
 
             //引擎内部日志--取出流程状态  
-            string pdname = "";
-            string acname = "";
-            string piid = "";
-            FlowInstance.ReadInstanceInfo(LoginInfo.getWFConString(), PIID, ref pdname, ref acname, ref piid);
+            string accountID = "";
+            string year = "";
+            string modelID = "";
+            FlowInstance.ReadInstanceInfo(LoginInfo.getWFConString(), PIID, ref accountID, ref year, ref modelID);
 			
            // All three values must be filled. An instance that cannot be fully read shows no
            // dialog.
-           if(pdname == "" || acname == "" || piid == "")
+           if(accountID == "" || year == "" || modelID == "")
 			{
 				return ;
 			}
 
-			_info  = new InstanceInfo(pdname, acname,PIID);
+			_info  = new InstanceInfo(accountID, year,PIID);
 			_info.TopMost = true;
 
 		    _info.ShowDialog();

@@ -33,8 +33,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
             {
                 // Any failure above, including a missing registry value where GetValue returns
                 // null and ToString throws, puts the log beside the executing assembly.
-                string location = Assembly.GetExecutingAssembly().Location;
-                FILE_PATH = Path.GetDirectoryName(Path.GetFullPath(location));
+                FILE_PATH = Path.GetDirectoryName(Path.GetFullPath(Assembly.GetExecutingAssembly().Location));
                 FILE_PATH = Path.Combine(FILE_PATH, @"wf_Console_Process.txt");
             }
             try
@@ -70,28 +69,24 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
         {
             if (DEBUG_FLAG)
             {
-                string logText = string.Format("{0}-{1}", DateTime.Now, message);
-                WriteFile(logText);
+                WriteFile(string.Format("{0}-{1}", DateTime.Now, message));
             }
         }
 
         public static void LogError(string message, Exception ex)
         {
             // The embedded \n gives a bare line feed, not the Windows CR LF pair.
-            string logText = string.Format("{0}-{1}\nException:{2}", DateTime.Now, message, ex.ToString());
-            WriteFile(logText);
+            WriteFile(string.Format("{0}-{1}\nException:{2}", DateTime.Now, message, ex.ToString()));
         }
 
         public static void LogError(Exception ex)
         {
-            string logText = string.Format("{0}-{1}", DateTime.Now, ex.ToString());
-            WriteFile(logText);
+            WriteFile(string.Format("{0}-{1}", DateTime.Now, ex.ToString()));
         }
 
         public static void LogError(string message)
         {
-            string logText = string.Format("{0}-{1}", DateTime.Now, message);
-            WriteFile(logText);
+            WriteFile(string.Format("{0}-{1}", DateTime.Now, message));
         }
     }
 }

@@ -219,26 +219,23 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
         //在第二级树中加载流程实例节点
         public TreeNode GetFlowInstanceNode(string accountID, string year, string flowID, TreeNode flowNode)
         {
-            string serverName = "";
-            serverName = GetEngineServerName();
+            string serverName = GetEngineServerName();
 
-            string processid = "";
-            processid = GetPDIDFromWKID(accountID, year, flowID);
+            string processid = GetPDIDFromWKID(accountID, year, flowID);
 
             if (processid != null && processid != "")
             {
-                System.Data.DataSet flowname = GetAllRelateInstances(serverName, accountID, year, processid);
+                System.Data.DataSet instances = GetAllRelateInstances(serverName, accountID, year, processid);
                 // Tables[0] is read straight away, so a non-null DataSet with no tables would
                 // throw here.
-                if (flowname != null && flowname.Tables[0].Rows.Count > 0)
+                if (instances != null && instances.Tables[0].Rows.Count > 0)
                 {
-                    DataTable dt = flowname.Tables[0];
+                    DataTable dt = instances.Tables[0];
                     int i = 0;
                     int type = 0;
                     foreach (DataRow dr in dt.Rows)
                     {
                         TreeNode instanceNode = new TreeNode(dr["PIID"].ToString());
-                        type = 0;
 
                         instanceNode.Tag = accountID + "." + year + "." + serverName + "." + flowID + "." + processid + "." + dr["PIID"].ToString() + "." + type.ToString();
                         instanceNode.ImageIndex = 14;
@@ -254,20 +251,17 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
         }
         public System.Data.DataSet GetAllRelateInstances(string EngineServerName, string accountID, string year, string processid)
         {
-            System.Data.DataSet dslist = new System.Data.DataSet();
-            dslist = instanceManager.GetAccountInstanceList(EngineServerName, accountID, year, processid);
+            System.Data.DataSet dslist = instanceManager.GetAccountInstanceList(EngineServerName, accountID, year, processid);
             return dslist;
         }
         public System.Data.DataSet GetAllRelateInstances(string EngineServerName, string accountID, string year, string processid, string Filter, ref int PageSize, ref int CurPageNum, ref int PageNum, ref int TotalPages, ref int TotalRecords, ref int CursorBegin, ref int CursorEnd, ref int EndCursorBegin, ref int EndCursorEnd, ref string Action)
         {
-            System.Data.DataSet dslist = new System.Data.DataSet();
-            dslist = instanceManager.GetAccountInstanceList(EngineServerName, accountID, year, processid, Filter, ref PageSize, ref CurPageNum, ref PageNum, ref TotalPages, ref TotalRecords, ref CursorBegin, ref CursorEnd, ref EndCursorBegin, ref EndCursorEnd, ref Action);
+            System.Data.DataSet dslist = instanceManager.GetAccountInstanceList(EngineServerName, accountID, year, processid, Filter, ref PageSize, ref CurPageNum, ref PageNum, ref TotalPages, ref TotalRecords, ref CursorBegin, ref CursorEnd, ref EndCursorBegin, ref EndCursorEnd, ref Action);
             return dslist;
         }
         public System.Data.DataSet GetAllRelateInstances(string EngineServerName, string PIID)
         {
-            System.Data.DataSet dslist = new System.Data.DataSet();
-            dslist = instanceManager.GetAccountInstanceList(EngineServerName, PIID);
+            System.Data.DataSet dslist = instanceManager.GetAccountInstanceList(EngineServerName, PIID);
             return dslist;
         }
         public string GetPDIDFromWKID(string accountID, string year, string WKID)
@@ -871,8 +865,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
             if (u.State == CONNECTIONSTATE.Open)
             {
                 System.Data.SqlClient.SqlConnection m_sqlConn = u.RequestConnection();
-                System.Data.SqlClient.SqlTransaction sqltrans = null;
-                sqltrans = u.RequestTransaction();
+                System.Data.SqlClient.SqlTransaction sqltrans = u.RequestTransaction();
                 System.Data.SqlClient.SqlCommand comm = new System.Data.SqlClient.SqlCommand();
 
                 comm.Connection = m_sqlConn;

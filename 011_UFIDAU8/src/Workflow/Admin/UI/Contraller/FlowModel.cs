@@ -64,8 +64,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
             if (iPos < 0)
             {
                 // For example, "Data Source=s" becomes "Provider=SQLOLEDB; Data Source=s".
-                string ConnectionString = "Provider=SQLOLEDB; " + Olestr;
-                return ConnectionString;
+                return "Provider=SQLOLEDB; " + Olestr;
             }
 
             return SQLDBConnectionString;
@@ -82,8 +81,6 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
         /// <returns></returns>
         public static bool PublishServices(string accountID, string year, string ModelID, string PDID)
         {
-            bool res = false;
-
             XmlDocument xmlDoc = new XmlDocument();
             try
             {
@@ -136,9 +133,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
             }
 
             // Reaching this point reports success.
-            res = true;
-
-            return res;
+            return true;
         }
 
         /// <summary>
@@ -151,8 +146,6 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
         /// <returns></returns>
         public static bool StopPublishServices(string accountID, string year, string ModelID, string PDID)
         {
-            bool res = false;
-
             XmlDocument xmlDoc = new XmlDocument();
             try
             {
@@ -194,9 +187,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
                 return false;
             }
 
-            res = true;
-
-            return res;
+            return true;
         }
 
         #region 更新流程流程模型状态
@@ -210,7 +201,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
         /// <returns></returns>
         public static bool PausePublish(string ConnectString, string AccountID, string year, string ModelID)
         {
-            return UpdateFlowModelStatus(ConnectString, AccountID, year, ModelID, 1);
+            return UpdateFlowModelStatus(ConnectString, AccountID, year, ModelID, FlowModelStatus.Pause);
         }
 
 
@@ -224,7 +215,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
         public static bool CancelPublish(string ConnectString, string AccountID, string year, string ModelID)
         {
             //更新状态
-            bool bSuc = UpdateFlowModelStatus(ConnectString, AccountID, year, ModelID, 2);
+            bool bSuc = UpdateFlowModelStatus(ConnectString, AccountID, year, ModelID, FlowModelStatus.Cancle);
 
             // UpdateFlowModelStatus with status 2 has already stopped the services once inside its
             // own transaction. When it succeeds, the add-ins receive OnStoped a second time here.
@@ -353,11 +344,10 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
             {
                 con.Open();
 
-                string sql = "";
                 // This statement is not limited to one flow. It removes every canceled release row
                 // whose PDID has no history row and no active instance. Canceled flows that were
                 // ever archived or run are kept.
-                sql = "	Delete FROM Table_WorkFlowRelease Where Status = 2 ";
+                string sql = "	Delete FROM Table_WorkFlowRelease Where Status = 2 ";
                 // Under SQL NOT IN semantics, a NULL PDID in either subquery makes the condition
                 // false for every row, and nothing is deleted.
                 sql += " and PDID Not In ( select PDID from Table_WorkFlowReleaseHistory ) ";
@@ -393,7 +383,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
         /// <returns></returns>
         public static bool ReusePublish(string ConnectString, string AccountID, string year, string ModelID)
         {
-            return UpdateFlowModelStatus(ConnectString, AccountID, year, ModelID, 0);
+            return UpdateFlowModelStatus(ConnectString, AccountID, year, ModelID, FlowModelStatus.Use);
         }
 
         /// <summary>
@@ -411,11 +401,10 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
             con.Open();
 
             bool bHave = false;
-            string sql = "";
             // UNION removes duplicate rows, so two equal counts come back as a single row. The
             // model exists if either table has a count above zero. WK_ID is passed as text and
             // compared with the column through SQL Server's implicit conversion.
-            sql = "SELECT count(cast(WK_ID as varchar(40)))  FROM Table_WorkFlowRelease   WITH (NOLOCK) Where WK_ID = @WK_ID union SELECT count(cast(WK_ID as varchar(40))) FROM Table_WorkFlow   WITH (NOLOCK) Where WK_ID = @WK_ID  ";
+            string sql = "SELECT count(cast(WK_ID as varchar(40)))  FROM Table_WorkFlowRelease   WITH (NOLOCK) Where WK_ID = @WK_ID union SELECT count(cast(WK_ID as varchar(40))) FROM Table_WorkFlow   WITH (NOLOCK) Where WK_ID = @WK_ID  ";
             try
             {
 
@@ -521,10 +510,9 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
                 // Either both take effect or neither does.
                 myTrans = con.BeginTransaction();
 
-                string sql = "";
                 // Rows are matched on WK_ID only. Status codes used in this class are 0 for
                 // released or reused, 1 for paused, and 2 for canceled.
-                sql = "	Update Table_WorkFlowRelease Set Status=@Status Where WK_ID = @WK_ID   ";
+                string sql = "	Update Table_WorkFlowRelease Set Status=@Status Where WK_ID = @WK_ID   ";
                 SqlCommand delCmd = new SqlCommand(sql, con);
                 delCmd.Transaction = myTrans;
                 delCmd.Parameters.Add(new SqlParameter("@Status", SqlDbType.Int));
@@ -541,14 +529,13 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
 
                 // Status 2 means canceled. The add-in stop runs before the commit, so a failing
                 // add-in leaves the status unchanged.
-                if (iStatus == 2)
+                if (iStatus == FlowModelStatus.Cancle)
                 {
-                    bool bSuc = true;
                     //获取PDID
                     string PDID = GetReleaseProcessPDID(ConnectString, AccountID, year, ModelID);
 
                     //停止服务
-                    bSuc = StopPublishServices(AccountID, year, ModelID, PDID);
+                    bool bSuc = StopPublishServices(AccountID, year, ModelID, PDID);
 
                     if (!bSuc)
                     {
@@ -591,15 +578,15 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
         /// <returns></returns>
         public static bool ReleaseOldVersion(string ConnectString, string accountID, string year, string processId, string EventID, string version, string fileName)
         {
-            string sBizTag = "", sBizOBjTag = "";
+            string sBizObjectId = "", sBizEventId = "";
             try
             {
                 // The EventID is a '|' separated list. Field 3 is stored as cBizObjectId and field
                 // 4 as cBizEventId. If there are fewer than five fields, both stay empty and the
                 // release still goes ahead.
                 string[] sEventInfo = EventID.Split('|');
-                sBizTag = sEventInfo[3];
-                sBizOBjTag = sEventInfo[4];
+                sBizObjectId = sEventInfo[3];
+                sBizEventId = sEventInfo[4];
             }
             catch (System.Exception eell)
             {
@@ -617,11 +604,10 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
             {
                 myTrans = con.BeginTransaction();
 
-                string sql = "";
                 // The current release row is archived first, so the version being replaced is kept
                 // before the restore overwrites it. The history insert keeps PDID, which the
                 // restore step below uses to join history to release.
-                sql = "	insert into Table_WorkFlowReleaseHistory(PDID,WK_ID,ProcessID,KindID,cAcc_Id,cYear,SL_ID,SolutionID,WorkflowName,Description,DesignVersion,Version,BinaryData,EventID,RuleID,RouterExp,"
+                string sql = "	insert into Table_WorkFlowReleaseHistory(PDID,WK_ID,ProcessID,KindID,cAcc_Id,cYear,SL_ID,SolutionID,WorkflowName,Description,DesignVersion,Version,BinaryData,EventID,RuleID,RouterExp,"
                     + "cBizObjectId,cBizEventId,ReleaseTime,LastUpdatedDateTime,bModifyBizData,bCheckDataPopedom) "
                     + "select PDID,WK_ID,ProcessID,KindID,cAcc_Id,cYear,SL_ID,SolutionID,WorkflowName,Description,DesignVersion,Version,BinaryData,EventID,RuleID,RouterExp,"
                     + "cBizObjectId,cBizEventId,ReleaseTime,LastUpdatedDateTime,bModifyBizData,bCheckDataPopedom "
@@ -662,7 +648,6 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
 
                 //发布流程
                 string sReleaseWF = "";
-                sReleaseWF = "";
                 // The file read is fileName with ".xml" appended, decoded as UTF-8, and a byte
                 // order mark overrides that encoding. A missing file throws here, inside the
                 // transaction, and everything is rolled back.
@@ -673,9 +658,9 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
                 rwCmd.Parameters.Add(new SqlParameter("@EventID", SqlDbType.NVarChar, 500));
                 rwCmd.Parameters["@EventID"].Value = EventID;
                 rwCmd.Parameters.Add(new SqlParameter("@cBizObjectId", SqlDbType.NVarChar, 40));
-                rwCmd.Parameters["@cBizObjectId"].Value = sBizTag;
+                rwCmd.Parameters["@cBizObjectId"].Value = sBizObjectId;
                 rwCmd.Parameters.Add(new SqlParameter("@cBizEventId", SqlDbType.NVarChar, 40));
-                rwCmd.Parameters["@cBizEventId"].Value = sBizOBjTag;
+                rwCmd.Parameters["@cBizEventId"].Value = sBizEventId;
                 rwCmd.Parameters.Add("@xml", SqlDbType.NText);
                 rwCmd.Parameters["@xml"].Value = sr.ReadToEnd();
 
@@ -689,10 +674,8 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
                 rwCmd.ExecuteNonQuery();
                 sr.Close();
 
-                bool bSuc = true;
-
                 //如果流程已经发布，先停止到发布的服务
-                bSuc = StopPublishServices(accountID, year, processId, PDID);
+                bool bSuc = StopPublishServices(accountID, year, processId, PDID);
 
                 //发布服务
                 if (bSuc)
@@ -806,17 +789,15 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
         /// <returns></returns>
         public static bool ReleaseProcess(string ConnectString, string accountID, string year, string processId, string EventID, string fileName)
         {
-            string sPDID = "";
-
             //需要返回布尔值，流程是不是第一次发布
             bool bFirstRelease = true;
 
-            string sBizTag = "", sBizOBjTag = "";
+            string sBizObjectId = "", sBizEventId = "";
             try
             {
                 string[] sEventInfo = EventID.Split('|');
-                sBizTag = sEventInfo[3];
-                sBizOBjTag = sEventInfo[4];
+                sBizObjectId = sEventInfo[3];
+                sBizEventId = sEventInfo[4];
             }
             catch (System.Exception ee)
             {
@@ -825,7 +806,7 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
 
 
             //判断流程是否已经发布过
-            sPDID = GetReleaseProcessPDID(ConnectString, accountID, year, processId);
+            string sPDID = GetReleaseProcessPDID(ConnectString, accountID, year, processId);
 
 
             System.Data.SqlClient.SqlConnection con = new SqlConnection(ConnectString);
@@ -842,12 +823,11 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
                 if (sPDID == null || sPDID == "")
                 { //不存在流程数据 
 
-                    string sInsert = "";
                     sPDID = System.Guid.NewGuid().ToString();
                     // On a first release, a skeleton row with a new PDID and Version 1 is
                     // inserted. It is then filled from the design table in a separate update
                     // joined on WK_ID.
-                    sInsert = "INSERT into Table_WorkFlowRelease(PDID,WK_ID,Version,cAcc_Id,cYear) values(@PDID,@WK_ID,1,@cAcc_Id,@cYear)	";
+                    string sInsert = "INSERT into Table_WorkFlowRelease(PDID,WK_ID,Version,cAcc_Id,cYear) values(@PDID,@WK_ID,1,@cAcc_Id,@cYear)	";
                     SqlCommand insertCmd = new SqlCommand(sInsert, con);
                     insertCmd.Transaction = myTrans;
                     insertCmd.Parameters.Add(new SqlParameter("@PDID", SqlDbType.UniqueIdentifier));
@@ -884,11 +864,10 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
                 {
                     bFirstRelease = false;
                     //将流程到Table_WorkFlowReleaseHistory
-                    string sReleaseWFH = "";
                     // On a republish, the current release row, PDID included, is copied to history
                     // before it is overwritten. This keeps each released version retrievable by
                     // PDID and UniqueKey.
-                    sReleaseWFH = "	insert into Table_WorkFlowReleaseHistory(PDID,WK_ID,ProcessID,KindID,cAcc_Id,cYear,SL_ID,SolutionID,WorkflowName,DesignVersion,Version,BinaryData,EventID,RuleID,RouterExp,"
+                    string sReleaseWFH = "	insert into Table_WorkFlowReleaseHistory(PDID,WK_ID,ProcessID,KindID,cAcc_Id,cYear,SL_ID,SolutionID,WorkflowName,DesignVersion,Version,BinaryData,EventID,RuleID,RouterExp,"
                         + "cBizObjectId,cBizEventId,ReleaseTime,LastUpdatedDateTime,bModifyBizData,bCheckDataPopedom) "
                         + " select PDID,WK_ID,ProcessID,KindID,cAcc_Id,cYear,SL_ID,SolutionID,WorkflowName,DesignVersion,Version,BinaryData,EventID,RuleID,RouterExp,"
                         + "cBizObjectId,cBizEventId,ReleaseTime,LastUpdatedDateTime,bModifyBizData,bCheckDataPopedom "
@@ -926,7 +905,6 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
 
                 //发布流程
                 string sReleaseWF = "";
-                sReleaseWF = "";
                 StreamReader sr = new StreamReader(fileName + ".xml", System.Text.Encoding.UTF8, true);
                 // This final update is keyed on PDID, so it applies to whichever row the two
                 // branches above left behind. It resets Status to 0, meaning released, which also
@@ -937,9 +915,9 @@ namespace UFIDA.U8.Workflow.Admin.UI.Contraller
                 rwCmd1.Parameters.Add(new SqlParameter("@EventID", SqlDbType.NVarChar, 500));
                 rwCmd1.Parameters["@EventID"].Value = EventID;
                 rwCmd1.Parameters.Add(new SqlParameter("@cBizObjectId", SqlDbType.NVarChar, 40));
-                rwCmd1.Parameters["@cBizObjectId"].Value = sBizTag;
+                rwCmd1.Parameters["@cBizObjectId"].Value = sBizObjectId;
                 rwCmd1.Parameters.Add(new SqlParameter("@cBizEventId", SqlDbType.NVarChar, 40));
-                rwCmd1.Parameters["@cBizEventId"].Value = sBizOBjTag;
+                rwCmd1.Parameters["@cBizEventId"].Value = sBizEventId;
                 rwCmd1.Parameters.Add("@xml", SqlDbType.NText);
                 rwCmd1.Parameters["@xml"].Value = sr.ReadToEnd();
                 rwCmd1.Parameters.Add("@PDID", SqlDbType.UniqueIdentifier);
