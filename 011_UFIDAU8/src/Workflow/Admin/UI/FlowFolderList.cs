@@ -260,7 +260,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         {
             this.SelectFlowID = "";
             this.SelectGridRow = null;
-            DataSet processData = new DataSet();
+            DataSet processData;
             Dictionary<string, object> dic = new Dictionary<string, object>();
             // iType 0 lists unpublished models. Their status dictionary is keyed by WK_ID and is
             // used by ShowProcessList to decide which rows get the check-mark icon.
@@ -749,8 +749,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                         row.Selected = true;
                         // Tag holds WK_ID for model rows and UniqueKey for history rows, as set in
                         // ShowProcessList.
-                        string tag = ((UltraDataRow)row.ListObject).Tag.ToString();
-                        this.SelectFlowID = tag;
+                        this.SelectFlowID = ((UltraDataRow)row.ListObject).Tag.ToString();
                         string iVersion = "0";
                         if (this.iType == 0)
                         {
@@ -814,14 +813,14 @@ namespace UFIDA.U8.Workflow.Admin.UI
                                     if ((AdminMain)this.ParentForm != null)
                                     {
                                         //行按钮状态
-                                        ((AdminMain)this.ParentForm).ToolBarVisible(24);
+                                        ((AdminMain)this.ParentForm).ToolBarVisible(TreeViewNodeType.FlowFolderListNotDel);
                                     }
                                     break;
                                 case 2:
                                     if ((AdminMain)this.ParentForm != null)
                                     {
                                         //行按钮状态
-                                        ((AdminMain)this.ParentForm).ToolBarVisible(23);
+                                        ((AdminMain)this.ParentForm).ToolBarVisible(TreeViewNodeType.FlowFolderListDel);
                                     }
                                     break;
                             }
@@ -1105,14 +1104,13 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     return false;
                 row.Selected = true;
 
-                string tag = ((UltraDataRow)row.ListObject).Tag.ToString();
-                this.SelectFlowID = tag;
+                this.SelectFlowID = ((UltraDataRow)row.ListObject).Tag.ToString();
                 string iVersion = "0";
                 if (this.iType == 0)
                 {
                     this.Version = "";
                     this.UniqueKey = "";
-                    Agency.ToolBarVisible(15);
+                    Agency.ToolBarVisible(TreeViewNodeType.FlowModelUnrelease);
                 }
                 else
                 {
@@ -1133,7 +1131,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                             this.Version = "current";
                             Console.WriteLine(ex.Message);
                         }
-                        Agency.ToolBarVisible(13);
+                        Agency.ToolBarVisible(TreeViewNodeType.FlowModelReleasedHistory);
                     }
                     else
                     {
@@ -1166,10 +1164,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
                         switch (status)
                         {
                             case 0:
-                                Agency.ToolBarVisible(12);
+                                Agency.ToolBarVisible(TreeViewNodeType.FlowModelReleasedCurrent);
                                 break;
                             case 1:
-                                Agency.ToolBarVisible(14);
+                                Agency.ToolBarVisible(TreeViewNodeType.FlowModelReleasedPause);
                                 break;
                             case 2:
                                 Agency.ToolBarVisible(10);

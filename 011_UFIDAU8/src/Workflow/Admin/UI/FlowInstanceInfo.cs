@@ -227,8 +227,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				Agency.ToolBarVisible(21);
 			}
 			flowInstanceProxy = new FlowInstance();
-			string serverName = "";
-			serverName = flowInstanceProxy.GetEngineServerName();                       
+			string serverName = flowInstanceProxy.GetEngineServerName();                       
 			// The instance's version number is turned into the design-time version. That design
 			// version is the one passed to GetInstModelFile when the diagram is drawn.
 			Version = FlowInstance.GetVersionFromPIID(LoginInfo.getWFConString(),PIID);
@@ -915,26 +914,22 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		
 		private void reStartInstance()
 		{
-			string strInstanceID = currentProc.ID;
-			engineProxy.ProcessInstanceResume(strInstanceID);
+			engineProxy.ProcessInstanceResume(currentProc.ID);
 		}
 
 		private void hangInstance()
 		{
-			string strInstanceID = currentProc.ID;
-			engineProxy.ProcessInstancePause(strInstanceID);
+			engineProxy.ProcessInstancePause(currentProc.ID);
 		}
 
 		private void stopInstance()
 		{
-			string strInstanceID = currentProc.ID;
-			engineProxy.ProcessInstanceStop(strInstanceID);
+			engineProxy.ProcessInstanceStop(currentProc.ID);
 		}
 
 		private void deleteInstance()
 		{
-			string strInstanceID = currentProc.ID;
-			engineProxy.KillProcessInstance(strInstanceID);
+			engineProxy.KillProcessInstance(currentProc.ID);
 		}
         
 		public void UpdateInstance()
@@ -991,8 +986,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				// recorded. Editing the same cell again is not recorded a second time.
 				if(varLatterValue!=varFormerValue &&(SelectedCell.RowNumber!=lastEditedRow || SelectedCell.ColumnNumber!=lastEditedCol))
 				{
-					string foo = string.Format("{0},{1} started editing", SelectedCell.RowNumber,SelectedCell.ColumnNumber);
-					System.Console.WriteLine(foo);
+					System.Console.WriteLine(string.Format("{0},{1} started editing", SelectedCell.RowNumber,SelectedCell.ColumnNumber));
 					lastEditedRow = SelectedCell.RowNumber;
 					lastEditedCol = SelectedCell.ColumnNumber;
 				}

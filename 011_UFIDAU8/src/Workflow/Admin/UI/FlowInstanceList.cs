@@ -584,13 +584,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		{
 			this.SelectFlowID = "";
 			this.SelectGridRow = null;
-			string engineServerName = "";
-			engineServerName = this.FlowInstanceFactory.GetEngineServerName();
-			string modelID = "";
-			modelID = this.ModelID;
+			string engineServerName = this.FlowInstanceFactory.GetEngineServerName();
 			// ModelID is turned into a process definition ID before querying. An empty or null
 			// result means nothing is loaded and the grid keeps its old rows.
-			modelID = this.FlowInstanceFactory.GetPDIDFromWKID(this.AccountID, this.Year, this.ModelID);
+			string modelID = this.FlowInstanceFactory.GetPDIDFromWKID(this.AccountID, this.Year, this.ModelID);
 
 			if (modelID == null || modelID == "")
 			{
@@ -618,10 +615,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		{
 			this.SelectFlowID = "";
 			this.SelectGridRow = null;
-			string engineServerName = "";
-			engineServerName = this.FlowInstanceFactory.GetEngineServerName();
-			string modelID = "";
-			modelID = this.FlowInstanceFactory.GetPDIDFromPIID(PIID);
+			string engineServerName = this.FlowInstanceFactory.GetEngineServerName();
+			string modelID = this.FlowInstanceFactory.GetPDIDFromPIID(PIID);
 
 			if (modelID == null || modelID == "")
 			{
@@ -794,8 +789,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
 		public void HangUpInstance()
 		{
-			bool hangup = false;
-			hangup = engineProxy.ProcessInstancePause(this.SelectFlowID);
+			bool hangup = engineProxy.ProcessInstancePause(this.SelectFlowID);
 		}
 		/// <summary>
 		/// 删除指定实例
@@ -825,7 +819,6 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 MethodInfo DeleteMethod = entityType.GetMethod("AbortProcess");
                 object objEntity = Activator.CreateInstance(entityType);
 
-				taged = false;
                 taged = (bool)DeleteMethod.Invoke(objEntity, DeleteArgs);
 				// The grid is refreshed only when the abort reports success.
 				if (taged)
@@ -1007,8 +1000,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 						row.Selected = true;
 
 						//实例ID
-						string flowID = ((Infragistics.Win.UltraWinDataSource.UltraDataRow)row.ListObject).Tag.ToString();
-						this.SelectFlowID = flowID;
+						this.SelectFlowID = ((Infragistics.Win.UltraWinDataSource.UltraDataRow)row.ListObject).Tag.ToString();
 
 						Infragistics.Win.UltraWinGrid.RowSelectorUIElement rowSelector = ui.GetAncestor(typeof(Infragistics.Win.UltraWinGrid.RowSelectorUIElement)) as Infragistics.Win.UltraWinGrid.RowSelectorUIElement;
 
@@ -1156,8 +1148,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 						row.Selected = true;
 
 						//实例ID
-						string flowID = ((Infragistics.Win.UltraWinDataSource.UltraDataRow)row.ListObject).Tag.ToString();
-						this.SelectFlowID = flowID;
+						this.SelectFlowID = ((Infragistics.Win.UltraWinDataSource.UltraDataRow)row.ListObject).Tag.ToString();
 
 						Infragistics.Win.UltraWinGrid.RowSelectorUIElement rowSelector = uiElement.GetAncestor(typeof(Infragistics.Win.UltraWinGrid.RowSelectorUIElement)) as Infragistics.Win.UltraWinGrid.RowSelectorUIElement;
 
@@ -1232,9 +1223,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			// "Jump" tells the factory to use PageNum instead of moving relative to the cursors.
 			this.Action = "Jump";
 
-			string modelID = "";
-			modelID = this.ModelID;
-			modelID = this.FlowInstanceFactory.GetPDIDFromWKID(this.AccountID, this.Year,this.ModelID);
+			string modelID = this.FlowInstanceFactory.GetPDIDFromWKID(this.AccountID, this.Year,this.ModelID);
 
 			DataSet tempInstanceList = this.FlowInstanceFactory.GetAllRelateInstances(this.EngineServerName, this.AccountID, this.Year, modelID, this.strFilter, ref PageSize, ref CurPageNum, ref PageNum, ref TotalPages, ref TotalRecords, ref CursorBegin, ref CursorEnd, ref EndCursorBegin, ref EndCursorEnd, ref Action);
 			this.ShowInstanceListToDataGrid(AccountID, Year, tempInstanceList);
@@ -1256,9 +1245,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				return;
 			this.Action = "Frist";
 
-			string modelID = "";
-			modelID = this.ModelID;
-			modelID = this.FlowInstanceFactory.GetPDIDFromWKID(this.AccountID, this.Year, this.ModelID);
+			string modelID = this.FlowInstanceFactory.GetPDIDFromWKID(this.AccountID, this.Year, this.ModelID);
 
 			DataSet tempInstanceList = this.FlowInstanceFactory.GetAllRelateInstances(this.EngineServerName, this.AccountID, this.Year, modelID, this.strFilter, ref PageSize, ref CurPageNum, ref PageNum, ref TotalPages, ref TotalRecords, ref CursorBegin, ref CursorEnd, ref EndCursorBegin, ref EndCursorEnd, ref Action);
 			this.ShowInstanceListToDataGrid(AccountID, Year, tempInstanceList);
@@ -1272,9 +1259,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				return;
 			this.Action = "Back";
 
-			string modelID = "";
-			modelID = this.ModelID;
-			modelID = this.FlowInstanceFactory.GetPDIDFromWKID(this.AccountID, this.Year, this.ModelID);
+			string modelID = this.FlowInstanceFactory.GetPDIDFromWKID(this.AccountID, this.Year, this.ModelID);
 			DataSet tempInstanceList = this.FlowInstanceFactory.GetAllRelateInstances(this.EngineServerName, this.AccountID, this.Year, modelID, this.strFilter, ref PageSize, ref CurPageNum, ref PageNum, ref TotalPages, ref TotalRecords, ref CursorBegin, ref CursorEnd, ref EndCursorBegin, ref EndCursorEnd, ref Action);
 			this.ShowInstanceListToDataGrid(AccountID, Year, tempInstanceList);
 		}
@@ -1288,9 +1273,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				return;
 			this.Action = "Next";
 
-			string modelID = "";
-			modelID = this.ModelID;
-			modelID = this.FlowInstanceFactory.GetPDIDFromWKID(this.AccountID, this.Year, this.ModelID);
+			string modelID = this.FlowInstanceFactory.GetPDIDFromWKID(this.AccountID, this.Year, this.ModelID);
 
 			DataSet tempInstanceList = this.FlowInstanceFactory.GetAllRelateInstances(this.EngineServerName, this.AccountID, this.Year, modelID, this.strFilter, ref PageSize, ref CurPageNum, ref PageNum, ref TotalPages, ref TotalRecords, ref CursorBegin, ref CursorEnd, ref EndCursorBegin, ref EndCursorEnd, ref Action);
 			this.ShowInstanceListToDataGrid(AccountID, Year, tempInstanceList);
@@ -1305,9 +1288,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				return;
 			this.Action = "End";
 
-			string modelID = "";
-			modelID = this.ModelID;
-			modelID = this.FlowInstanceFactory.GetPDIDFromWKID(this.AccountID, this.Year, this.ModelID);
+			string modelID = this.FlowInstanceFactory.GetPDIDFromWKID(this.AccountID, this.Year, this.ModelID);
 
 			DataSet tempInstanceList = this.FlowInstanceFactory.GetAllRelateInstances(this.EngineServerName, this.AccountID, this.Year, modelID, this.strFilter, ref PageSize, ref CurPageNum, ref PageNum, ref TotalPages, ref TotalRecords, ref CursorBegin, ref CursorEnd, ref EndCursorBegin, ref EndCursorEnd, ref Action);
 			this.ShowInstanceListToDataGrid(AccountID, Year, tempInstanceList);

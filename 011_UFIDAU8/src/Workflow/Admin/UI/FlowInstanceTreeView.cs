@@ -436,7 +436,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     // all three.
                     if (currentNode.ImageIndex == (int)FlowTreeViewImages.FLOW_INSTANCE)
                     {
-                        if (currentNode.Tag.ToString().EndsWith("." + (int)FlowInstanceStatus.Running))
+                        if (currentNode.Tag.ToString().EndsWith("." + FlowInstanceStatus.Running))
                         {
                             menuItemDelete.Visible = false;
                             menuItemPause.Visible = true;
@@ -444,7 +444,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                         }
                         // Delete keeps whatever visibility the last right-click left it with,
                         // since this branch does not set it.
-                        if (currentNode.Tag.ToString().EndsWith("." + (int)FlowInstanceStatus.Pause))
+                        if (currentNode.Tag.ToString().EndsWith("." + FlowInstanceStatus.Pause))
                         {
                             menuItemRun.Visible = true;
                             menuItemPause.Visible = false;
@@ -871,8 +871,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
         /// </summary>
         private static int CompareStrings(string str1, string str2)
         {
-            int result = str1.IndexOf(str2);
-            return result;
+            return str1.IndexOf(str2);
 
         }
 

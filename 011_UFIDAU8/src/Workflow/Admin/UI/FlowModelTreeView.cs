@@ -679,7 +679,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 									{
 										if((AdminMain)this.ParentForm!=null)
 										{
-											((AdminMain)this.ParentForm).ToolBarVisible(12);
+											((AdminMain)this.ParentForm).ToolBarVisible(TreeViewNodeType.FlowModelReleasedCurrent);
 										}
 									}
 									else
@@ -991,12 +991,12 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				// "current", and every other version gets an empty Version.
 				if(version==1)
 				{
-					Agency.ToolBarVisible(11);
+					Agency.ToolBarVisible(TreeViewNodeType.FlowModelReleased);
 
 				}
 				else
 				{
-					Agency.ToolBarVisible(15);
+					Agency.ToolBarVisible(TreeViewNodeType.FlowModelUnrelease);
 				}
 				if(Agency.GetWorkPlace().CurrentControl is FlowFolderList)
 				{	//判断当前工作区中的列表 显示的账套文件夹是否当前操作的用户账套文件夹
@@ -1261,8 +1261,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 				return false;
 			}
 			UFIDA.U8.WorkFlow.ExternalService.ProcessModel.ProcessModelManager pmmm = new UFIDA.U8.WorkFlow.ExternalService.ProcessModel.ProcessModelManager(LoginInfo.getU8Login());
-			bool bRelease=pmmm.PublishDataModel(strFlowID,strAccountID,strYear,LoginInfo.getAppServer());
-			return bRelease;
+			return pmmm.PublishDataModel(strFlowID,strAccountID,strYear,LoginInfo.getAppServer());
 		}
 
 		#endregion
@@ -1391,8 +1390,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		//返回第二个字符串在第一个字符串中的位置，不包含时为-1
 		private static int CompareStrings(string str1, string str2) 
 		{ 
-			int value = str1.IndexOf(str2); 
-			return value; 
+			return str1.IndexOf(str2); 
 		} 
 
 		//递归遍历方法 

@@ -106,9 +106,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 m_RsendmailContendValue = richTextBoxcontent.Text;
             }
             
-            string sendmethod = "";
             // 优先调用自己的SendMailByNet发送邮件
-            sendmethod = auditloglist.SendMailByNet(m_RsendmailAddress, m_RsendmailContendValue, m_RsendmailTopic, m_RsendmailFrom,
+            string sendmethod = auditloglist.SendMailByNet(m_RsendmailAddress, m_RsendmailContendValue, m_RsendmailTopic, m_RsendmailFrom,
                     m_RsendmailSenderName, "", m_RsendmailCharset, m_RsendmailAttachmentFiles, m_RsmtpServer, m_RbSSL,
                     m_RsmtpPort, m_Rsendmailaccount, out logtip);
             // The result is decided by markers in the returned string. "true:" is checked last, so

@@ -26,9 +26,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			{
 				
 				//持久化
-				string FileName="";
 				persistent.XMLPersistent p=new persistent.XMLPersistent();
-				FileName=p.LoadData(ConnectionString,GraphGuid);
+				string FileName=p.LoadData(ConnectionString,GraphGuid);
 				//使用持久化的图形
 				if((FileName!=null)&&(FileName!="")&&File.Exists(FileName))
 				{
@@ -71,9 +70,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			{
 				
 				//持久化
-				string FileName="";
 				persistent.XMLPersistent p=new persistent.XMLPersistent();
-				FileName=p.LoadData(ConnectionString,accountID, year, GraphGuid,version);
+				string FileName=p.LoadData(ConnectionString,accountID, year, GraphGuid,version);
 				//使用持久化的图形
 				if((FileName!=null)&&(FileName!="")&&File.Exists(FileName))
 				{

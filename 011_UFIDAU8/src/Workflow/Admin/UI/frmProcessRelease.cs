@@ -159,8 +159,8 @@ namespace UFIDA.U8.Workflow.Admin.UI
         /// </summary>
         private void ReadDesignTimeSetting()
         {
-            string s = GetMOMServer(LoginInfo.getWFOleConString());
-            if (s != "")
+            string momServer = GetMOMServer(LoginInfo.getWFOleConString());
+            if (momServer != "")
             {
                      try
                      {
@@ -168,14 +168,10 @@ namespace UFIDA.U8.Workflow.Admin.UI
                            serviceDir = new SelsaRo.AIF.MOM.ServiceDirectoryReferences.ServiceDirectory(LoginInfo.getLocalMOMConstring(), true);
                          //读取默认的绑定环节，设置并刷新列表
                          string preValue = textBox1.Text; 
-                         string NewAccSet = "";
-                         string preDBName = "";
                         SelsaRo.AIF.MOM.BusinessEntityTreeView.BusinessEntity be = serviceDir.SelectIntegrationPoint(AppSys, AppType, MsgType, AppTag);
 
                          textBox1.Text = AppSys;
-                         NewAccSet = textBox1.Text;
-                         preDBName = NewAccSet;
-                         UpdateListViewData(preDBName, preValue);
+                         UpdateListViewData(textBox1.Text, preValue);
                      }
                      catch (Exception ex)
                      {
@@ -424,9 +420,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
             // it, e.g. 1920 wide gives width 1440 at x = 240.
             this.Width = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width * 3 / 4;
             this.Height = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height * 3 / 4;
-            int width = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width / 8;
-            int height = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height / 8;
-            this.Location = new Point(width, height);
+            int left = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width / 8;
+            int top = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height / 8;
+            this.Location = new Point(left, top);
           
 			this.StartPosition=FormStartPosition.CenterParent;
             this.Text = peldavik.U8.SendMail.ProcessResourceManager.ProcessResourceManager.GetString("U8.WF.Admin.frmprocessrelease.00370");
@@ -761,8 +757,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
             ctlModel.GetPDLDocument(tempFileName);
 
             string strAccID = AccountID;
-            string strYear = "";
-            strYear = Year;
+            string strYear = Year;
             bool isSuccess = false;
             if (Version == "")
             {
@@ -824,8 +819,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			ieRight.MsgType="E_BaseMessage";
 			try
 			{
-				string subscibdID="";
-				subscibdID=obj.Subscibe(ieLeft,ieRight,null,null);
+				string subscibdID=obj.Subscibe(ieLeft,ieRight,null,null);
                 if (subscibdID == null) return false;
 				
 				result = true;
@@ -851,8 +845,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		}
         private string GetMOMServer()
         {
-            string EngineConstring = LoginInfo.getWFOleConString();
-            OleDbConnection con = new OleDbConnection(EngineConstring);
+            OleDbConnection con = new OleDbConnection(LoginInfo.getWFOleConString());
             string sSql = "select cParamValue from Table_EngineParam where cParamName = 'MOMServer'";
             OleDbCommand cmd = new OleDbCommand(sSql, con);
             con.Open();
