@@ -1,4 +1,4 @@
--- Run data for the workflow admin's mail logs (README, J18-J19): <install>/MessageCenter/MsgCenterSendMail.dll, a SQLite file
+-- Run data for the workflow admin's mail logs (README): <install>/MessageCenter/MsgCenterSendMail.dll, a SQLite file
 -- sqlite3 .run/install/MessageCenter/MsgCenterSendMail.dll < 011_UFIDAU8/run/mailseed.sql
 -- The tables and default rules as the admin's own CREATE statements make them (AuditLogList.InsertMessageCenterDBTableAndDefaultColumnSqlLite);
 -- 60 sent mails (over one page of 50), 3 failed, 2 whose recipient was not found.

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace CopyFiles.Tests
 {
-    // J1: Program.Main copies the portal's System.Data.SQLite.dll into AppServer\Bin\Framework.
+    // Program.Main copies the portal's System.Data.SQLite.dll into AppServer\Bin\Framework.
     // The install path comes from the registry key, as in a real install.
     [Collection("registry")]
     public class CopyFilesTests : IDisposable

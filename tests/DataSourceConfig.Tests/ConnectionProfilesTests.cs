@@ -30,7 +30,7 @@ namespace DataSourceConfig.Tests
             Assert.True(done());
         }
 
-        // J14: add, edit, set the default and delete profiles in the dialog; closing after a change restarts the
+        // Add, edit, set the default and delete profiles in the dialog; closing after a change restarts the
         // app server with the task service on the default profile.
         [Fact]
         public void ProfilesAreListedAddedEditedMadeDefaultDeletedAndTheServerRestartsOnClose()

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DataSourceConfig.Tests
 {
-    // J15 changes a login's password: it runs against its own SQL Server stand-in (stubs/SqlServer, fresh data folder,
+    // Changing a login's password runs against its own SQL Server stand-in (stubs/SqlServer, fresh data folder,
     // a free port on 127.0.0.1) so the shared one that .ci/test started keeps its sa password.
     public class SqlServerTests : IDisposable
     {
@@ -54,7 +54,7 @@ namespace DataSourceConfig.Tests
             return f => { Assert.Contains(text, Ui.Message(f)); f.DialogResult = DialogResult.OK; };
         }
 
-        // J15: the profile dialog tests a connection with the server, changes the SQL login's password there, and
+        // The profile dialog tests a connection with the server, changes the SQL login's password there, and
         // the new password then signs in while the old one no longer does.
         [Fact]
         public void TestsTheConnectionAndChangesTheLoginsPassword()

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace FileManageAccessRepair.Tests
 {
-    // J2-J4 through Form1's click handlers, J5 through SyncAllTableInfos, on .mdb/.db files made from
+    // The repair tool through Form1's click handlers, the SQLite copy through SyncAllTableInfos, on .mdb/.db files made from
     // the shipped schema (the .mdb files are SQLite files read through the OleDb stand-in).
     [Collection("registry")]
     public class FileManageAccessRepairTests : IDisposable

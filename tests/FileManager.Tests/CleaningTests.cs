@@ -4,14 +4,14 @@ using Xunit;
 
 namespace FileManager.Tests
 {
-    // J8 and J9 reach the account databases on the SQL Server stand-in (account 001, 2024).
+    // The cleanings reach the account databases on the SQL Server stand-in (account 001, 2024).
     [Collection("file server")]
     public class CleaningTests
     {
         readonly FileServer s;
         public CleaningTests(FileServer server) { s = server; }
 
-        // J8: the service's timed cleaning (012 FileCleaner.DoCleaning, the timer's callback) reads the
+        // The service's timed cleaning (012 FileCleaner.DoCleaning, the timer's callback) reads the
         // accounts from UFSystem and has 013's cleaner keep what each account references.
         [Fact]
         public void TimedCleaningKeepsWhatTheAccountReferences()
@@ -27,7 +27,7 @@ namespace FileManager.Tests
             Assert.False(s.OnDisk(dropped));
         }
 
-        // J9: the task server's clean of one account and year through the COM TrashFileCleaner, then its report.
+        // The task server's clean of one account and year through the COM TrashFileCleaner, then its report.
         [Fact]
         public void TaskServerCleanAndAlert()
         {

@@ -10,7 +10,7 @@ namespace FileManager.Tests
         readonly FileServer s;
         public FileManagerTests(FileServer server) { s = server; }
 
-        // J6: the service answers FileManagerClient: add, read and modify under the status lock, reference, delete.
+        // The service answers FileManagerClient: add, read and modify under the status lock, reference, delete.
         [Fact]
         public void ServesFileOperationsWithStatusLocks()
         {
@@ -42,7 +42,7 @@ namespace FileManager.Tests
             Assert.False(s.OnDisk(name));
         }
 
-        // J7: a year's files packaged into one zip (with a password) and unpackaged into another account and year.
+        // A year's files packaged into one zip (with a password) and unpackaged into another account and year.
         [Fact]
         public void PackagesAndUnpackagesAYearsFiles()
         {

@@ -59,7 +59,7 @@ namespace LoginBO.Tests
             }
         }
 
-        // J16: the host's calls through CreditIdentity: data sources and connection strings of the settings, sign-in
+        // The host's calls through CreditIdentity: data sources and connection strings of the settings, sign-in
         // by BFDispatch, the session's data; then PersistConnection's heartbeat for the session.
         [Fact]
         public void ServiceCallsListDataSourcesSignInAndKeepTheSession()

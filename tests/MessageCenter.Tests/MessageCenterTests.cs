@@ -26,21 +26,21 @@ namespace MessageCenter.Tests
         static string Body(string text) => "<Message " + Ns + "><Content>" + text + "</Content></Message>";
         object[][] Saved(string subject) => Install.Execute(install.Db, "select typeid, sendertype, token, attached from messageTable where subject = @p0", subject);
 
-        // J10: MessageClient.PostMessage routes type 1 to the client's mail, the internet types to the internet
+        // MessageClient.PostMessage routes type 1 to the client's mail, the internet types to the internet
         // server (the address from the header or from the sign-in behind the header's token), the rest to the server.
         [Fact]
         public void MessageClientPostsDownEachRoute()
         {
             IMessageClient client = new MessageClient();
             MailSender.SetEmailRegistry("SendMailByNetMessageSenderForClient", "");
-            string mailHeader = Header("<Receiver><Assigned><Mail>j10-" + id + "@example.com</Mail></Assigned></Receiver>"
-                + "<Sender>erp@example.com</Sender><SenderType>mail</SenderType><Subject>J10</Subject>");
+            string mailHeader = Header("<Receiver><Assigned><Mail>routed-" + id + "@example.com</Mail></Assigned></Receiver>"
+                + "<Sender>erp@example.com</Sender><SenderType>mail</SenderType><Subject>routed</Subject>");
             client.PostMessage(1, mailHeader, Body("first"));  // the first use goes through ufmailForClient
             client.PostMessage(1, mailHeader, Body("second")); // then through SmtpClient
-            string[] mails = Install.Received("SMTP_SINK_DIR", "X-Envelope-To: j10-" + id + "@example.com");
+            string[] mails = Install.Received("SMTP_SINK_DIR", "X-Envelope-To: routed-" + id + "@example.com");
             Assert.Equal(2, mails.Length);
             Assert.Single(mails, m => m.Contains("X-Mailer:"));
-            Assert.Empty(Saved("J10"));
+            Assert.Empty(Saved("routed"));
 
             client.PostMessage(5, Header("<EISServer>" + Install.Http + "</EISServer><account>001</account>"),
                 "<Message " + Ns + "><Receiver>" + id + "</Receiver><Content>x</Content></Message>");
@@ -67,7 +67,7 @@ namespace MessageCenter.Tests
             Assert.Equal(6L, Convert.ToInt64(Assert.Single(Saved(id))[0]));
         }
 
-        // J11: MessageSenderForClient.PostMessage by type: 6 to the server's queue, 1 saved when the client can't
+        // MessageSenderForClient.PostMessage by type: 6 to the server's queue, 1 saved when the client can't
         // mail it, 8 to the mobile-app plug-in, 7 pushed to the app server.
         [Fact]
         public void PostMessageQueuesSavesPlugsInAndPushesByType()
@@ -93,7 +93,7 @@ namespace MessageCenter.Tests
             Assert.Single(Saved(id + "-1"));
             Assert.Single(Install.Execute(install.ThirdPartyDb, "select id from messageTable where subject = @p0", id + "-1"));
 
-            Assert.Equal("True", sender.PostMessage(8, Header("<Subject>J11</Subject>"), Body("plug-in " + id)));
+            Assert.Equal("True", sender.PostMessage(8, Header("<Subject>plug-in</Subject>"), Body("plug-in " + id)));
             Assert.StartsWith("POST /ma/push", Assert.Single(Install.Received("HTTP_SINK_DIR", "plug-in " + id)));
 
             string answer = sender.PostMessage(7, Header("<AppServer>" + Install.Http + "</AppServer>"),
@@ -102,7 +102,7 @@ namespace MessageCenter.Tests
             Assert.Equal("POST /U8Auditwebsite/mapush.ashx\n<id>" + id + "</id>", Assert.Single(Install.Received("HTTP_SINK_DIR", "<id>" + id)));
         }
 
-        // J12: the server's part for an IM message: CreateSenderFormMsg gives it an IMSender through the shipped IM style,
+        // The server's part for an IM message: CreateSenderFormMsg gives it an IMSender through the shipped IM style,
         // which hands the notice to the IM server of the app server's settings, audit notices as type 602.
         [Fact]
         public void IMSenderSendsToTheConfiguredIMServer()
@@ -124,7 +124,7 @@ namespace MessageCenter.Tests
             Assert.Throws<ApplicationException>(() => sender.SendMessage());
         }
 
-        // J13: the SQLite DAO saves, lists, reads and deletes messages and styles.
+        // The SQLite DAO saves, lists, reads and deletes messages and styles.
         [Fact]
         public void DaoSavesReadsAndDeletesMessagesAndStyles()
         {

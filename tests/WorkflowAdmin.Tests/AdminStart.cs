@@ -33,7 +33,7 @@ namespace WorkflowAdmin.Tests
         }
     }
 
-    // J17: the admin signs in through LoginObjectSG and opens AdminMain: the log tree and the work area, back and
+    // The admin signs in through LoginObjectSG and opens AdminMain: the log tree and the work area, back and
     // forward through the opened panels.
     [Collection("admin")]
     public class AdminStartTests

@@ -138,7 +138,7 @@ namespace WorkflowAdmin.Tests
     [Collection("admin")]
     public class EngineAndSettingsTests
     {
-        // J21: the engine list, register (EngineRegister into wf_engine), start and stop through the engine client
+        // The engine list, register (EngineRegister into wf_engine), start and stop through the engine client
         // (the node's icon from the status it reads back), properties (EngineInfo), deregister (WriteOffEngine).
         [Fact]
         public void EngineToolsRegisterStartStopShowAndDeregister()
@@ -220,7 +220,7 @@ namespace WorkflowAdmin.Tests
             Application.DoEvents();
         }
 
-        // J22: the engine's living log (WF_CurrentLog) page by page, export to a file, a row's instance opened by
+        // The engine's living log (WF_CurrentLog) page by page, export to a file, a row's instance opened by
         // double-click.
         [Fact]
         public void LivingLogPagesExportsAndOpensTheInstance()
@@ -288,7 +288,7 @@ namespace WorkflowAdmin.Tests
             }
         }
 
-        // J23: register the MOM server (catalog entries through the MOM stand-in, the default MOM server through
+        // Register the MOM server (catalog entries through the MOM stand-in, the default MOM server through
         // WorkflowDBServerProxy), then check it in the MOM info panel.
         [Fact]
         public void MomRegisterAndCheck()
@@ -322,7 +322,7 @@ namespace WorkflowAdmin.Tests
             throw new InvalidOperationException(key);
         }
 
-        // J24 and the approval-action rule: what AuditActionSetting saves (Table_EngineParam 'AuditAction') is
+        // The approval-action rule: what AuditActionSetting saves (Table_EngineParam 'AuditAction') is
         // what it shows the next time.
         [Fact]
         public void ApprovalActionSettingRoundTrip()
@@ -341,7 +341,7 @@ namespace WorkflowAdmin.Tests
             }
         }
 
-        // J24: data compress deletes the finished flows, compresses the binary columns through WFNativeLib
+        // Data compress deletes the finished flows, compresses the binary columns through WFNativeLib
         // (zlib) and sends the shrink to the database.
         [Fact]
         public void DataCompressDeletesFinishedFlowsAndCompresses()
@@ -367,7 +367,7 @@ namespace WorkflowAdmin.Tests
             }
         }
 
-        // J24: the tools open the mail approval test; its check (internet: through the app server's shipped settings)
+        // The tools open the mail approval test; its check (internet: through the app server's shipped settings)
         // runs on its own thread, reports the missing IIS in a message box that closes, and hides the dialog, leaving
         // the admin usable; About opens.
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace WorkflowAdmin.Tests
 {
-    // J20: a log row leads to its process instance: InstanceInfo with FlowInstanceInfo shows the released model's
+    // A log row leads to its process instance: InstanceInfo with FlowInstanceInfo shows the released model's
     // diagram and the instance's variables.
     [Collection("admin")]
     public class InstanceBehindLogTests

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WorkflowAdmin.Tests
 {
-    // J19: deleting the checked mails removes their rows and their attachment folders; the rest stay.
+    // Deleting the checked mails removes their rows and their attachment folders; the rest stay.
     [Collection("admin")]
     public class MailDeleteTests
     {

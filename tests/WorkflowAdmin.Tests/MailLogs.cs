@@ -61,7 +61,7 @@ namespace WorkflowAdmin.Tests
         }
     }
 
-    // J18: the log tree's mail nodes open AuditLogList on the all (2), success (4), failed (5) and
+    // The log tree's mail nodes open AuditLogList on the all (2), success (4), failed (5) and
     // recipient-not-found (6) mails of the mail-log file, with paging.
     [Collection("admin")]
     public class MailLogTests

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WorkflowAdmin.Tests
 {
-    // J19: the checked failed mail is sent again through the mail account of ufmail8's setup (the SMTP sink that
+    // The checked failed mail is sent again through the mail account of ufmail8's setup (the SMTP sink that
     // .ci/test starts) and its row moves to the success table; the result box is shown.
     [Collection("admin")]
     public class MailResendTests
