@@ -174,15 +174,12 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
         /// <summary>
         /// Returns the same array instance when the input is already compressed. Callers rely on
-        /// this reference identity to skip the database update. A null buffer throws
-        /// ArgumentException.
+        /// this reference identity to skip the database update; a null buffer (a NULL column) comes
+        /// back as null, so its row is left as it is.
         /// </summary>
         internal static byte[] CompressBuffer(byte[] buffer)
         {
-            if (buffer == null)
-                throw new ArgumentException("Value is null", "buffer");
-
-            if (IsCompressBuffer(buffer, (UInt32)buffer.Length))
+            if (buffer == null || IsCompressBuffer(buffer, (UInt32)buffer.Length))
                 return buffer;
 
             //Call dll.
@@ -316,11 +313,11 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     data = _command.ExecuteScalar();
                     compressing = data as Byte[];
 
-                    // A NULL column gives data == null. Such a row is left as it is and still
+                    // A NULL column gives data == null; such a row is left as it is and still
                     // counted as a step.
-                    compressed = compressing == null ? null : CompressBuffer(compressing);
+                    compressed = CompressBuffer(compressing);
                     //仅数据发生变化才进行更新
-                    if (compressing != null && !compressing.Equals(compressed))
+                    if (!Equals(compressing, compressed))
                     {
                         // Arrays compare by reference, so this runs only when CompressBuffer
                         // produced a new array, meaning the row was not already compressed.
@@ -341,9 +338,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     data = _command.ExecuteScalar();
                     compressing = data as Byte[];
 
-                    compressed = compressing == null ? null : CompressBuffer(compressing);
+                    compressed = CompressBuffer(compressing);
                     //仅数据发生变化才进行更新
-                    if (compressing != null && !compressing.Equals(compressed))
+                    if (!Equals(compressing, compressed))
                     {
                         _command.CommandText = "Update Table_WorkFlow Set BinaryData=@binary Where wk_id=@gid";
                         _command.Parameters["@binary"].Value = compressed;
@@ -362,9 +359,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     data = _command.ExecuteScalar();
                     compressing = data as Byte[];
 
-                    compressed = compressing == null ? null : CompressBuffer(compressing);
+                    compressed = CompressBuffer(compressing);
                     //仅数据发生变化才进行更新
-                    if (compressing != null && !compressing.Equals(compressed))
+                    if (!Equals(compressing, compressed))
                     {
                         _command.CommandText = "Update Table_WorkFlowRelease Set BinaryData=@binary Where wk_id=@gid";
                         _command.Parameters["@binary"].Value = compressed;
@@ -383,9 +380,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     data = _command.ExecuteScalar();
                     compressing = data as Byte[];
 
-                    compressed = compressing == null ? null : CompressBuffer(compressing);
+                    compressed = CompressBuffer(compressing);
                     //仅数据发生变化才进行更新
-                    if (compressing != null && !compressing.Equals(compressed))
+                    if (!Equals(compressing, compressed))
                     {
                         _command.CommandText = "Update Table_WorkFlowReleaseHistory Set BinaryData=@binary Where wk_id=@gid";
                         _command.Parameters["@binary"].Value = compressed;
@@ -404,9 +401,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     data = _command.ExecuteScalar();
                     compressing = data as Byte[];
 
-                    compressed = compressing == null ? null : CompressBuffer(compressing);
+                    compressed = CompressBuffer(compressing);
                     //仅数据发生变化才进行更新
-                    if (compressing != null && !compressing.Equals(compressed))
+                    if (!Equals(compressing, compressed))
                     {
                         _command.CommandText = "Update WF_ActiveFlow Set Instance=@binary Where id=@id";
                         _command.Parameters["@binary"].Value = compressed;
@@ -425,9 +422,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
                     data = _command.ExecuteScalar();
                     compressing = data as Byte[];
 
-                    compressed = compressing == null ? null : CompressBuffer(compressing);
+                    compressed = CompressBuffer(compressing);
                     //仅数据发生变化才进行更新
-                    if (compressing != null && !compressing.Equals(compressed))
+                    if (!Equals(compressing, compressed))
                     {
                         _command.CommandText = "Update WF_FlowState Set Instance=@binary Where id=@id";
                         _command.Parameters["@binary"].Value = compressed;
