@@ -192,6 +192,27 @@ namespace UFIDA.U8.Workflow.Admin.UI
         }
 
         /// <summary>
+        /// Loads the app server's settings file on thread1; a missing or unreadable file is reported
+        /// like a failed check: a message, the form hidden and thread1 aborted.
+        /// </summary>
+        private XmlDocument LoadSettings(string filename)
+        {
+            XmlDocument doc = new XmlDocument();
+            try
+            {
+                doc.Load(filename);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex.Message.ToString());
+                MessageBox.Show(ex.Message, ProcessResourceManager.GetString("U8.WF.Admin.adminmain.000882"));
+                this.FindForm().Visible = false;
+                this.thread1.Abort();
+            }
+            return doc;
+        }
+
+        /// <summary>
         /// Reads a string under HKEY_LOCAL_MACHINE. It returns null when the key or value is
         /// missing, when the value is not a string (the cast throws), or on any other error.
         /// </summary>
@@ -244,18 +265,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 label2.Refresh();
 
                 string filename1 = string.Format(@"{0}\AppServer\SelsaRo.U8.Framework.Login.BO.config", srv);
-                XmlDocument doc1 = new XmlDocument();
-                try
-                {
-                    doc1.Load(filename1);
-                }
-                catch (Exception ex)
-                {
-                    System.Diagnostics.Debug.WriteLine(ex.Message.ToString());
-                    MessageBox.Show(ex.Message, ProcessResourceManager.GetString("U8.WF.Admin.adminmain.000882"));
-                    this.FindForm().Visible = false;
-                    this.thread1.Abort();
-                }
+                XmlDocument doc1 = LoadSettings(filename1);
                 XmlNamespaceManager ns1 = new XmlNamespaceManager(doc1.NameTable);
                 ns1.AddNamespace("wf", "http://www.selsaro.com.cn/U8/Configuration");
                 XmlNode myNode = doc1.SelectSingleNode("//wf:u8appserversettings/wf:add[@key='WebServerName']", ns1);
@@ -308,18 +318,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 
 
             string filename = string.Format(@"{0}\AppServer\SelsaRo.U8.Framework.Login.BO.config", srv);
-            XmlDocument doc = new XmlDocument();
-            try
-            {
-                doc.Load(filename);
-            }
-            catch (Exception ex)
-            {
-                System.Diagnostics.Debug.WriteLine(ex.Message.ToString());
-                MessageBox.Show(ex.Message, ProcessResourceManager.GetString("U8.WF.Admin.adminmain.000882"));
-                this.FindForm().Visible = false;
-                this.thread1.Abort();
-            }
+            XmlDocument doc = LoadSettings(filename);
             XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
             ns.AddNamespace("wf", "http://www.selsaro.com.cn/U8/Configuration");
             XmlNode n = doc.SelectSingleNode("//wf:u8appserversettings/wf:add[@key='IISPort']", ns);
