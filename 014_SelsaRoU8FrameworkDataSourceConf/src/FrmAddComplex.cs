@@ -827,6 +827,12 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
 				return false;
 			}
 
+			return ValidateTimeOut();
+		}
+
+		// An empty timeout box means the default; other text must be a whole number.
+		private bool ValidateTimeOut()
+		{
 			if (this.txtTimeOut.Text.Length != 0 && !IsNumeric(this.txtTimeOut.Text))
 			{
 				CustomMsgBox.ShowMsg(Common.CallU8ResService().GetResString("U8.AA.AppServerConfig.InvalidNumeric"));
@@ -887,12 +893,7 @@ namespace SelsaRo.U8.Framework.DataSourceConfig.UI
 
 		private void btnSetPassword_Click(object sender, System.EventArgs e)
 		{
-			if (this.txtTimeOut.Text.Length != 0 && !IsNumeric(this.txtTimeOut.Text))
-			{
-				CustomMsgBox.ShowMsg(Common.CallU8ResService().GetResString("U8.AA.AppServerConfig.InvalidNumeric"));
-				txtTimeOut.Focus();
-				return;
-			}
+			if (!ValidateTimeOut()) return;
 			DataSourceInfo dsi = CollectConnectionInfo();
 
 			//判断Windows集成安全性方式
