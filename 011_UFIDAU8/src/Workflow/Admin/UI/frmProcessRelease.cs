@@ -845,26 +845,7 @@ namespace UFIDA.U8.Workflow.Admin.UI
 		}
         private string GetMOMServer()
         {
-            OleDbConnection con = new OleDbConnection(LoginInfo.getWFOleConString());
-            string sSql = "select cParamValue from Table_EngineParam where cParamName = 'MOMServer'";
-            OleDbCommand cmd = new OleDbCommand(sSql, con);
-            con.Open();
-            OleDbDataReader dr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-            if (dr.HasRows)
-            {
-                dr.Read();
-                string momServer = dr["cParamValue"].ToString();
-                if (momServer != null)
-                {
-                    return momServer;
-                }
-                else
-                {
-                    return "";
-                }                
-            }
-            else
-                return "";          
+            return GetMOMServer(LoginInfo.getWFOleConString());
         }
         #region 重写控件布局方法，单增加按钮排序功能
         //有要求的时候屏蔽之
