@@ -2452,11 +2452,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			}
 			System.Threading.ThreadPool.QueueUserWorkItem((e) =>
 			{
+				// The files go before their folders, on the same thread: a folder's own delete
+				// stops at a file that another thread removed under it.
 				DeleteFiles(m_allSendMailDateTimeFiles);
-			});
-			System.Threading.ThreadPool.QueueUserWorkItem((e) =>
-			{
-
 				DeleteDirectorys(m_allSendMailDateTimeDirectorys);
 			});
 		}
