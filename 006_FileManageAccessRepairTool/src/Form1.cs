@@ -17,8 +17,8 @@ namespace FileManageAccessRepairTool
         /// <summary>
         /// Runs the main-file copy first, then the sub-file copy, from the old database into the
         /// new one, so that sub rows follow a file that got a new id. Each phase catches its own
-        /// exceptions, so a failure in the first still lets the second run, and the success message
-        /// is shown either way.
+        /// exceptions, so a failure in the first still lets the second run; the success message is
+        /// shown only when neither failed, else the first failure's message.
         /// </summary>
         private void button1_Click(object sender, EventArgs e)
         {
@@ -27,17 +27,18 @@ namespace FileManageAccessRepairTool
             System.Diagnostics.Debug.WriteLine("源路径：" + stroldaccessPath);
             System.Diagnostics.Debug.WriteLine("目标路径：" + strnewAccessPath);
 
+            string failure = null;
             try
             {
                 SyncMainFileInfoTable(stroldaccessPath, strnewAccessPath);
             }
-            catch (Exception) { }
+            catch (Exception ex) { failure = ex.Message; }
             try
             {
                 SyncSubFileTable(stroldaccessPath, strnewAccessPath);
             }
-            catch (Exception) { }
-            MessageBox.Show("成功！");
+            catch (Exception ex) { failure = failure ?? ex.Message; }
+            MessageBox.Show(failure == null ? "成功！" : "失败：" + failure);
         }
 
         /// <summary>

@@ -81,7 +81,8 @@ namespace FileManageAccessRepair.Tests
                 {
                     foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray())
                     {
-                        closed.Add(string.Join("|", dialog.Controls.Cast<Control>().Select(c => c.Text).Append(dialog.Text)));
+                        closed.Add(string.Join("|", dialog.Controls.Cast<Control>().Select(c => c.Text).Append(dialog.Text)
+                            .Append((string)dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(dialog))));
                         dialog.Close();
                     }
                 };
@@ -107,6 +108,9 @@ namespace FileManageAccessRepair.Tests
             Assert.Single(dialogs);
             Assert.Equal(new[] { "1:a.txt", "3:b.txt", "4:clash.doc", "5:c.txt", "6:d.txt" }, Rows(neu, Main));
             Assert.Equal(new[] { "1:(default)@001:001:2020:1", "3:(default)@001:001:2020:1", "5:(default)@001:001:2021:1", "6:(default)@001:001:2022:1" }, Rows(neu, Sub));
+
+            // An old database that isn't there: the message says the copy failed instead of 成功！.
+            Assert.Contains("失败", Assert.Single(Click("button1_Click", ("oldAccessText", Path.Combine(root, "missing.mdb")), ("newAccessText", neu))));
         }
 
         [Fact]
