@@ -741,6 +741,8 @@ namespace UFIDA.U8.Pub.MessageCenter
             webRequest.ContentType = "application/xml";
             #endregion
 
+            try
+            {
             Stream request = webRequest.GetRequestStream();
             request.Write(reqjsondata, 0, reqjsondata.Length);
             //设置为90s 过期时间
@@ -749,8 +751,6 @@ namespace UFIDA.U8.Pub.MessageCenter
             request.Flush();
             request.Close();
            
-               try 
-            { 
                    
                               
                                 //读取返回值  
@@ -898,6 +898,8 @@ namespace UFIDA.U8.Pub.MessageCenter
             webRequest.ContentType = "application/json";
             #endregion
 
+            try
+            {
             Stream request = webRequest.GetRequestStream();
             request.Write(reqjsondata, 0, reqjsondata.Length);
             //设置为90s 过期时间
@@ -906,8 +908,6 @@ namespace UFIDA.U8.Pub.MessageCenter
             request.Flush();
             request.Close();
           
-              try 
-            { 
                    
                               
                                 //读取返回值  

@@ -49,6 +49,7 @@ namespace MessageCenter.Tests
             Assert.Equal("请配置互联网服务器！", Assert.Throws<Exception>(() => client.PostMessage(5, Header("<account>001</account>"), Body("x"))).Message);
             // The internet server down: the standard sender it falls back to reports it too.
             Assert.Equal("Netnotconnect_Client", Assert.Throws<Exception>(() => client.PostMessage(5, Header("<EISServer>127.0.0.1:1</EISServer>"), Body("x"))).Message);
+            Assert.Equal("Netnotconnect_Client", Assert.Throws<Exception>(() => client.PostMessage(4, Header("<EISServer>127.0.0.1:1</EISServer>"), Body("x"))).Message);
 
             string settings = Path.Combine(install.Root, "login.xml");
             File.WriteAllText(settings, "<settings><add key='Password.demo' value='pw'/><add key='ServerEx.ServerType_MobileWeb' value='"
@@ -99,6 +100,7 @@ namespace MessageCenter.Tests
             string answer = sender.PostMessage(7, Header("<AppServer>" + Install.Http + "</AppServer>"),
                 "<Push><EisPushMessage><id>" + id + "</id></EisPushMessage></Push>");
             Assert.Contains("errcode", answer);
+            Assert.Equal("Netnotconnect_Client", sender.PostMessage(7, Header("<AppServer>127.0.0.1:1</AppServer>"), "<Push><EisPushMessage/></Push>"));
             Assert.Equal("POST /U8Auditwebsite/mapush.ashx\n<id>" + id + "</id>", Assert.Single(Install.Received("HTTP_SINK_DIR", "<id>" + id)));
         }
 
