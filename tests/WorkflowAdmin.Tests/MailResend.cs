@@ -43,6 +43,16 @@ namespace WorkflowAdmin.Tests
                 string[] received = Array.FindAll(Directory.GetFiles(sinkDir), f => Array.IndexOf(before, f) < 0);
                 Assert.Single(received);
                 Assert.Contains("u0@example.test", File.ReadAllText(received[0]));
+
+                // A receiver that is no address fails SendMailByNet for that mail alone: the pass goes on to its end.
+                EngineLogBook.SqLiteExecuteNonQuery("update SendMailFailedMessageTable set sendmailAddress='u1 at example.test'");
+                failed = new AuditLogList("", "5", 5, "");
+                failed.ultraGrid1.Rows[0].Cells["isSelected"].Value = true;
+                shown = null;
+                close.Start();
+                failed.ReSendMails("SendMailFailedMessageTable");
+                close.Stop();
+                Assert.Equal("shown", shown);
             }
         }
 

@@ -1792,14 +1792,25 @@ namespace UFIDA.U8.Workflow.Admin.UI
 			{
 				m_infomaildisname = new System.Net.Mail.MailAddress("aaa@gallenex.com.cn", m_sendmailSenderName);
 			}
-			System.Net.Mail.MailMessage msg = new System.Net.Mail.MailMessage(m_sendmailFrom.Trim()/*发送人邮箱地址*/, m_sendmailAddress/*收件人邮箱地址*/, replaceTopic/*邮件主题*/,
+			System.Net.Mail.MailMessage msg;
+			try
+			{
+				msg = new System.Net.Mail.MailMessage(m_infomaildisname.Address/*发送人邮箱地址*/, m_sendmailAddress/*收件人邮箱地址*/, replaceTopic/*邮件主题*/,
 								ReplacedConValue/*邮件内容*/);
+			}
+			catch (Exception ex)
+			{
+				// A receiver list that is no valid address list fails this mail alone.
+				m_sendmailsmessage = ProcessResourceManager.ProcessResourceManager.GetString("UFIDA.U8.Sendmail.AcceptTo") + m_sendmailAddress + ProcessResourceManager.ProcessResourceManager.GetString("UFIDA.U8.Sendmail.AcceptToFailed")
+							  + ProcessResourceManager.ProcessResourceManager.GetString("UFIDA.U8.Sendmail.AcceptToFailedReson") + ex.Message.ToString();
+				return "false:";
+			}
 			if (m_sendmailFrom != null)
 			{
 			
-				if (m_sendmailFrom.ToLower().Contains(@"@163.com"))
+				if (m_infomaildisname.Address.ToLower().Contains(@"@163.com"))
 				{
-					System.Net.Mail.MailAddress copyTo = new System.Net.Mail.MailAddress(m_sendmailFrom);
+					System.Net.Mail.MailAddress copyTo = new System.Net.Mail.MailAddress(m_infomaildisname.Address);
 					msg.CC.Add(copyTo);
 				}
 			}
