@@ -88,7 +88,9 @@ namespace UFIDA.U8.Workflow.Admin.UI
             // key.
             if (message != "U8.WF.Admin.DataCompress.TaskInterrupted")
             {
-                MessageBox.Show(this, message);
+                // Shown on the pool thread without the form as owner: the form's thread is blocked
+                // in Join and cannot take part in a dialog that it owns.
+                MessageBox.Show(message);
             }
         }
 
