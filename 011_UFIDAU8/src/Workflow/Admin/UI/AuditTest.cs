@@ -257,12 +257,18 @@ namespace UFIDA.U8.Workflow.Admin.UI
             string serverBindings = "";
             string webservername = "";
 
-            label1.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.004");
-            label1.Refresh();
+            this.Invoke((MethodInvoker)delegate
+            {
+                label1.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.004");
+                label1.Refresh();
+            });
             if (isInternet)
             {
-                label2.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.016");
-                label2.Refresh();
+                this.Invoke((MethodInvoker)delegate
+                {
+                    label2.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.016");
+                    label2.Refresh();
+                });
 
                 string filename1 = string.Format(@"{0}\AppServer\SelsaRo.U8.Framework.Login.BO.config", srv);
                 XmlDocument doc1 = LoadSettings(filename1);
@@ -283,12 +289,15 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 }
                 // These pauses only pace the progress display.
                 Thread.Sleep(2000);
-                this.progressBar1.PerformStep();
+                this.Invoke((MethodInvoker)this.progressBar1.PerformStep);
 
             }
             //找到IIS端口
-            label2.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.005");//"检测IIS端口...";
-            label2.Refresh();
+            this.Invoke((MethodInvoker)delegate
+            {
+                label2.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.005");//"检测IIS端口...";
+                label2.Refresh();
+            });
             DirectoryEntry wPages = new System.DirectoryServices.DirectoryEntry("IIS://localhost/w3svc");
 
             try
@@ -337,15 +346,18 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 this.thread1.Abort();
             }
             Thread.Sleep(1000);
-            this.progressBar1.PerformStep();
+            this.Invoke((MethodInvoker)this.progressBar1.PerformStep);
 
             // This second step means the port check advances the bar twice.
             Thread.Sleep(1000);
-            this.progressBar1.PerformStep();
+            this.Invoke((MethodInvoker)this.progressBar1.PerformStep);
 
 
-            label2.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.008");//"检测审批WEB站点是否安装...";
-            label2.Refresh();
+            this.Invoke((MethodInvoker)delegate
+            {
+                label2.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.008");//"检测审批WEB站点是否安装...";
+                label2.Refresh();
+            });
             // The presence of the web assembly under the install root is taken as proof that the
             // audit site is installed.
             if (!File.Exists(srv + "\\U8AuditWebSite\\bin\\UFIDA.U8.WorkFlow.WorkFlowAudit.Web.dll"))
@@ -355,10 +367,13 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 this.thread1.Abort();
             }
             Thread.Sleep(2000);
-            this.progressBar1.PerformStep();
+            this.Invoke((MethodInvoker)this.progressBar1.PerformStep);
 
-            label2.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.010");//"开始连接邮件审批URL...";
-            label2.Refresh();
+            this.Invoke((MethodInvoker)delegate
+            {
+                label2.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.010");//"开始连接邮件审批URL...";
+                label2.Refresh();
+            });
 
 
             try
@@ -383,21 +398,24 @@ namespace UFIDA.U8.Workflow.Admin.UI
                 this.thread1.Abort();
             }
             Thread.Sleep(2000);
-            this.progressBar1.PerformStep();
+            this.Invoke((MethodInvoker)this.progressBar1.PerformStep);
 
 
             // On success the dialog is reset to its start state, then hidden, the shared skin
             // cleared and this thread ended.
             MessageBox.Show(ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.012"), ProcessResourceManager.GetString("U8.WF.Admin.adminmain.000882"));
-            button4.Enabled = true;
-            label1.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.013");//"检测完成";
-            label1.Refresh();
-            label2.Text = "";
-            label2.Refresh();
-            progressBar1.Value = 1;
-            button1.Enabled = false;
+            this.Invoke((MethodInvoker)delegate
+            {
+                button4.Enabled = true;
+                label1.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.013");//"检测完成";
+                label1.Refresh();
+                label2.Text = "";
+                label2.Refresh();
+                progressBar1.Value = 1;
+                button1.Enabled = false;
 
-            button4.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.003");//"开始自动检测(&S)";
+                button4.Text = ProcessResourceManager.GetString("UFIDA.U8.WorkFlow.AuditTest.003");//"开始自动检测(&S)";
+            });
             this.FindForm().Visible = false;
             if (skin != null)
                 skin.Clear();
