@@ -35,6 +35,8 @@ namespace SelsaRo.U8.Framework.InvokeService.AssemblyUtil
 
       private void OnAssemblyLoaded(object sender, AssemblyLoadEventArgs args)
       {
+        // A dynamic (in-memory) assembly has no location: reading it would throw into the code defining it.
+        if (args.LoadedAssembly.IsDynamic) return;
         string[] strs = args.LoadedAssembly.Location.Split('\\');
         string fileName = strs[strs.Length - 1];
 		 string message = string.Format( "Loaded Assembly:{0}", args.LoadedAssembly.Location );
